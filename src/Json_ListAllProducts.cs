@@ -1,0 +1,18 @@
+using System;
+using UnityEngine;
+
+
+[Serializable]
+public class Json_ListAllProducts {
+
+
+    /// <summary>
+    /// Groups every product section returned by one listing call.
+    /// </summary>
+    public Json_normalPromotion normalPromotion;
+    public Json_monthlySubscription monthlySubscription;
+    public Json_package package;
+    public Json_currentSubscription currentSubscription;
+    public Json_AddressInfo[] addresses;
+
+}

@@ -1,0 +1,17 @@
+public class MiraGame : MiraLesson
+{
+	public int pickCoinRequirement;
+
+	public MiraGame ()
+	{
+
+	}
+
+	public override void SetData(Json_lessonsWithUnlock data)
+	{
+		base.SetData(data);
+		type = LessonType.Game;
+		payload = data.payload;
+		pickCoinRequirement = int.Parse(data.pickCoinRequirement);
+	}
+}

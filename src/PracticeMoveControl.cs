@@ -1,0 +1,21 @@
+using DG.Tweening;
+using UnityEngine;
+
+public class PracticeMoveControl : MonoBehaviour
+{
+    private bool IsMove;
+    public Transform level;
+
+    /// <summary>
+    /// 定点滚动
+    /// </summary>
+    public void MoveToTargetY(float f ,float time)
+    {
+        // Detaches level first so it keeps its place while this transform jumps and moves.
+        level.SetParent(transform.parent);
+        transform.GetComponent<RectTransform>().localPosition = new Vector3(0, 1500f, 0);
+        // DOMove tweens the world position, while the start point above is set in local space.
+        transform.GetComponent<RectTransform>().DOMove(new Vector3(0, f, 0), time);
+
+    }
+}

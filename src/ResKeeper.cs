@@ -1,0 +1,13 @@
+using UnityEngine;
+
+public class ResKeeper : MonoBehaviour {
+	
+
+	void Start () {
+	
+	}
+	
+	void Update () {
+	
+	}
+}
