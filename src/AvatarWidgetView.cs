@@ -66,7 +66,7 @@ public class AvatarWidgetView : WidgetViewBase
 
     public override void UpdateView()
     {
-        JalbetorUser user = app.userManager.me;
+        MiraUser user = app.userManager.me;
         nickNameText.text = user.NickName;
         levelText.text = string.Format("Lv.<size=45>{0}</size>", user.myLevel.LevelNum);
 		button.onClick.AddListener(OnClick);
@@ -95,6 +95,6 @@ public class AvatarWidgetView : WidgetViewBase
     void OnClick()
     {
         app.audioManager.PlaySFXOnClickFunItem();
-        app.canvasManager.SwitchPanel(JalbetorPanel.ProfilePanel);
+        app.canvasManager.SwitchPanel(MiraPanel.ProfilePanel);
     }
 }

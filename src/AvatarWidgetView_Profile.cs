@@ -99,7 +99,7 @@ public class AvatarWidgetView_Profile : WidgetViewBase{
         if (isSelectDoingTween)
             return;
         // The click event is sent only when the profile panel is present on the canvas.
-        if (app.canvasManager.Contains(JalbetorPanel.ProfilePanel))
+        if (app.canvasManager.Contains(MiraPanel.ProfilePanel))
         {
             UmengSender.Send_Click("账户-头像");
         }

@@ -74,7 +74,7 @@ public class BrokenChord : MonoBehaviour {
         // Moving to the last sibling draws the newest bar on top of earlier ones.
         image.rectTransform.SetAsLastSibling();
 
-        var color = JalbetorTools.GetChordColor(harmony.root_step);
+        var color = MiraTools.GetChordColor(harmony.root_step);
         // Performance mode uses a fainter fill (30% of the colour alpha) than practice (50%); mark
         // and text keep the full colour.
         if (isPerformance) {
@@ -137,7 +137,7 @@ public class BrokenChord : MonoBehaviour {
 
         // The colour key is the last character, uppercased, so "a" and "A" share a colour; an
         // empty modeName would throw here.
-        var color = JalbetorTools.GetChordColor(modeName.ToUpper().Substring(modeName.Length - 1));
+        var color = MiraTools.GetChordColor(modeName.ToUpper().Substring(modeName.Length - 1));
         if (isPerformance) {
             image.color = new Color(color.r, color.g, color.b, color.a*0.3f);
         } else {
@@ -153,7 +153,7 @@ public class BrokenChord : MonoBehaviour {
         // The static atlas is passed by value, so the loaded atlas is not stored back into the
         // field and is loaded again on every call.
         if (atlas == null) {
-            atlas = JalbetorResLoader.LoadOneObject_Base("practiceImg/" + atlasName) as SpriteAtlas;
+            atlas = MiraResLoader.LoadOneObject_Base("practiceImg/" + atlasName) as SpriteAtlas;
         }
         var sprite = atlas.GetSprite(spriteName);
         return sprite;

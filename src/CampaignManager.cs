@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Dated campaigns; the shared flag lives only in memory, so it resets on every run.
 /// </summary>
-public class CampaignManager : JalbetorElement {
+public class CampaignManager : MiraElement {
 
     public bool _is20180501campignShared = false;
     public int _20180501_SharePromote_pickCoinAmount = 10;
@@ -32,7 +32,7 @@ public class CampaignManager : JalbetorElement {
     }
 
     public bool IsMeet_20180501Survey() {
-        JalbetorUser me = app.userManager.me;
+        MiraUser me = app.userManager.me;
 
         return 
             app.playgroundManager.IsMatch("GuitarStudyMap", 1, 2)&&
@@ -46,7 +46,7 @@ public class CampaignManager : JalbetorElement {
         }
 
         Transform canvas = GameObject.FindGameObjectWithTag("Canvas").transform;
-        GameObject prefab = JalbetorResLoader.LoadOneObject_Base("Prefabs/UI/Course/Questionnaire") as GameObject;
+        GameObject prefab = MiraResLoader.LoadOneObject_Base("Prefabs/UI/Course/Questionnaire") as GameObject;
         RectTransform rect = Instantiate(prefab, canvas).GetComponent<RectTransform>();
 
         rect.GetComponent<RectTransform>().localScale = Vector3.one;

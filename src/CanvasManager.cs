@@ -10,7 +10,7 @@ using SimpleJson;
 /// Owns the stack of open panels under mainViews plus the loading splash and UI mask overlays; only
 /// the top panel is active, lower ones stay frozen until they are resumed.
 /// </summary>
-public class CanvasManager : JalbetorElement
+public class CanvasManager : MiraElement
 {
     public RectTransform canvasRtf;
     public RectTransform mainViews;
@@ -27,7 +27,7 @@ public class CanvasManager : JalbetorElement
     [HideInInspector]
     public ProfileShareType profileShareType;
 
-    JalbetorPanel lastSwitchPanel;
+    MiraPanel lastSwitchPanel;
     JsonNode _param;
 
 	void Awake () {
@@ -51,7 +51,7 @@ public class CanvasManager : JalbetorElement
 
     void Start()
     {
-        SwitchPanel(JalbetorPanel.LoginPanel);
+        SwitchPanel(MiraPanel.LoginPanel);
     }
     private void StartCrashReport(){
         BuglyAgent.InitWithAppId("YOUR_BUGLY_APP_ID");
@@ -72,7 +72,7 @@ public class CanvasManager : JalbetorElement
     /// Clears the whole stack and opens targetPanel as the only panel; if it is already on top,
     /// nothing happens.
     /// </summary>
-    public void SwitchPanel(JalbetorPanel targetPanel)
+    public void SwitchPanel(MiraPanel targetPanel)
     {
         if (CheckTopPanel(targetPanel))
         {
@@ -104,7 +104,7 @@ public class CanvasManager : JalbetorElement
     /// Freezes the current top panel and then loads the prefab found at "prefabs/ui/panels/&lt;enum
     /// name&gt;", so the enum names must match the prefab file names.
     /// </summary>
-    public void PushPanel(JalbetorPanel targetPanel)
+    public void PushPanel(MiraPanel targetPanel)
     {
         if (panelStack.Count > 0)
         {
@@ -113,7 +113,7 @@ public class CanvasManager : JalbetorElement
         }
         Panel targetPanelObject = null;
 
-        Transform panelTransform = JalbetorResLoader.LoadAndInstantiate_Base("prefabs/ui/panels/"+targetPanel.ToString(), mainViews);
+        Transform panelTransform = MiraResLoader.LoadAndInstantiate_Base("prefabs/ui/panels/"+targetPanel.ToString(), mainViews);
         targetPanelObject = panelTransform.GetComponent<Panel>();
         // Lets the new panel set itself up for the current instrument through a method named
         // InitOn<instrument>; panels that lack it are skipped.
@@ -139,7 +139,7 @@ public class CanvasManager : JalbetorElement
     /// Closes the top panel only when it carries targetPanel's tag; the stack must not be empty and
     /// must hold a panel below it, because Peek throws on an empty stack.
     /// </summary>
-    public void PopPanel(JalbetorPanel targetPanel)
+    public void PopPanel(MiraPanel targetPanel)
     {
         Panel tmpPanel = panelStack.Peek();
         if (tmpPanel == null || tmpPanel.panelTag != targetPanel)
@@ -154,7 +154,7 @@ public class CanvasManager : JalbetorElement
         Resources.UnloadUnusedAssets();
     }
 
-    public bool CheckTopPanel(JalbetorPanel panelTag)
+    public bool CheckTopPanel(MiraPanel panelTag)
     {
         if (panelStack.Count > 0)
         {
@@ -178,7 +178,7 @@ public class CanvasManager : JalbetorElement
         }
     }
 
-    public bool Contains(JalbetorPanel panelTag)
+    public bool Contains(MiraPanel panelTag)
     {
         foreach (var panel in panelStack)
         {
@@ -232,16 +232,16 @@ public class CanvasManager : JalbetorElement
     public void SwitchToMapPanel()
     {
         string mapName = app.playgroundManager.GetMapData().mapName;
-        JalbetorPanel mapPanel = JalbetorPanel.NullPanel;
+        MiraPanel mapPanel = MiraPanel.NullPanel;
 
         if (mapName.Contains("StudyMap")){
-            mapPanel = JalbetorPanel.StudyMapPanel;
+            mapPanel = MiraPanel.StudyMapPanel;
         }
         else if (mapName.Contains("PracticeMap")){
-            mapPanel = JalbetorPanel.PracticeMapPanel;
+            mapPanel = MiraPanel.PracticeMapPanel;
         }
         else if (mapName.Contains("PlayMap")){
-            mapPanel = JalbetorPanel.PlayMapPanel;
+            mapPanel = MiraPanel.PlayMapPanel;
         }
         else{
             Debug.LogError("No Panel Maps Map:"+mapName);
@@ -259,16 +259,16 @@ public class CanvasManager : JalbetorElement
         {
 			case CourseType.Performance:
 			case CourseType.Theory:
-				app.canvasManager.SwitchPanel (JalbetorPanel.StudyCoursePanel);
+				app.canvasManager.SwitchPanel (MiraPanel.StudyCoursePanel);
                 break;
             case CourseType.PracticeIsland:
-                app.canvasManager.SwitchPanel(JalbetorPanel.PracticeCoursePanel);
+                app.canvasManager.SwitchPanel(MiraPanel.PracticeCoursePanel);
                 break;
             case CourseType.PlayIsland:
-                app.canvasManager.SwitchPanel(JalbetorPanel.PlayCoursePanel);
+                app.canvasManager.SwitchPanel(MiraPanel.PlayCoursePanel);
                 break;
             case CourseType.Seminar:
-                app.canvasManager.SwitchPanel(JalbetorPanel.PlayCoursePanel);
+                app.canvasManager.SwitchPanel(MiraPanel.PlayCoursePanel);
                 break;
             default:
                 Debug.LogError("CourseType Error!");

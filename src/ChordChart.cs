@@ -53,7 +53,7 @@ public class ChordChart : MonoBehaviour {
 
         this.chordName = harmony.GetName();
         chordNameText.text = this.chordName;
-        nameBgImage.color = JalbetorTools.GetChordColor(harmony.root_step);
+        nameBgImage.color = MiraTools.GetChordColor(harmony.root_step);
 
         // The starting fret number is shown only when the diagram does not start at fret 1.
         if (harmony.first_frets != 1) {
@@ -107,7 +107,7 @@ public class ChordChart : MonoBehaviour {
 
                 // The finger number indexes LeftHandColors, so 0 (no finger in the table) also
                 // picks a colour.
-                chordPoint.thisImage.color = JalbetorTools.LeftHandColors[strings[i]];
+                chordPoint.thisImage.color = MiraTools.LeftHandColors[strings[i]];
 
                 this.chordPointList.Add(chordPoint);
                 chordPoint._string = i;

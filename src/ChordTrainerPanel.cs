@@ -172,7 +172,7 @@ public class ChordTrainerPanel : GamePanel
 	}
 	public static GameObject GetClone()
 	{
-		GameObject g_pre = JalbetorResLoader.LoadOneObject_Base("Prefabs/UI/Panels/" + typeof(ChordTrainerPanel).Name) as GameObject;
+		GameObject g_pre = MiraResLoader.LoadOneObject_Base("Prefabs/UI/Panels/" + typeof(ChordTrainerPanel).Name) as GameObject;
 		GameObject g = GameObject.Instantiate(g_pre);
 		if (g.GetComponent<ChordTrainerPanel>() == null)
 		{
@@ -220,7 +220,7 @@ public class ChordTrainerPanel : GamePanel
         }
     }
     void CalcScore() {
-        app.canvasManager.PushPanel(JalbetorPanel.ScorePanel);
+        app.canvasManager.PushPanel(MiraPanel.ScorePanel);
 
         // Integer average of the per-chord scores, clamped to 0..100. For example, 100+80-80 over
         // 3 chords gives 33. It is shown as a fraction, 0.33.
@@ -280,7 +280,7 @@ public class ChordTrainerPanel : GamePanel
 		ResLoader.UnloadBundle(bundle);
 	}
 
-	class Content : JalbetorElement {
+	class Content : MiraElement {
 		Text _tipsTxt;
         JsonArray chordsFromServer;
 
@@ -418,7 +418,7 @@ public class ChordTrainerPanel : GamePanel
         }
         public static GameObject GetClone()
         {
-            GameObject g_pre = JalbetorResLoader.LoadOneObject_Base("Prefabs/UI/Panels/" + typeof(ChordTrainerPanel).Name) as GameObject;
+            GameObject g_pre = MiraResLoader.LoadOneObject_Base("Prefabs/UI/Panels/" + typeof(ChordTrainerPanel).Name) as GameObject;
             GameObject g = GameObject.Instantiate(g_pre);
             if (g.GetComponent<ChordTrainerPanel>() == null)
             {
@@ -445,7 +445,7 @@ public class ChordTrainerPanel : GamePanel
 			for (int i =0; i <frets.Count; i++) {
 				// This gives one MIDI value per string, from the open-string base plus the fret.
 				// Strings whose value is EMPTY are treated as not played.
-				pithes.Add(JalbetorTools.StringToMidi(ChordTrainerPanel.tranierPanelInstance.BaseMidi, i, (int)frets[i]));
+				pithes.Add(MiraTools.StringToMidi(ChordTrainerPanel.tranierPanelInstance.BaseMidi, i, (int)frets[i]));
 			}
             currChordMidi = pithes.ToArray();
 
@@ -465,7 +465,7 @@ public class ChordTrainerPanel : GamePanel
 			// 1..5.
 			if (hasBarre) {
 				var rail = barreBar.Find("color").GetComponent<Image>();
-				rail.color = JalbetorTools.LeftHandColors[1];
+				rail.color = MiraTools.LeftHandColors[1];
 				int fretCount = (int)barre["fret"];
 				int str = (int)barre["endString"];
 
@@ -512,7 +512,7 @@ public class ChordTrainerPanel : GamePanel
 				if (flag) {
 					Logger.Log("chord", "setFret:" + (string)frets[i]);
 					tform.localPosition = new Vector3(frets_camera[(int)frets[i] - 1], 0, 0);
-					tform.Find("fg").GetComponent<Image>().color = JalbetorTools.LeftHandColors[finger];
+					tform.Find("fg").GetComponent<Image>().color = MiraTools.LeftHandColors[finger];
 				}
 			}
             _chordNameTxt.text = chordName;

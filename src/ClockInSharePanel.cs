@@ -99,7 +99,7 @@ public partial class ClockInSharePanel : Panel
             ResetAudioPlayControl();
             // Idle starts a fresh capture and upload; otherwise a finished mp3 upload only
             // re-shares the existing links, and without mp3 the card is captured again.
-            if (PracticeManager.getInstance().uploadState == UploadState.Idle)
+            if (PracticeManager.getInstance().uploadState == UploadState.noupload)
             {
                 audioGameObject.SetActive(false);
                 shareButton.interactable = false;
@@ -136,7 +136,7 @@ public partial class ClockInSharePanel : Panel
         int orderInPlan = 0;
         // unit is zero-based, so order is one-based and split into two digits; for example unit 11
         // gives order 12, shown as "1" and "2", and orders above 99 give a two-digit tens place.
-        userPlan.GetPlanDay(app.playgroundManager.GetLessonData().id, out unit, out orderInPlan);
+        userPlan.GetPlanDay(app.playgroundManager.GetLessonData().id, ref unit, ref orderInPlan);
         int order = unit + 1;
         courseOrderDacadeText.text = ((order) / 10).ToString();
         courseOrderUnitText.text = ((order) % 10).ToString();
@@ -468,7 +468,7 @@ public partial class ClockInSharePanel : Panel
     {
         ResetAudioPlayControl();
         audioGameObject.SetActive(false);
-        if (PracticeManager.getInstance().uploadState == UploadState.Idle)
+        if (PracticeManager.getInstance().uploadState == UploadState.noupload)
         {
             shareButton.interactable = false;
             StartCoroutine("CaptureAsync");

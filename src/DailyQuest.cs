@@ -7,7 +7,7 @@ using System.Collections;
 /// One card in the daily quest list. ShowQuest must run after Awake, because it writes to the text
 /// and image references that Awake looks up by child name.
 /// </summary>
-public class DailyQuest : JalbetorElement
+public class DailyQuest : MiraElement
 {
     private Transform unfinishedTf;
     private Transform completeTf;

@@ -22,7 +22,7 @@ public class DailyQuestPanel : Panel
         showViewRTF = TransformHelper.FindChild<RectTransform>(transform, "ShowView");
         dailyQuestParentRTF = TransformHelper.FindChild<RectTransform>(showViewRTF, "QuestList");
         noQuestGO = showViewRTF.Find("NoQuest").gameObject;
-        GameObject pickCoin = Instantiate(JalbetorResLoader.LoadOneObject_Base("Prefabs/UI/Widget/PickCoinWidget") as GameObject, transform);
+        GameObject pickCoin = Instantiate(MiraResLoader.LoadOneObject_Base("Prefabs/UI/Widget/PickCoinWidget") as GameObject, transform);
         pickCoin.name = "PickCoinWidget";
         pickCoinbuttonRTF = pickCoin.GetComponent<RectTransform>();
         canvasGroup = GetComponent<CanvasGroup>();
@@ -33,7 +33,7 @@ public class DailyQuestPanel : Panel
 
     public override void OnOpen()
     {
-        if (app.canvasManager.Contains(JalbetorPanel.TopPanel))
+        if (app.canvasManager.Contains(MiraPanel.TopPanel))
         {
 
             UmengSender.Send_Click("首页-任务-打开");
@@ -114,7 +114,7 @@ public class DailyQuestPanel : Panel
                 method3Width = 290;
             }
 
-            GameObject dq = JalbetorResLoader.LoadOneObject_Base("Prefabs/UI/DailyQuest/DailyQuest") as GameObject;
+            GameObject dq = MiraResLoader.LoadOneObject_Base("Prefabs/UI/DailyQuest/DailyQuest") as GameObject;
             for (int i = 0; i < data.currentDailyQuests.Length; i++)
             {
                 if (data.currentDailyQuests[i].completed.Trim().Equals("false"))

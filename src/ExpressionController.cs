@@ -70,7 +70,7 @@ public class ExpressionController : MonoBehaviour
         if (!expression.gameObject.activeSelf)
         {
             expression.gameObject.SetActive(true);
-            expression.rectTransform.anchoredPosition = new Vector2(-180, roll.rectRTF.anchoredPosition.y + 40);
+            expression.rectTransform.anchoredPosition = new Vector2(-180, roll.rollImageRTF.anchoredPosition.y + 40);
         }
 
         // Moved last so the newest expression draws above the others.

@@ -9,7 +9,7 @@ using UnityEngine.UI;
 /// Shipping address form for one order. Once it is submitted or opened frozen, the fields are
 /// read-only and taps shake the hint.
 /// </summary>
-public class GiftBagAddress : JalbetorElement
+public class GiftBagAddress : MiraElement
 {
     private InputField nameInput;
     private InputField wechatidInput;

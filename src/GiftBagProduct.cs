@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// Fills one gift-bag product card from server data. Init may be called repeatedly; lookups run
 /// only on the first call.
 /// </summary>
-public class GiftBagProduct : JalbetorElement {
+public class GiftBagProduct : MiraElement {
     private GiftBagPanel giftBagPanel;
     private Text dailyMinutes;
     private Text studyPlanDuration;

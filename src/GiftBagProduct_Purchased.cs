@@ -4,7 +4,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Purchased-state card; same lazy-init pattern as GiftBagProduct, keyed on giftBagPanel.
 /// </summary>
-public class GiftBagProduct_Purchased : JalbetorElement {
+public class GiftBagProduct_Purchased : MiraElement {
     private GiftBagPanel giftBagPanel;
     private Text cardGuitar;
     private Text cardGuitarContent;

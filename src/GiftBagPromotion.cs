@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Shows a promotion image, cached on disk per instrument under Promotion/BP.
 /// </summary>
-public class GiftBagPromotion : JalbetorElement {
+public class GiftBagPromotion : MiraElement {
     private RawImage rawImage;
 
     private void Awake() {

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Same as GiftBagPromotion, but caches under Promotion/AP so it does not clear the other folder.
 /// </summary>
-public class GiftBagPromotion_Purchased : JalbetorElement {
+public class GiftBagPromotion_Purchased : MiraElement {
     private RawImage rawImage;
 
     private void Awake() {

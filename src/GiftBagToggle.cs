@@ -85,7 +85,7 @@ public class GiftBagToggle : Toggle {
         new HttpRequest()
             .setUrl("logServer", "event/switchPurchaseItemTab")
             .setMethod("POST")
-            .set("userId", JalbetorApplication.getInstance().userManager.me.id)
+            .set("userId", MiraApplication.getInstance().userManager.me.id)
             .set("target", typeName)
             .setMask(false)
             .send();

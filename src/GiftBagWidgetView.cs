@@ -42,7 +42,7 @@ public class GiftBagWidgetView : WidgetViewBase
         Http_LogEvent.LogEventToServer("enterPackagePurchasePanel", app.canvasManager.ReturnTopPanel().ToString());
         // Collapses the banner before pushing the gift pack panel.
         Hide();
-        app.canvasManager.PushPanel(JalbetorPanel.GiftBagPanel);
+        app.canvasManager.PushPanel(MiraPanel.GiftBagPanel);
     }
 
     public override void Show()

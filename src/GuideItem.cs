@@ -9,7 +9,7 @@ using Newtonsoft.Json.Linq;
 using UnityEngine.Events;
 using Debug = UnityEngine.Debug;
 
-public class GuideItem : JalbetorElement
+public class GuideItem : MiraElement
 {  
     //引导UI元素
     public GameObject rayCastMask;
@@ -342,12 +342,12 @@ public class GuideItem : JalbetorElement
                 }).SetRightButtonAction(() =>
                 {
                     guideFlag = true;
-                    app.canvasManager.SwitchPanel(JalbetorPanel.TunerPanel);
+                    app.canvasManager.SwitchPanel(MiraPanel.TunerPanel);
                 });
             yield return new WaitUntil(() => guideFlag == true);
             // Tapping "需要" (yes) switches to the tuner panel, so this guide ends here. Tapping
             // "不用" (no) falls through to the note walkthrough with the music already restarted.
-            if (app.canvasManager.CheckTopPanel(JalbetorPanel.TunerPanel))
+            if (app.canvasManager.CheckTopPanel(MiraPanel.TunerPanel))
             {
                 yield break; //去调弦；节点结束
             }
@@ -405,7 +405,7 @@ public class GuideItem : JalbetorElement
         
         // The loop runs every frame until the score panel is on top. A tap that sets guideFlag
         // forces the next hit forward, clears the highlights and counts the skip in jccs.
-        while (!app.canvasManager.CheckTopPanel(JalbetorPanel.ScorePanel))
+        while (!app.canvasManager.CheckTopPanel(MiraPanel.ScorePanel))
         {
             if (guideFlag)
             {
@@ -593,17 +593,17 @@ public class GuideItem : JalbetorElement
     IEnumerator StudyMapPanelGuideCoro1()
     {
         //每日点到功能弹出引导
-        app.canvasManager.PushPanel(JalbetorPanel.DailyAttendancePanel);   //弹出每日签到界面
+        app.canvasManager.PushPanel(MiraPanel.DailyAttendancePanel);   //弹出每日签到界面
         // Each pushed panel has to be closed, bringing StudyMapPanel back on top, before the next
         // one is pushed.
-        yield return new WaitUntil(() => app.canvasManager.CheckTopPanel(JalbetorPanel.StudyMapPanel));   //等待界面跳转到学习界面
-        app.canvasManager.PushPanel(JalbetorPanel.DailyQuestPanel);    //弹出每日任务界面
-        yield return new WaitUntil(() => app.canvasManager.CheckTopPanel(JalbetorPanel.StudyMapPanel));   //等待界面跳转到学习界面
-        app.canvasManager.PushPanel(JalbetorPanel.StudyPlanPanel); //弹出计划学习的界面
+        yield return new WaitUntil(() => app.canvasManager.CheckTopPanel(MiraPanel.StudyMapPanel));   //等待界面跳转到学习界面
+        app.canvasManager.PushPanel(MiraPanel.DailyQuestPanel);    //弹出每日任务界面
+        yield return new WaitUntil(() => app.canvasManager.CheckTopPanel(MiraPanel.StudyMapPanel));   //等待界面跳转到学习界面
+        app.canvasManager.PushPanel(MiraPanel.StudyPlanPanel); //弹出计划学习的界面
         // The guide goes on only if the study map is back on top after the plan panel closes.
         // Otherwise it stops without recording "studymap1", so it can run again.
-        yield return new WaitUntil(() => !app.canvasManager.CheckTopPanel(JalbetorPanel.StudyPlanPanel));  //等待计划学习的界面退出
-        if (app.canvasManager.ReturnTopPanel().panelTag != JalbetorPanel.StudyMapPanel)
+        yield return new WaitUntil(() => !app.canvasManager.CheckTopPanel(MiraPanel.StudyPlanPanel));  //等待计划学习的界面退出
+        if (app.canvasManager.ReturnTopPanel().panelTag != MiraPanel.StudyMapPanel)
         {
             yield break;
         }
@@ -619,7 +619,7 @@ public class GuideItem : JalbetorElement
         RectTransform cdButtonRtf = TransformHelper.FindChild<RectTransform>(canvasGo.transform, "CD");
         guideClickButton.Show(cdButtonRtf.position, 150f, () =>
         {
-            app.canvasManager.SwitchPanel(JalbetorPanel.TopPanel);
+            app.canvasManager.SwitchPanel(MiraPanel.TopPanel);
 
             guideFlag = true;
         });

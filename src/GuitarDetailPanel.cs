@@ -13,7 +13,7 @@ public class GuitarDetailPanel : MonoBehaviour
     /// </summary>
     public static GameObject getClone()
     {
-        GameObject clone = Instantiate(JalbetorResLoader.LoadOneObject_Base("Prefabs/UI/PopUpPanels/DetailPanel")) as GameObject;
+        GameObject clone = Instantiate(MiraResLoader.LoadOneObject_Base("Prefabs/UI/PopUpPanels/DetailPanel")) as GameObject;
         clone.AddComponent<GuitarDetailPanel>();
         return clone;
     }

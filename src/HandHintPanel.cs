@@ -26,7 +26,7 @@ public class HandHintPanel : MonoBehaviour
 
     public static GameObject getClone()
     {
-        var cloned = Instantiate(JalbetorResLoader.LoadOneObject_Base("Prefabs/UI/PopUpPanels/HandHintPanel")) as GameObject;
+        var cloned = Instantiate(MiraResLoader.LoadOneObject_Base("Prefabs/UI/PopUpPanels/HandHintPanel")) as GameObject;
         return cloned;
     }
 

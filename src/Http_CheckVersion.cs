@@ -4,9 +4,9 @@ using UnityEngine;
 public class Http_CheckVersion : HttpOperate<Json_CheckVersion>
 {
     /// <summary>
-    /// A full absolute URL, unlike the relative paths the other requests use.
+    /// Relative like the other requests, so the host is the GameServer base from Config.
     /// </summary>
-    private const string URL_PROD = "https://api.zenvarel.com/versionServer/getVersionInfoV2";
+    private const string URL_PROD = "versionServer/getVersionInfoV2";
 
     public override string URL
     {

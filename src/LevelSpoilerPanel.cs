@@ -66,7 +66,7 @@ public class LevelSpoilerPanel : Panel
             request.SetRecieveHandle(OnGetLevels);
             request.instrumentName = GlobalData.CurrInstrument.ToString();
             request.SetHttpErrorHandle(OnHttpError);
-            ServerInterface.Instance.TransferData(request);
+            ServerInterface.Instance.TransferData<Http_Levels, Json_Levels>(request);
         }
     }
 
@@ -78,7 +78,7 @@ public class LevelSpoilerPanel : Panel
     public void OnClickGift()
     {
         PopMe();
-        app.canvasManager.PushPanel(JalbetorPanel.GiftBagPanel);
+        app.canvasManager.PushPanel(MiraPanel.GiftBagPanel);
     }
     #endregion
 

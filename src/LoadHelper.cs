@@ -13,7 +13,7 @@ public class LoadHelper : MonoBehaviour {
 	public static GameObject GetPrefab(string relativePath)
 	{
 		string path = "Prefabs/UI";
-		GameObject prefab = JalbetorResLoader.LoadOneObject_Base(path+"/"+relativePath) as GameObject;
+		GameObject prefab = MiraResLoader.LoadOneObject_Base(path+"/"+relativePath) as GameObject;
 		return prefab;
 	}
 	

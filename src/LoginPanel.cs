@@ -102,7 +102,7 @@ public class LoginPanel : Panel {
 
         // First run: the instrument must be chosen and saved before the download, because content
         // depends on it.
-        if (GlobalData.CurrInstrument == Instrument.NULL)
+        if (GlobalData.CurrInstrument == Instrument.Null)
         {
             _contentT.ActiveOnly("_instruments");
             Button guitarBtn = _contentT.Find("_instruments/Guitar").GetComponent<Button>();

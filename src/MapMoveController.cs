@@ -4,7 +4,7 @@ using UnityEngine;
 /// Pans the map RectTransform inside canvas bounds, either directly or by smoothing toward a course
 /// pivot.
 /// </summary>
-public class MapMoveController : JalbetorElement {
+public class MapMoveController : MiraElement {
     
     private RectTransform[] coursesRect;
 

@@ -218,7 +218,7 @@ public class MapPanel : Panel
                     courseItem.SetLockState(false, isAnim);
                     break;
                 case UpdateCourseItemState.AllNormalCourseEnable:
-                    if (courseData.type == CourseType.Course || courseData.type == CourseType.Theory)
+                    if (courseData.type == CourseType.Performance || courseData.type == CourseType.Theory)
                     {
                         courseItem.SetLockState(true, isAnim);
                     }

@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// Zooms the map around the canvas centre, keeping the visible point fixed.
 /// </summary>
-public class MapScaleController : JalbetorElement
+public class MapScaleController : MiraElement
 {
     private RectTransform mapRect;
 

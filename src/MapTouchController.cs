@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// </summary>
 /// <see cref="MapMoveController"/>
 /// <see cref="MapScaleController"/>
-public class MapTouchController : JalbetorElement
+public class MapTouchController : MiraElement
 {
     /// <summary>
     /// Previous frame's finger distance; each frame's ratio is applied as a relative factor to the

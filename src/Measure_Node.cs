@@ -15,8 +15,13 @@ public class Measure_Node
     public bool isTuplet = false;
     public string modeName = string.Empty;
     /// <summary>
+    /// Both note lists start empty, never null, until something reassigns them.
     /// Entries are step plus octave, e.g. "F4", used to carry accidentals within the measure.
     /// </summary>
     public List<string> sharpNoteLisst = new List<string>();
     public List<string> flatNoteLisst  = new List<string>();
+
+    public Measure_Node()
+    {
+    }
 }

@@ -167,7 +167,7 @@ public class MenuWidgetView_Map : WidgetViewBase {
     void OnAttendanceButtonClick()
     {
         app.audioManager.PlaySFXOnClickFunItem();
-        app.canvasManager.PushPanel(JalbetorPanel.DailyAttendancePanel);
+        app.canvasManager.PushPanel(MiraPanel.DailyAttendancePanel);
         // Opening the panel clears the dot locally until the next check.
         attendanceRedDot.SetActive(false);
     }
@@ -175,12 +175,12 @@ public class MenuWidgetView_Map : WidgetViewBase {
     void OnMailButtonClick()
     {
         app.audioManager.PlaySFXOnClickFunItem();
-        app.canvasManager.PushPanel(JalbetorPanel.AnnouncementPanel);
+        app.canvasManager.PushPanel(MiraPanel.AnnouncementPanel);
     }
 
     void OnDailyQuestButtonClick() {
         app.audioManager.PlaySFXOnClickFunItem();
-        app.canvasManager.PushPanel(JalbetorPanel.DailyQuestPanel);
+        app.canvasManager.PushPanel(MiraPanel.DailyQuestPanel);
         // Cleared locally on open; the next quest check may set it again.
         dailyQuestRedDot.SetActive(false);
     }
@@ -188,18 +188,18 @@ public class MenuWidgetView_Map : WidgetViewBase {
     void OnTunerButtonClick()
     {
         app.audioManager.PlaySFXOnClickFunItem();
-        app.canvasManager.SwitchPanel(JalbetorPanel.TunerPanel);
+        app.canvasManager.SwitchPanel(MiraPanel.TunerPanel);
     }
 
     void OnSettingButtonClick()
     {
         app.audioManager.PlaySFXOnClickFunItem();
-        app.canvasManager.SwitchPanel(JalbetorPanel.SettingPanel);
+        app.canvasManager.SwitchPanel(MiraPanel.SettingPanel);
     }
 
     void OnCDClick()
     {
         app.audioManager.PlaySFXOnClickFunItem();
-        app.canvasManager.SwitchPanel(JalbetorPanel.TopPanel);
+        app.canvasManager.SwitchPanel(MiraPanel.TopPanel);
     }
 }

@@ -5,7 +5,7 @@ using System.Text;
 /// <summary>
 /// 写分数UI脚本
 /// </summary>
-public class MessageBoard_ScorePanel : JalbetorElement
+public class MessageBoard_ScorePanel : MiraElement
 {
     [SerializeField]
     private GameObject beforeSendGo;    //发送前GO
@@ -151,8 +151,8 @@ public class MessageBoard_ScorePanel : JalbetorElement
         // cannot be pressed again while waiting.
         SetSendStatus(LastWordSendStatus.Sending);  //设置发送状态
         // Both casts are used without a null check, so this assumes the current lesson is a
-        // JalbetorPractice with a PracticeState.
-        JalbetorPractice lessonData = app.playgroundManager.GetLessonData() as JalbetorPractice;    //课程数据
+        // MiraPractice with a PracticeState.
+        MiraPractice lessonData = app.playgroundManager.GetLessonData() as MiraPractice;    //课程数据
         PracticeState practiceState = app.playgroundManager.GetLessonState() as PracticeState;
         Http_createOneLastWord msg = new Http_createOneLastWord();
         msg.userId = app.userManager.me.id;

@@ -41,7 +41,7 @@ public class MessageBox
     {
         if(prefab == null)
         {
-            prefab = JalbetorResLoader.LoadOneObject_Base("Prefabs/UI/PopUpPanels/MessageBox") as GameObject;
+            prefab = MiraResLoader.LoadOneObject_Base("Prefabs/UI/PopUpPanels/MessageBox") as GameObject;
         }
         if (Panel == null)
         {
@@ -60,7 +60,7 @@ public class MessageBox
     }
 }
 
-public class MessageBoxPanel : JalbetorElement
+public class MessageBoxPanel : MiraElement
 {
     Transform canvasTrans;
     RectTransform mainRect;

@@ -9,7 +9,7 @@ public class MusicCellIntroPanel : MonoBehaviour
     /// </summary>
     public static GameObject getClone()
     {
-        GameObject clone = Instantiate(JalbetorResLoader.LoadOneObject_Base("Prefabs/UI/PopUpPanels/MusicCellIntroPanel")) as GameObject;
+        GameObject clone = Instantiate(MiraResLoader.LoadOneObject_Base("Prefabs/UI/PopUpPanels/MusicCellIntroPanel")) as GameObject;
         clone.AddComponent<MusicCellIntroPanel>();
         return clone;
     }

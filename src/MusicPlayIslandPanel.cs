@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// </summary>
 public class MusicPlayIslandPanel : Panel
 {
-    private JalbetorCourse courseData;  // 该曲风课程的数据，包括第几课，该课需要完成几次
+    private MiraCourse courseData;  // 该曲风课程的数据，包括第几课，该课需要完成几次
     private CourseState courseState;
     public Image islandNameImage;
     public Sprite[] islandNameSprites;
@@ -79,7 +79,7 @@ public class MusicPlayIslandPanel : Panel
         {
             GameObject lesson = Instantiate<GameObject>(lessonPrototype, lessonParent);
             PlayIslandLessonItem item = lesson.GetComponent<PlayIslandLessonItem>();
-            item.practice = courseData.GetLessonData(i) as JalbetorPractice; // 课程序号从0开始计算
+            item.practice = courseData.GetLessonData(i) as MiraPractice; // 课程序号从0开始计算
             item.state = courseState.GetLessonState(i) as PracticeState;
 
             // 初始化界面控件
@@ -116,7 +116,7 @@ public class MusicPlayIslandPanel : Panel
                 if (isSortByOrder)
                 {
                     // 交换两个item的信息
-                    JalbetorPractice tempPractice = itemList[j].practice;
+                    MiraPractice tempPractice = itemList[j].practice;
                     itemList[j].practice = itemList[j + 1].practice;
                     itemList[j + 1].practice = tempPractice;
 
@@ -136,7 +136,7 @@ public class MusicPlayIslandPanel : Panel
                 if (isSortByHber)
                 {
                     // 交换两个item的信息
-                    JalbetorPractice tempPractice = itemList[j].practice;
+                    MiraPractice tempPractice = itemList[j].practice;
                     itemList[j].practice = itemList[j + 1].practice;
                     itemList[j + 1].practice = tempPractice;
 
@@ -158,7 +158,7 @@ public class MusicPlayIslandPanel : Panel
                 if (isSortByHardness)
                 {
                     // 交换两个item的信息
-                    JalbetorPractice tempPractice = itemList[j].practice;
+                    MiraPractice tempPractice = itemList[j].practice;
                     itemList[j].practice = itemList[j + 1].practice;
                     itemList[j + 1].practice = tempPractice;
 

@@ -7,10 +7,10 @@ using ConstData;
 /// List entry for one practice; shows difficulty, name, practice count, stars when playable and the
 /// coin price otherwise, and starts the lesson or the unlock flow on tap.
 /// </summary>
-public class PlayIslandLessonItem : JalbetorElement
+public class PlayIslandLessonItem : MiraElement
 {
     [HideInInspector]
-    public JalbetorPractice practice;
+    public MiraPractice practice;
 
     [HideInInspector]
     public PracticeState state;
@@ -149,13 +149,13 @@ public class PlayIslandLessonItem : JalbetorElement
         // either way.
         if (!app.userManager.me.isProduct198Purchased)
         {
-            app.canvasManager.PushPanel(JalbetorPanel.PromotionPanel);
+            app.canvasManager.PushPanel(MiraPanel.PromotionPanel);
         }
     }
 
     public void OpenHint()
     {
-        app.canvasManager.PushPanel(JalbetorPanel.MessageBox);
+        app.canvasManager.PushPanel(MiraPanel.MessageBox);
         app.canvasManager.messageBox.SetMessageBox("购买本首歌需支付" +
             app.playgroundManager.GetLessonData().pickCoinRequirement + "个拨片币",
             app.canvasManager.messageBox.PopMe, PurchasePractice, "稍     后", "好     的");

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// Scroll list of play-island lessons that opens scrolled to the last lesson played and glides
 /// there unless the user drags.
 /// </summary>
-public class PlayIslandLessonParent : JalbetorElement, IBeginDragHandler, IEndDragHandler
+public class PlayIslandLessonParent : MiraElement, IBeginDragHandler, IEndDragHandler
 {
     public MusicPlayIslandPanel islandPanel;
     private float unit;

@@ -21,7 +21,7 @@ public class PlayMapPanel : Panel {
     /// </summary>
     private void loadOnebyOne()
     {
-        int _count = JalbetorApplication.getInstance().playgroundManager.GetCourseCount();
+        int _count = MiraApplication.getInstance().playgroundManager.GetCourseCount();
 
         float[] _posX = new float[] { -639, -91, 462 };
         float _posHeight = -250;
@@ -46,7 +46,7 @@ public class PlayMapPanel : Panel {
                 _clone = Instantiate(_item, _contents);
             }
             RawImage _clig = _clone.GetComponent<RawImage>();
-            JalbetorCourse _tmp = app.playgroundManager.GetCourseData(MapName.PlayMap, i);
+            MiraCourse _tmp = app.playgroundManager.GetCourseData(MapName.PlayMap, i);
             Logger.Log("debug", "Name:" + _tmp.chineseName + " price:" + _tmp.pickCoinPrice);
 
             
@@ -158,7 +158,7 @@ public class PlayMapPanel : Panel {
     {
         private const string kPriceUI = "priceUI";
 
-        public override void Init(int order, JalbetorCourse data)
+        public override void Init(int order, MiraCourse data)
         {
             base.Init(order, data);
             Transform _priceUI = transform.Find(kPriceUI);
@@ -185,7 +185,7 @@ public class PlayMapPanel : Panel {
                         .Set(StrRes.getText(44), StrRes.getText(43), MessageBoxPanel.Style.Yellow)
                         .SetRightButtonAction(() =>
                         {
-                            app.canvasManager.PushPanel(JalbetorPanel.KryptonGoldPanel);
+                            app.canvasManager.PushPanel(MiraPanel.KryptonGoldPanel);
                         });
                     return;
                 }

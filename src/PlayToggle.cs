@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// Play/pause toggle with a menu of replay, tuner, mode switch and note-name buttons. isOn means
 /// playing, and the menu shows only while paused.
 /// </summary>
-public class PlayToggle : JalbetorElement {
+public class PlayToggle : MiraElement {
     private PracticeManager practiceM;
     private Toggle toggle;
     private CanvasGroup canvasGroup;
@@ -156,7 +156,7 @@ public class PlayToggle : JalbetorElement {
         }
         yield return null;
         //等待OpenScorePanel关闭
-        while (app.canvasManager.CheckTopPanel (JalbetorPanel.ScorePanel)) {
+        while (app.canvasManager.CheckTopPanel (MiraPanel.ScorePanel)) {
             yield return null;
         }
         //重置canvasGroup状态
@@ -207,7 +207,7 @@ public class PlayToggle : JalbetorElement {
 		#region 添加日志
 		Http_PracticeLogEvent.LogEventToServer(practiceM.practice.mp3Id, "tuner");
 		#endregion
-        app.canvasManager.SwitchPanel (JalbetorPanel.TunerPanel);
+        app.canvasManager.SwitchPanel (MiraPanel.TunerPanel);
     }
 
     /// <summary>
@@ -294,7 +294,7 @@ public class PlayToggle : JalbetorElement {
     private void OpenScorePanel() {
         PlaygroundManager playgroundM = app.playgroundManager;
         PracticeState practiceState = playgroundM.GetLessonState() as PracticeState;
-        app.canvasManager.PushPanel(JalbetorPanel.ScorePanel);
+        app.canvasManager.PushPanel(MiraPanel.ScorePanel);
 
         float score = practiceState.score;
         float pitachScore = practiceState.pitchScore;

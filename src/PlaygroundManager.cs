@@ -9,13 +9,13 @@ using SimpleJson;
 /// Tracks the selected map and course index, keeps map and course data next to their per-user
 /// state, and runs the server loads for maps, courses, lessons and progress.
 /// </summary>
-public class PlaygroundManager :JalbetorElement{
+public class PlaygroundManager :MiraElement{
 
   
   
 	private string mapName = "Null";
     private int courseIdx;
-    private Dictionary<string, JalbetorMap> maps;
+    private Dictionary<string, MiraMap> maps;
     private Dictionary<string, MapState> mapStates;
     public Json_courses[] newEnabledCourses;
     private Dictionary<Instrument, Json_Levels> _levelDatas = new Dictionary<Instrument, Json_Levels>() ;
@@ -38,14 +38,14 @@ public class PlaygroundManager :JalbetorElement{
     /// </summary>
     public void SetMapData(string mapName, Json_listByMapIdWithUnlock data)
     {
-        JalbetorMap map = maps[mapName];
+        MiraMap map = maps[mapName];
         if (map != null)
         {
             map.SetData(data);
         }
     }
 
-    public JalbetorMap GetMapData(string mapName)
+    public MiraMap GetMapData(string mapName)
     {
         if (!maps.ContainsKey(mapName))
         {
@@ -57,7 +57,7 @@ public class PlaygroundManager :JalbetorElement{
     /// <summary>
     /// Uses the current mapName, which starts as "Null" until LoadMap or SetCurrentLesson sets it.
     /// </summary>
-    public JalbetorMap GetMapData()
+    public MiraMap GetMapData()
     {
         return maps[mapName];
     }
@@ -81,15 +81,15 @@ public class PlaygroundManager :JalbetorElement{
         return mapStates[mapName];
     }
 
-    public JalbetorCourse GetCourseData(string mapName, int courseIdx)
+    public MiraCourse GetCourseData(string mapName, int courseIdx)
     {
-        JalbetorMap map = GetMapData(mapName);
+        MiraMap map = GetMapData(mapName);
         if (map == null)
             return null;
         return map.GetCourseData(courseIdx);
     }
 
-    public JalbetorCourse GetCourseData()
+    public MiraCourse GetCourseData()
     {
         return GetCourseData(mapName, courseIdx);
     }
@@ -117,9 +117,9 @@ public class PlaygroundManager :JalbetorElement{
         return maps[mapName].GetCourseCount();
     }
 		
-    public JalbetorLesson GetLessonData(string mapName, int courseIdx, int lessonIdx)
+    public MiraLesson GetLessonData(string mapName, int courseIdx, int lessonIdx)
     {
-        JalbetorCourse course = GetCourseData(mapName, courseIdx);
+        MiraCourse course = GetCourseData(mapName, courseIdx);
         if (course == null)
             return null;
         return course.GetLessonData(lessonIdx);
@@ -129,7 +129,7 @@ public class PlaygroundManager :JalbetorElement{
     /// The current lesson is the course state's latestLessonIdx, so lesson data and lesson state
     /// always refer to the same index.
     /// </summary>
-    public JalbetorLesson GetLessonData()
+    public MiraLesson GetLessonData()
     {
         return GetLessonData(mapName, courseIdx, GetCourseState().latestLessonIdx);
     }
@@ -204,14 +204,14 @@ public class PlaygroundManager :JalbetorElement{
     /// the last entry.
     /// </summary>
     private void ParseMapFromJson(SimpleJson.JsonNode jo){
-            maps = new Dictionary<string, JalbetorMap>();
+            maps = new Dictionary<string, MiraMap>();
             mapStates = new Dictionary<string, MapState>();
             SimpleJson.JsonArray maps_json = jo["payload"]["maps"] as SimpleJson.JsonArray;
             for (int i = 0; i < maps_json.Count; i++)
             {
                 string mapName = (string)maps_json[i]["name"];
                 string mapId = (string)maps_json[i]["_id"];
-                maps[mapName] = new JalbetorMap
+                maps[mapName] = new MiraMap
                 {
                     id = mapId
                 };
@@ -275,7 +275,7 @@ public class PlaygroundManager :JalbetorElement{
         loadCourseCallBack = callback;
         this.courseIdx = courseIdx;
         CourseState courseState = GetCourseState();
-        JalbetorCourse course = GetCourseData();
+        MiraCourse course = GetCourseData();
         Http_listOneWithUnlock http = new Http_listOneWithUnlock();
         http.courseId = course.id;
         http.userId = app.userManager.me.id;
@@ -285,7 +285,7 @@ public class PlaygroundManager :JalbetorElement{
 
     private void OnLoadCourseDetail(Json_listOneWithUnlock data)
     {
-        JalbetorCourse course = GetCourseData();
+        MiraCourse course = GetCourseData();
         CourseState courseState = GetCourseState();
         course.SetData(data);
         courseState.SetState(data);
@@ -303,7 +303,7 @@ public class PlaygroundManager :JalbetorElement{
                 app.canvasManager.SwitchToCoursePanel();
             }
             else{
-                app.canvasManager.PushPanel(JalbetorPanel.SpoilerPanel);
+                app.canvasManager.PushPanel(MiraPanel.SpoilerPanel);
             }
         }
     }
@@ -317,7 +317,7 @@ public class PlaygroundManager :JalbetorElement{
               return;
               }
 
-        JalbetorLesson lesson = GetLessonData();
+        MiraLesson lesson = GetLessonData();
         LessonState lessonState = GetLessonState();
         switch (lesson.type)
         {
@@ -338,7 +338,7 @@ public class PlaygroundManager :JalbetorElement{
             	+ lesson.chineseName);
                 if (lesson.isDetail)
                 {
-                    app.canvasManager.SwitchPanel(JalbetorPanel.PracticePanel);
+                    app.canvasManager.SwitchPanel(MiraPanel.PracticePanel);
                 }
                 else
                 {
@@ -358,12 +358,12 @@ public class PlaygroundManager :JalbetorElement{
         }
     }
 
-    void loadDataAndEnterGame(JalbetorLesson data) {
+    void loadDataAndEnterGame(MiraLesson data) {
         // An unknown payload falls back to the study map panel.
-        JalbetorPanel panel = GetGamePanel(data.payload.Trim());
+        MiraPanel panel = GetGamePanel(data.payload.Trim());
         // The chord trainer needs its game definition first; it is passed on through
         // canvasManager.setParam before the panel opens.
-        if (panel == JalbetorPanel.ChordTrainerPanel) {
+        if (panel == MiraPanel.ChordTrainerPanel) {
             new HttpRequest()
             .setUrl("gameServer", "/game/listOneById")
             .setMethod("GET")
@@ -379,22 +379,22 @@ public class PlaygroundManager :JalbetorElement{
         }       
     }
 
-    private JalbetorPanel GetGamePanel(string payload)
+    private MiraPanel GetGamePanel(string payload)
     {
         switch (payload)
         {
             case "type1":
-                return JalbetorPanel.FirstMiniGamePanel;
+                return MiraPanel.FirstMiniGamePanel;
             case "type2":
-                return JalbetorPanel.SecondMiniGamePanel;
+                return MiraPanel.SecondMiniGamePanel;
             case "type3":
-                return JalbetorPanel.ThirdMiniGamePanel;
+                return MiraPanel.ThirdMiniGamePanel;
             case "type4":
-                return JalbetorPanel.FourthMiniGamePanel;
+                return MiraPanel.FourthMiniGamePanel;
             case "chordTrainer":
-                return JalbetorPanel.ChordTrainerPanel;
+                return MiraPanel.ChordTrainerPanel;
             default:
-                return JalbetorPanel.StudyMapPanel;
+                return MiraPanel.StudyMapPanel;
 
         }
     }
@@ -419,10 +419,10 @@ public class PlaygroundManager :JalbetorElement{
 
     private void OnLoadPractice(Json_PracticeLessonDetails data)
     {
-        JalbetorLesson lesson = GetLessonData();
-        JalbetorPractice p = lesson as JalbetorPractice;
+        MiraLesson lesson = GetLessonData();
+        MiraPractice p = lesson as MiraPractice;
         p.SetData(data);
-        app.canvasManager.SwitchPanel(JalbetorPanel.PracticePanel);
+        app.canvasManager.SwitchPanel(MiraPanel.PracticePanel);
     }
 		
     /// <summary>
@@ -604,7 +604,7 @@ public class PlaygroundManager :JalbetorElement{
         courseIdx = 0;
         if (maps != null)
         {
-            foreach (KeyValuePair<string, JalbetorMap> pair in maps)
+            foreach (KeyValuePair<string, MiraMap> pair in maps)
             {
                 pair.Value.Reset();
             }

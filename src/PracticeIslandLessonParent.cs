@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// Same scroll behaviour as the play-island list, but for practice-island items, two visible at a
 /// time.
 /// </summary>
-public class PracticeIslandLessonParent : JalbetorElement, IBeginDragHandler, IEndDragHandler
+public class PracticeIslandLessonParent : MiraElement, IBeginDragHandler, IEndDragHandler
 {
     public PracticeIslandPanel practiceIslandPanel;
     private float unit;

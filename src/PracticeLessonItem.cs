@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
-public class PracticeLessonItem : JalbetorElement
+public class PracticeLessonItem : MiraElement
 {
 	/// <summary>
 	/// Swaps the pressed and unpressed looks of the item's "_group" child: "_pressed" shows on
@@ -46,7 +46,7 @@ public class PracticeLessonItem : JalbetorElement
 	public PracticeCourseManager manager;
 
 	[HideInInspector]
-	public JalbetorLesson lesson;
+	public MiraLesson lesson;
 
 	[HideInInspector]
 	public PracticeState practiceState;
@@ -77,7 +77,7 @@ public class PracticeLessonItem : JalbetorElement
 	{
 	}
 
-	public void Init(PracticeCourseManager manager, JalbetorLesson lesson, PracticeState practiceState)
+	public void Init(PracticeCourseManager manager, MiraLesson lesson, PracticeState practiceState)
 	{
 		this.manager = manager;
 		this.lesson = lesson;
@@ -114,14 +114,14 @@ public class PracticeLessonItem : JalbetorElement
 		// Video lessons skip the star update, because their star controller was hidden in Init.
 		if (this.starController.gameObject.activeSelf)
 		{
-			int starLevel = JalbetorTools.ScoreToStarLevel(this.practiceState.highestScore);
+			int starLevel = MiraTools.ScoreToStarLevel(this.practiceState.highestScore);
 			this.starController.SetViewImmediate(starLevel);
 		}
 	}
 
 	public void PlayStarAnim()
 	{
-		int starLevel = JalbetorTools.ScoreToStarLevel(this.practiceState.highestScore);
+		int starLevel = MiraTools.ScoreToStarLevel(this.practiceState.highestScore);
 		// Unlike UpdateView, this animates the stars up to the level of the highest score instead
 		// of setting them at once.
 		this.starController.SetViewWithAnim(0.5f, 0.5f, starLevel, null);

@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 
-public class PracticeLessonScrollController : JalbetorElement
+public class PracticeLessonScrollController : MiraElement
 {
 	[HideInInspector]
 	public PracticeCourseManager manager;

@@ -266,7 +266,7 @@ public class PracticeManager : MiraElement
     {
         get
         {
-            MiraPlaygroundManager playgroundManager = app.playgroundManager;
+            PlaygroundManager playgroundManager = app.playgroundManager;
             return playgroundManager.GetLessonState() as PracticeState;
         }
     }

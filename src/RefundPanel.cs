@@ -154,7 +154,7 @@ public class RefundPanel : MonoBehaviour
         var req = new HttpRequest()
             .setUrl("gameServer", "/referralCashoutRequest/listLatestOneStatus")
             .setMethod("GET")
-            .set("userId", JalbetorApplication.getInstance().userManager.me.id);
+            .set("userId", MiraApplication.getInstance().userManager.me.id);
         req.setOnResponse(init);
         req.send();
     }
@@ -251,7 +251,7 @@ public class RefundPanel : MonoBehaviour
     /// </summary>
     public static RefundPanel GetClone()
     {
-        GameObject clone = Instantiate(JalbetorResLoader.LoadOneObject_Base("Prefabs/UI/Panels/RefundPanel") as GameObject);
+        GameObject clone = Instantiate(MiraResLoader.LoadOneObject_Base("Prefabs/UI/Panels/RefundPanel") as GameObject);
         RefundPanel panel = clone.GetComponent<RefundPanel>();
         if (panel == null)
         {
@@ -364,9 +364,9 @@ public class RefundPanel : MonoBehaviour
             return;
         new HttpRequest().setUrl("gameServer", "/referralCashoutRequest/createOne")
             .setMethod("POST")
-            .set("userId", JalbetorApplication.getInstance().userManager.me.id)
+            .set("userId", MiraApplication.getInstance().userManager.me.id)
             .set("alipayAccount", _aliAcc.text)
-            .setOnResponse((jo) =>
+            .setOnResponse((JsonNode jo) =>
             {
                 // Refreshes status on any response.
                 requestStatus();

@@ -7,7 +7,7 @@ using UnityEngine;
 /// Loads textures from the web, the local file system and asset bundles for level splashes, share
 /// images and avatars.
 /// </summary>
-public class ResourceManager :JalbetorElement{
+public class ResourceManager :MiraElement{
 
 	
 
@@ -68,7 +68,7 @@ public class ResourceManager :JalbetorElement{
                 AssetBundle bundle = ResLoader.LoadBundle (GlobalData.CurrInstrument + "/levelsplashes");
 		levelSplashTex = bundle.LoadAsset (splashName) as Texture;
 		isLevelImageLoaded = true;
-		JalbetorResLoader.UnloadBundle (bundle);
+		MiraResLoader.UnloadBundle (bundle);
 	}
 
 	public void LoadShareImageFromLocal(int shareImageType, UnityEngine.Events.UnityAction<Texture> call)

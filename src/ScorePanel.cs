@@ -41,11 +41,11 @@ public class ScorePanel : Panel
 
     private Button leftButton;
     private Text leftButtonText;
-    private JalbetorRotate leftRotate;
+    private MiraRotate leftRotate;
 
     private Button rightButton;
     private Text rightButtonText;
-    private JalbetorRotate rightRotate;
+    private MiraRotate rightRotate;
 
     private Button shareButton;
     private Text shareButtonText;
@@ -95,10 +95,10 @@ public class ScorePanel : Panel
 
         leftButton = TransformHelper.FindChild<Button>(transform, "_LeftButton");
         leftButtonText = TransformHelper.FindChild<Text>(transform, "_LeftButtonText");
-        leftRotate = leftButton.GetComponent<JalbetorRotate>();
+        leftRotate = leftButton.GetComponent<MiraRotate>();
         rightButton = TransformHelper.FindChild<Button>(transform, "_RightButton");
         rightButtonText = TransformHelper.FindChild<Text>(transform, "_RightButtonText");
-        rightRotate = rightButton.GetComponent<JalbetorRotate>();
+        rightRotate = rightButton.GetComponent<MiraRotate>();
 
         shareButton = TransformHelper.FindChild<Button>(transform, "_ShareButton");
         // The share label is read from the button's own object, not from a child.
@@ -195,7 +195,7 @@ public class ScorePanel : Panel
         _lessonType = lessonType;
 
         // Stars are worked out from the raw float score, not the floored value.
-        _stars = JalbetorTools.ScoreToStarLevel(score);
+        _stars = MiraTools.ScoreToStarLevel(score);
 
         InitActiveState();
 
@@ -311,7 +311,7 @@ public class ScorePanel : Panel
 
             //关闭 可以点击
             app.canvasManager.SetUIMask(false);
-            app.canvasManager.PushPanel(JalbetorPanel.SharePanel);
+            app.canvasManager.PushPanel(MiraPanel.SharePanel);
             yield return new WaitForSeconds(0.5f);
 
         }
@@ -324,7 +324,7 @@ public class ScorePanel : Panel
 
             //关闭 可以点击
             app.canvasManager.SetUIMask(false);
-            app.canvasManager.PushPanel(JalbetorPanel.ClockInSharePanel);
+            app.canvasManager.PushPanel(MiraPanel.ClockInSharePanel);
             yield return new WaitForSeconds(0.5f);
 
         }
@@ -387,7 +387,7 @@ public class ScorePanel : Panel
 
         // Left and right are cleared before being set, so only the handlers for the current course
         // and result remain.
-        if (_courseType == CourseType.Plus || _courseType == CourseType.Theory || _courseType == CourseType.Seminar)
+        if (_courseType == CourseType.Performance || _courseType == CourseType.Theory || _courseType == CourseType.Seminar)
         {
             //自由和学习的课
             if (_lessonType == LessonType.Practice)
@@ -506,11 +506,11 @@ public class ScorePanel : Panel
     {
         if (IsClockInPractice())
         {
-            app.canvasManager.PushPanel(JalbetorPanel.ClockInSharePanel);
+            app.canvasManager.PushPanel(MiraPanel.ClockInSharePanel);
         }
         else
         {
-            app.canvasManager.PushPanel(JalbetorPanel.SharePanel);
+            app.canvasManager.PushPanel(MiraPanel.SharePanel);
         }
     }
 
@@ -528,8 +528,8 @@ public class ScorePanel : Panel
         //练习关卡
         if (_lessonType == LessonType.Practice)
         {
-            JalbetorStudyPlan studyPlan = app.userManager.plan;
-            JalbetorPractice practice = app.playgroundManager.GetLessonData() as JalbetorPractice;
+            MiraStudyPlan studyPlan = app.userManager.plan;
+            MiraPractice practice = app.playgroundManager.GetLessonData() as MiraPractice;
 
             // The practice id must match the plan's check-in lesson and must not be empty.
             if (studyPlan.GetCheckInLessonId() == practice.id && !string.IsNullOrEmpty(practice.id))
@@ -546,7 +546,7 @@ public class ScorePanel : Panel
     /// </summary>
     public void OnRankButtonClick()
     {
-        app.canvasManager.PushPanel(JalbetorPanel.LeaderboardPanel);
+        app.canvasManager.PushPanel(MiraPanel.LeaderboardPanel);
     }
 
     //是否返回信息

@@ -83,7 +83,7 @@ public partial class SharePanel : Panel {
 			_rhythmScore = curPracticeState.rhythmScore;
 			_betterThanOther = curPracticeState.betterThanOtherUsersPercentage;
 			_chineseName = curPracticeData.chineseName;
-			_starLevel = _score.ScoreToStarLevel ();
+			_starLevel = MiraTools.ScoreToStarLevel(_score);
 		} else if (app.playgroundManager.GetLessonData ().type == LessonType.Game) {
 			//游戏曲
 			curGameData = app.playgroundManager.GetLessonData() as MiraGame;
@@ -91,7 +91,7 @@ public partial class SharePanel : Panel {
 
 			_score = curGameState.score;
 			_chineseName = curGameData.chineseName;
-			_starLevel = _score.ScoreToStarLevel ();
+			_starLevel = MiraTools.ScoreToStarLevel(_score);
 		}
 		// Must run on the main thread so upload callbacks from the COS SDK threads can be
 		// marshalled back through executeInUpdate.
@@ -139,7 +139,7 @@ public partial class SharePanel : Panel {
 			ResetAudioPlayControl();
 			// When the recording's upload state is not Succeed and audio is chosen, the audio link
 			// is requested again instead of capturing.
-			if(PracticeManager.getInstance().uploadState == E_UploadState.Succeed) {
+			if(PracticeManager.getInstance().uploadState == UploadState.uploaded) {
 				if(shareMusic.isUploadMp3){
 					audioGameobject.SetActive(false);
 				}
@@ -458,7 +458,7 @@ public partial class SharePanel : Panel {
 	public void ResetUploadMp3()
 	{
 		ResetAudioPlayControl ();
-		if (PracticeManager.getInstance ().uploadState == E_UploadState.Succeed) {
+		if (PracticeManager.getInstance ().uploadState == UploadState.uploaded) {
 			if(shareMusic.isUploadMp3){
 				audioGameobject.SetActive(false);
 			}

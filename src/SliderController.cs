@@ -106,7 +106,7 @@ public class SliderController : MiraElement {
    }
 
    private void PointerDown(BaseEventData data) {
-      if (practiceM.ModelType == PracticeManager.PracticeModelType.Default) {
+      if (practiceM.ModelType == ModelType.Performance) {
          return;
       }
       handleCircle.color = yellowColor;
@@ -114,7 +114,7 @@ public class SliderController : MiraElement {
    }
 
    private void PointerUp(BaseEventData data) {
-      if (practiceM.ModelType == PracticeManager.PracticeModelType.Default) {
+      if (practiceM.ModelType == ModelType.Performance) {
          return;
       }
       handleCircle.color = blueColor;

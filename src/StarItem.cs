@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class StarItem : JalbetorElement
+public class StarItem : MiraElement
 {
 	[Header("显示星星的图片")]
 	[SerializeField]

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class StudyCourseManager : JalbetorElement
+public class StudyCourseManager : MiraElement
 {
 	public StudyCoursePanel panel;
 
@@ -16,7 +16,7 @@ public class StudyCourseManager : JalbetorElement
 	public int currentShowLessonOrder;
 
 	[HideInInspector]
-	public JalbetorCourse courseData;
+	public MiraCourse courseData;
 
 	[HideInInspector]
 	public CourseState courseState;

@@ -20,7 +20,7 @@ public class StudyCoursePanel : Panel
 	private Transform lessonParentTrans;
 
 	[SerializeField]
-	private JalbetorRotate[] gearRotateArr;
+	private MiraRotate[] gearRotateArr;
 
 	private PickCoinWidgetView pickCoinWidget;
 
@@ -48,7 +48,7 @@ public class StudyCoursePanel : Panel
 		// Adds a listener each time Init runs. Init is called once per OnOpen through
 		// manager.Init.
 		this.button_back.onClick.AddListener(new UnityAction(app.canvasManager.SwitchToMapPanel));
-		JalbetorCourse courseData = this.manager.courseData;
+		MiraCourse courseData = this.manager.courseData;
 		CourseState courseState = this.manager.courseState;
 		this.titleText.text = courseData.chineseName;
 		int lessonCount = courseData.GetLessonCount();

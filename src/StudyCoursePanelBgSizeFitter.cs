@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public class StudyCoursePanelBgSizeFitter : JalbetorElement
+public class StudyCoursePanelBgSizeFitter : MiraElement
 {
 	private float defaultHeight;
 

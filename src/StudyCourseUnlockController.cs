@@ -9,7 +9,7 @@ using UnityEngine.UI;
 /// Holds the map's courses, stations and level buttons, and handles unlocking them with colour
 /// fades, particles and sounds. Subclasses choose the instrument's sprites and audio.
 /// </summary>
-public abstract class StudyCourseUnlockController : JalbetorElement
+public abstract class StudyCourseUnlockController : MiraElement
 {
 	public enum UpdateCourseItemType
 	{
@@ -224,7 +224,7 @@ public abstract class StudyCourseUnlockController : JalbetorElement
 		int courseCount = app.playgroundManager.GetCourseCount();
 		for (int i = 0; i < courseCount; i++)
 		{
-			JalbetorCourse courseData = app.playgroundManager.GetCourseData(this.GetInstrumentMapName(), i);
+			MiraCourse courseData = app.playgroundManager.GetCourseData(this.GetInstrumentMapName(), i);
 			CourseState courseState = app.playgroundManager.GetCourseState(this.GetInstrumentMapName(), i);
 			StudyCourseUnlockController.UpdateCourseItemType updateCourseItemType = updateCourseItemState;
 			if (updateCourseItemType != StudyCourseUnlockController.UpdateCourseItemType.AccordingToData)
@@ -275,10 +275,10 @@ public abstract class StudyCourseUnlockController : JalbetorElement
 		this.lineImagesArr[courseOrder].DOColor(this.lineEnabledColor, this.animDuration);
 		yield return new WaitForSeconds(1f);
 		app.canvasManager.SetUIMask(false);
-		app.canvasManager.PushPanel(JalbetorPanel.LevelSplash);
+		app.canvasManager.PushPanel(MiraPanel.LevelSplash);
 		// Waits until the splash is closed and the map is on top again before clearing the
 		// new-level flag.
-		yield return new WaitUntil(() => app.canvasManager.CheckTopPanel(JalbetorPanel.StudyMapPanel));
+		yield return new WaitUntil(() => app.canvasManager.CheckTopPanel(MiraPanel.StudyMapPanel));
 		app.userManager.me.isReachedNewLevel = false;
 		if (callback != null)
 		{
@@ -309,7 +309,7 @@ public abstract class StudyCourseUnlockController : JalbetorElement
 		app.audioManager.PlaySFX(this._unlockAudio);
 		yield return new WaitForSeconds(this.animDuration);
 		app.canvasManager.SetUIMask(false);
-		yield return new WaitUntil(() => app.canvasManager.CheckTopPanel(JalbetorPanel.StudyMapPanel));
+		yield return new WaitUntil(() => app.canvasManager.CheckTopPanel(MiraPanel.StudyMapPanel));
 		// The course is saved as enabled only after the effect plays and the map panel is back on
 		// top.
 		app.playgroundManager.EnableOneCourse(MapName.StudyMap, courseOrder);
@@ -327,6 +327,6 @@ public abstract class StudyCourseUnlockController : JalbetorElement
 	{
 		// Passes the tapped level to the spoiler panel through PlayerPrefs.
 		PlayerPrefs.SetInt("levelNum", order);
-		app.canvasManager.PushPanel(JalbetorPanel.LevelSpoilerPanel);
+		app.canvasManager.PushPanel(MiraPanel.LevelSpoilerPanel);
 	}
 }

@@ -8,7 +8,7 @@ using DG.Tweening;
 /// Front button of a lesson card: routes a tap to paging, loading, coin purchase, plan unlock or a
 /// locked-hint animation.
 /// </summary>
-public class StudyLessonEntryItem : JalbetorElement {
+public class StudyLessonEntryItem : MiraElement {
     [HideInInspector]
     public StudyLessonItem studyLessonItem;
 
@@ -148,10 +148,10 @@ public class StudyLessonEntryItem : JalbetorElement {
             switch (studyLessonItem.lessonData.type) {
             case LessonType.Video: break;
             case LessonType.Practice:
-                pickCoinRequirement.text = (studyLessonItem.lessonData as JalbetorPractice).pickCoinRequirement.ToString();
+                pickCoinRequirement.text = (studyLessonItem.lessonData as MiraPractice).pickCoinRequirement.ToString();
                 break;
             case LessonType.Game:
-                pickCoinRequirement.text = (studyLessonItem.lessonData as JalbetorGame).pickCoinRequirement.ToString();
+                pickCoinRequirement.text = (studyLessonItem.lessonData as MiraGame).pickCoinRequirement.ToString();
                 break;
             case LessonType.Null_Invalid:
                 // LessonType Error
@@ -174,12 +174,12 @@ public class StudyLessonEntryItem : JalbetorElement {
         return;
 
         case LessonType.Practice: {
-            pickCoinLack = (studyLessonItem.lessonData as JalbetorPractice).pickCoinRequirement > app.userManager.me.pickCoin;
+            pickCoinLack = (studyLessonItem.lessonData as MiraPractice).pickCoinRequirement > app.userManager.me.pickCoin;
         }
         break;
 
         case LessonType.Game: {
-            pickCoinLack = (studyLessonItem.lessonData as JalbetorGame).pickCoinRequirement > app.userManager.me.pickCoin;
+            pickCoinLack = (studyLessonItem.lessonData as MiraGame).pickCoinRequirement > app.userManager.me.pickCoin;
         }
         break;
 
@@ -193,7 +193,7 @@ public class StudyLessonEntryItem : JalbetorElement {
             app.audioManager.PlaySFX(purchaseFailClip);
 
             MessageBox.Instance.Show(true).Set("拨片币不够啦..", "好     的", MessageBoxPanel.Style.Yellow)
-                .SetRightButtonAction(() => { app.canvasManager.PushPanel(JalbetorPanel.GiftBagPanel); });
+                .SetRightButtonAction(() => { app.canvasManager.PushPanel(MiraPanel.GiftBagPanel); });
         } else {
             // The listener removes itself on the first PurchaseLessonMessage, so each purchase
             // attempt registers it exactly once.

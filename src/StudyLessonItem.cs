@@ -6,7 +6,7 @@ using UnityEngine.UI;
 /// One carousel card: name, description, video length or stars, study-plan day badge, plus its
 /// entry button.
 /// </summary>
-public class StudyLessonItem : JalbetorElement {
+public class StudyLessonItem : MiraElement {
     [HideInInspector]
     public StudyCourseManager manager;
 
@@ -38,12 +38,12 @@ public class StudyLessonItem : JalbetorElement {
     public StudyLessonPoint lessonPoint;
 
     [HideInInspector]
-    public JalbetorLesson lessonData;
+    public MiraLesson lessonData;
 
     [HideInInspector]
     public LessonState lessonState;
 
-    public void InitView(StudyCourseManager manager, JalbetorLesson lesson, LessonState state) {
+    public void InitView(StudyCourseManager manager, MiraLesson lesson, LessonState state) {
         this.manager = manager;
         lessonData = lesson;
         lessonState = state;
@@ -61,7 +61,7 @@ public class StudyLessonItem : JalbetorElement {
         }
         break;
         case LessonType.Practice: {
-            int starCount = JalbetorTools.ScoreToStarLevel((lessonState as PracticeState).highestScore);
+            int starCount = MiraTools.ScoreToStarLevel((lessonState as PracticeState).highestScore);
             starController.SetViewWithAnim(0.5f, 0.5f, starCount, () => {
                 manager.scrollController.Touchable = true;
                 if (lessonState.isGoToNextLesson) {
@@ -71,7 +71,7 @@ public class StudyLessonItem : JalbetorElement {
         }
         break;
         case LessonType.Game: {
-            int starCount = JalbetorTools.ScoreToStarLevel((lessonState as GameState).highestScore);
+            int starCount = MiraTools.ScoreToStarLevel((lessonState as GameState).highestScore);
             starController.SetViewWithAnim(0.5f, 0.5f, starCount, () => {
                 manager.scrollController.Touchable = true;
                 if (lessonState.isGoToNextLesson) {
@@ -99,7 +99,7 @@ public class StudyLessonItem : JalbetorElement {
         case LessonType.Video: {
             videoGo.SetActive(true);
 
-            JalbetorVideo jalbetorVideo = lessonData as JalbetorVideo;
+            MiraVideo jalbetorVideo = lessonData as MiraVideo;
             // Seconds split into minutes and seconds, e.g. 125 gives "2分5秒"; under 60 shows
             // seconds only.
             int min = jalbetorVideo.videoLength / 60;
@@ -113,13 +113,13 @@ public class StudyLessonItem : JalbetorElement {
         break;
         case LessonType.Practice: {
             practiceOrGameGo.SetActive(true);
-            int starCount = JalbetorTools.ScoreToStarLevel((lessonState as PracticeState).highestScore);
+            int starCount = MiraTools.ScoreToStarLevel((lessonState as PracticeState).highestScore);
             starController.SetViewImmediate(starCount);
         }
         break;
         case LessonType.Game: {
             practiceOrGameGo.SetActive(true);
-            int starCount = JalbetorTools.ScoreToStarLevel((lessonState as GameState).highestScore);
+            int starCount = MiraTools.ScoreToStarLevel((lessonState as GameState).highestScore);
             starController.SetViewImmediate(starCount);
         }
         break;
@@ -129,7 +129,7 @@ public class StudyLessonItem : JalbetorElement {
         }
 
         // Lessons not in the user's plan get no day badge.
-        JalbetorPlanDay planDay = app.userManager.plan.GetPlanDayByContentId(lessonData.id);
+        MiraPlanDay planDay = app.userManager.plan.GetPlanDayByContentId(lessonData.id);
         
         if (planDay == null) {
             planDayImage.gameObject.SetActive(false);
@@ -141,13 +141,13 @@ public class StudyLessonItem : JalbetorElement {
             planDayText.text = "Day\n<size=50>" + day + "</size>";
 
             switch (planDay.status) {
-            case JalbetorPlanDay.Status.Pending:
+            case MiraPlanDay.Status.Pending:
                 planDayImage.color = pendingColor; break;
-            case JalbetorPlanDay.Status.Finished:
+            case MiraPlanDay.Status.Finished:
                 planDayImage.color = finishedColor; break;
-            case JalbetorPlanDay.Status.Current:
+            case MiraPlanDay.Status.Current:
                 planDayImage.color = currentColor; break;
-            case JalbetorPlanDay.Status.None:
+            case MiraPlanDay.Status.None:
             default: Debug.LogError("状态有误"); break;
             }
         }

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// Horizontal snap pager. Positions are horizontalNormalizedPosition values in steps of unit, one
 /// step per card.
 /// </summary>
-public class StudyLessonScrollController : JalbetorElement, IBeginDragHandler, IEndDragHandler {
+public class StudyLessonScrollController : MiraElement, IBeginDragHandler, IEndDragHandler {
     [HideInInspector]
     public StudyCourseManager manager;
 

@@ -28,7 +28,7 @@ public class SwitchSprite : MonoBehaviour
 
         // Polled every frame, so mode changes appear without events; every non-PERFORM mode shows
         // the practice sprite.
-        if (practiceManager.ModelType == PracticeManager.CountModelType.PERFORM) {
+        if (practiceManager.ModelType == ModelType.Performance) {
             image.sprite = performSprite;
         }
         else {

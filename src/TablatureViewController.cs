@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
-public class TablatureViewController : JalbetorElement
+public class TablatureViewController : MiraElement
 {
     public Sprite miss;
     public Sprite ok;
@@ -631,7 +631,7 @@ public class TablatureViewController : JalbetorElement
         }
         else
         {
-            _name2Prefab.Add(prefabName, JalbetorResLoader.LoadOneObject_Base("Prefabs/UI/Practice/" + prefabName) as GameObject);
+            _name2Prefab.Add(prefabName, MiraResLoader.LoadOneObject_Base("Prefabs/UI/Practice/" + prefabName) as GameObject);
         }
         GameObject go = Instantiate(_name2Prefab[prefabName], Vector3.zero, Quaternion.identity, parectTf);
         go.name = prefabName;

@@ -106,7 +106,7 @@ public class TopPanel : Panel
             {
                 // The guided flow takes priority. While "flow1" applies, the gift offer and the
                 // locate check are both skipped.
-                app.canvasManager.PushPanel(JalbetorPanel.GiftBagPanel);
+                app.canvasManager.PushPanel(MiraPanel.GiftBagPanel);
             }
             app.canvasManager.isFirstTimeEnteringTopPanel = false;
             app.CheckwhetherLocateTo();
@@ -134,6 +134,6 @@ public class TopPanel : Panel
     private void OnMyPlanButtonClick()
     {
         app.audioManager.PlaySFXOnClickFunItem();
-        app.canvasManager.PushPanel(JalbetorPanel.StudyPlanPanel);
+        app.canvasManager.PushPanel(MiraPanel.StudyPlanPanel);
     }
 }

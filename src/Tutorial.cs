@@ -8,7 +8,7 @@ using UnityEngine.UI;
 /// Runs the first-run walkthrough as coroutines named Guide_0 to Guide_3; each finished step raises
 /// the user's navigation progress by one (1 to 4), and progress decides which steps still run.
 /// </summary>
-public class Tutorial : JalbetorElement
+public class Tutorial : MiraElement
 {
     /// <summary>
     /// -1 means no guide step is running; otherwise it holds the index of the running step.
@@ -158,7 +158,7 @@ public class Tutorial : JalbetorElement
         course1_Clone.SetActive(false);
         dialogBox.Hide();
         dialogBox.gameObject.SetActive(false);
-        yield return new WaitUntil(() => app.canvasManager.CheckTopPanel(JalbetorPanel.StudyCoursePanel));
+        yield return new WaitUntil(() => app.canvasManager.CheckTopPanel(MiraPanel.StudyCoursePanel));
         yield return new WaitForSeconds(0.5f);
         int courseOrder = app.playgroundManager.GetCourseData().order;
         int lessonIdx = app.playgroundManager.GetCourseState().latestLessonIdx;
@@ -363,10 +363,10 @@ public class Tutorial : JalbetorElement
 
         yield return null;
         // Waits one frame first, then until the course panel is no longer on top.
-        yield return new WaitUntil(() => app.canvasManager.CheckTopPanel(JalbetorPanel.StudyCoursePanel) == false);
+        yield return new WaitUntil(() => app.canvasManager.CheckTopPanel(MiraPanel.StudyCoursePanel) == false);
         // If the user went straight into practice, this step ends here without saving progress, so
         // it runs again later.
-        if (app.canvasManager.CheckTopPanel(JalbetorPanel.PracticePanel))
+        if (app.canvasManager.CheckTopPanel(MiraPanel.PracticePanel))
         {
             guideState = -1;
             yield break;
@@ -374,12 +374,12 @@ public class Tutorial : JalbetorElement
         // Waits until any newly unlocked course is shown, so the attendance panel does not open on
         // top of it.
         yield return new WaitUntil(() => app.playgroundManager.newEnabledCourses == null || app.playgroundManager.newEnabledCourses.Length == 0);
-        yield return new WaitUntil(() => app.canvasManager.CheckTopPanel(JalbetorPanel.MapPanel));
-        app.canvasManager.PushPanel(JalbetorPanel.DailyAttendancePanel, null);
+        yield return new WaitUntil(() => app.canvasManager.CheckTopPanel(MiraPanel.MapPanel));
+        app.canvasManager.PushPanel(MiraPanel.DailyAttendancePanel, null);
         // Waits for the attendance panel to open and then close before the quest panel is pushed.
-        yield return new WaitUntil(() => app.canvasManager.CheckTopPanel(JalbetorPanel.DailyAttendancePanel));
-        yield return new WaitUntil(() => app.canvasManager.CheckTopPanel(JalbetorPanel.MapPanel));
-        app.canvasManager.PushPanel(JalbetorPanel.DailyQuestPanel, null);
+        yield return new WaitUntil(() => app.canvasManager.CheckTopPanel(MiraPanel.DailyAttendancePanel));
+        yield return new WaitUntil(() => app.canvasManager.CheckTopPanel(MiraPanel.MapPanel));
+        app.canvasManager.PushPanel(MiraPanel.DailyQuestPanel, null);
         app.userManager.SetUserNavigationProgress(4);//Tutorial_3
         guideState = -1;
         UmengSender.Send_TutorialInfo("3_true");

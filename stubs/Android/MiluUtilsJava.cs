@@ -1,0 +1,50 @@
+// Stand-in for the Java class com.zenvarel.milulib.Utils: channel, common parameters, notification type, audio buffer and latency from settings (MIRA_* environment variables); photo picking and the latency activity answer by UnitySendMessage.
+
+namespace JavaStandIns
+{
+    public class MiluUtilsJava : JavaClass
+    {
+        private static int latency = int.Parse(Setting("MIRA_LATENCY_MS", "120"));
+
+        public static string Channel => Setting("MIRA_CHANNEL", "mira_official");
+
+        public override object Call(string method, object[] args)
+        {
+            switch (method)
+            {
+                case "getChannel":
+                    return Channel;
+                case "getComParam":
+                    return Setting("MIRA_COMMON_PARAMS", "{\"channel\":\"" + Channel + "\"}");
+                case "getNotificationType":
+                    return Setting("MIRA_NOTIFICATION_TYPE", string.Empty);
+                case "getAudioBufferSize":
+                    return int.Parse(Setting("MIRA_AUDIO_BUFFER_SIZE", "256"));
+                case "getLatency":
+                    return latency;
+                case "isLatencyMeasure":
+                    return latency != -1;
+                case "alertVolumeDialog":
+                    return false;
+                case "toLatencyActivity":
+                    // MIRA_LATENCY_MS=-1 means "not measured yet"; measuring then finds 120 ms.
+                    latency = latency == -1 ? 120 : latency;
+                    if (!string.IsNullOrEmpty(args[1] as string))
+                    {
+                        SendMessage((string)args[1], "getLatencySuccess", latency.ToString());
+                    }
+                    return null;
+                case "getPhoto":
+                    string photo = Setting("MIRA_PHOTO_FILE", null);
+                    if (photo == null)
+                    {
+                        return base.Call(method, args);
+                    }
+                    SendMessage((string)args[1], (string)args[2], photo);
+                    return null;
+                default:
+                    return base.Call(method, args);
+            }
+        }
+    }
+}

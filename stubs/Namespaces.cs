@@ -1,0 +1,20 @@
+// Stand-in for namespaces that src/ imports but takes nothing from (libraries and modules not rebuilt): each only has to exist, and a namespace reaches src/ only through a type in it, hence one internal marker each.
+namespace RSG { static class NamespaceMarker { } }
+namespace BestHTTP { static class NamespaceMarker { } }
+namespace SimpleJSON { static class NamespaceMarker { } }
+namespace Classroom.PanelModule { static class NamespaceMarker { } }
+namespace MiraClient { static class NamespaceMarker { } }
+namespace ELLARIO.Commander { static class NamespaceMarker { } }
+namespace Fireworks { static class NamespaceMarker { } }
+namespace RaldeTec.layout { static class NamespaceMarker { } }
+namespace NameDefine { static class NamespaceMarker { } }
+namespace ConstData { static class NamespaceMarker { } }
+namespace MiraDataTable { static class NamespaceMarker { } }
+namespace Api { static class NamespaceMarker { } }
+namespace DG.Tweening.Core { static class NamespaceMarker { } }
+namespace DG.Tweening.Plugins.Options { static class NamespaceMarker { } }
+namespace UnityEngine.Rendering { static class NamespaceMarker { } }
+namespace UnityEngine.Purchasing.Security { static class NamespaceMarker { } }
+namespace COSXML.Model.Object { static class NamespaceMarker { } }
+namespace COSXML.Model.Tag { static class NamespaceMarker { } }
+namespace COSXML.Network { static class NamespaceMarker { } }

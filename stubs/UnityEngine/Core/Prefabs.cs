@@ -1,0 +1,307 @@
+// Stand-in for Unity's serialization and prefab loading (the engine is not rebuilt): fills serialized fields as a loaded prefab would hold them, makes prefab templates for script names, and deep-clones hierarchies for Instantiate.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    internal static class Prefabs
+    {
+        private static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
+        private static Dictionary<string, Type> scriptTypes;
+        private static int scannedAssemblies;
+
+        internal static FieldInfo[] SerializedFields(Type type)
+        {
+            if (fieldCache.TryGetValue(type, out FieldInfo[] cached))
+            {
+                return cached;
+            }
+            List<FieldInfo> found = new List<FieldInfo>();
+            for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!f.IsInitOnly && !f.IsDefined(typeof(NonSerializedAttribute), false) && (f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && Serializable(f.FieldType, true))
+                    {
+                        found.Add(f);
+                    }
+                }
+            }
+            return fieldCache[type] = found.ToArray();
+        }
+
+        private static bool Serializable(Type t, bool allowCollection)
+        {
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t))
+            {
+                return true;
+            }
+            if (t.IsArray)
+            {
+                return allowCollection && t.GetArrayRank() == 1 && Serializable(t.GetElementType(), false);
+            }
+            if (t.IsGenericType)
+            {
+                return allowCollection && t.GetGenericTypeDefinition() == typeof(List<>) && Serializable(t.GetGenericArguments()[0], false);
+            }
+            if (typeof(Delegate).IsAssignableFrom(t) || t.IsInterface || t.IsPointer || t == typeof(object) || t.IsAbstract)
+            {
+                return false;
+            }
+            return t.IsDefined(typeof(SerializableAttribute), false) || (t.IsValueType && t.Namespace != null && t.Namespace.StartsWith("UnityEngine"));
+        }
+
+        internal static void Fill(Component owner) => Fill(owner, owner, 0);
+
+        private static void Fill(Component owner, object target, int depth)
+        {
+            foreach (FieldInfo f in SerializedFields(target.GetType()))
+            {
+                object v = f.GetValue(target);
+                if (v is Object uo ? !uo : v == null)
+                {
+                    object blank = Blank(owner, f.Name, f.FieldType, depth);
+                    if (blank != null)
+                    {
+                        f.SetValue(target, blank);
+                    }
+                }
+            }
+        }
+
+        private static object Blank(Component owner, string field, Type type, int depth)
+        {
+            if (type == typeof(string))
+            {
+                return "";
+            }
+            if (type.IsArray)
+            {
+                return Array.CreateInstance(type.GetElementType(), 0);
+            }
+            if (type.IsGenericType)
+            {
+                return Activator.CreateInstance(type);
+            }
+            if (typeof(Object).IsAssignableFrom(type))
+            {
+                return Reference(owner, field, type);
+            }
+            if (type.IsClass && depth < 7 && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+            {
+                object inst = Activator.CreateInstance(type, true);
+                Fill(owner, inst, depth + 1);
+                return inst;
+            }
+            return null;
+        }
+
+        private static object Reference(Component owner, string field, Type type)
+        {
+            if (type == typeof(GameObject) || type == typeof(Transform) || type == typeof(RectTransform))
+            {
+                GameObject child = Child(owner, field);
+                return type == typeof(GameObject) ? (object)child : child.transform;
+            }
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                for (Transform x = owner.transform; x != null; x = x.parent)
+                {
+                    Component c = x.gameObject.Find(type);
+                    if (c != null)
+                    {
+                        return c;
+                    }
+                }
+                return GameObject.CanAdd(type) ? Child(owner, field).AddComponent(type) : null;
+            }
+            if (type.IsAbstract || type == typeof(Object) || type == typeof(AssetBundle) || type == typeof(AssetBundleManifest))
+            {
+                return null;
+            }
+            Object asset = Blank(type);
+            if (asset != null)
+            {
+                asset.name = field;
+            }
+            return asset;
+        }
+
+        internal static Object Blank(Type type)
+        {
+            if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+            {
+                return null;
+            }
+            return (Object)Activator.CreateInstance(type, true);
+        }
+
+        private static GameObject Child(Component owner, string name)
+        {
+            GameObject child = new GameObject(name);
+            child.transform.SetParent(owner.transform, false);
+            return child;
+        }
+
+        internal static Type ScriptType(string name)
+        {
+            Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
+            if (scriptTypes == null || (!scriptTypes.ContainsKey(name) && assemblies.Length != scannedAssemblies))
+            {
+                scannedAssemblies = assemblies.Length;
+                scriptTypes = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+                foreach (Assembly a in assemblies)
+                {
+                    Type[] types;
+                    try
+                    {
+                        types = a.GetTypes();
+                    }
+                    catch (ReflectionTypeLoadException e)
+                    {
+                        types = Array.FindAll(e.Types, t => t != null);
+                    }
+                    foreach (Type t in types)
+                    {
+                        if (typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters && (!scriptTypes.ContainsKey(t.Name) || a != typeof(Object).Assembly))
+                        {
+                            scriptTypes[t.Name] = t;
+                        }
+                    }
+                }
+            }
+            return scriptTypes.TryGetValue(name, out Type type) ? type : null;
+        }
+
+        internal static GameObject Template(string name, Type script)
+        {
+            GameObject go = new GameObject(name);
+            Engine.roots.Remove(go);
+            go.template = true;
+            if (script != null)
+            {
+                go.AddComponent(script);
+            }
+            return go;
+        }
+
+        internal static Object Clone(Object original, Transform parent, bool worldPositionStays)
+        {
+            GameObject src = original as GameObject ?? (original as Component)?.gameObject;
+            if (src == null)
+            {
+                Object copy = original.CloneAsset();
+                copy.name = original.name + "(Clone)";
+                return copy;
+            }
+            Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
+            Engine.batch++;
+            try
+            {
+                GameObject root = CloneTree(src, map);
+                root.name = src.name + "(Clone)";
+                foreach (KeyValuePair<Object, Object> pair in map)
+                {
+                    if (pair.Key is Component from && !(from is Transform))
+                    {
+                        foreach (FieldInfo f in SerializedFields(from.GetType()))
+                        {
+                            f.SetValue(pair.Value, Copy(f.GetValue(from), map, 0));
+                        }
+                    }
+                }
+                root.transform.SetParent(parent, false);
+                if (worldPositionStays)
+                {
+                    root.transform.position = src.transform.position;
+                    root.transform.rotation = src.transform.rotation;
+                }
+                return map[original];
+            }
+            finally
+            {
+                Engine.EndBatch();
+            }
+        }
+
+        private static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
+        {
+            GameObject go = new GameObject(src.name);
+            go.tag = src.tag;
+            go.SetActiveRaw(src.activeSelf);
+            map[src] = go;
+            Transform st = src.transform;
+            RectTransform t = (RectTransform)go.transform;
+            map[st] = t;
+            t.localPosition = st.localPosition;
+            t.localRotation = st.localRotation;
+            t.localScale = st.localScale;
+            if (st is RectTransform sr)
+            {
+                t.anchorMin = sr.anchorMin;
+                t.anchorMax = sr.anchorMax;
+                t.pivot = sr.pivot;
+                t.sizeDelta = sr.sizeDelta;
+            }
+            foreach (Component c in src.components)
+            {
+                if (!(c is Transform))
+                {
+                    Component copy = go.AddRaw(c.GetType());
+                    if (c is Behaviour b)
+                    {
+                        ((Behaviour)copy).SetEnabledRaw(b.enabled);
+                    }
+                    map[c] = copy;
+                }
+            }
+            foreach (Transform child in st.children)
+            {
+                CloneTree(child.gameObject, map).transform.SetParent(t, false);
+            }
+            return go;
+        }
+
+        private static object Copy(object value, Dictionary<Object, Object> map, int depth)
+        {
+            switch (value)
+            {
+                case null:
+                    return null;
+                case Object o:
+                    return map.TryGetValue(o, out Object mapped) ? mapped : o;
+                case string _:
+                    return value;
+                case Array a:
+                    Array arr = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
+                    for (int i = 0; i < a.Length; i++)
+                    {
+                        arr.SetValue(Copy(a.GetValue(i), map, depth), i);
+                    }
+                    return arr;
+                case IList list:
+                    IList copyList = (IList)Activator.CreateInstance(list.GetType());
+                    foreach (object item in list)
+                    {
+                        copyList.Add(Copy(item, map, depth));
+                    }
+                    return copyList;
+            }
+            Type type = value.GetType();
+            if (type.IsValueType || depth >= 7 || type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) == null)
+            {
+                return value;
+            }
+            object inst = Activator.CreateInstance(type, true);
+            foreach (FieldInfo f in SerializedFields(type))
+            {
+                f.SetValue(inst, Copy(f.GetValue(value), map, depth + 1));
+            }
+            return inst;
+        }
+
+        internal static void Reset() => scriptTypes = null;
+    }
+}
