@@ -21,6 +21,11 @@ public class GameState : LessonState
 		isPurchased = ParseHelper.ToBool(data.isPurchased);
 	}
 
+	public override bool GetEnabledStateConsideringPurchase()
+	{
+		return isEnabled && isPurchased;
+	}
+
     /// <summary>
     /// A new star animation is flagged only when the better score also crosses a star level.
     /// highestScore is updated after the compare.

@@ -40,7 +40,7 @@ public class MapMenuItem : MiraElement
     void FixedUpdate()
     {
         // Frozen during the first tutorial step and while new course unlocks are pending.
-        if (app.userManager.me.navigationProgress < 1 || (app.playgroundManager.newEnabledCourses != null && app.playgroundManager.newEnabledCourses.Length > 0))
+        if (app.userManager.me.CheckNavigation(NavigationProgressDefine.PROGRESS_FLOW1) || (app.playgroundManager.newEnabledCourses != null && app.playgroundManager.newEnabledCourses.Length > 0))
         {//不是刚登陆进来并且也没有新课程开放的时候，四个他选择显示出来
             return;
         }
@@ -48,7 +48,7 @@ public class MapMenuItem : MiraElement
         {
             // While the loading splash shows, the item snaps to its hidden position instead of
             // sliding.
-            if (app.canvasManager.IsLoadingSplashActiveSelf())//当背景图放大  UIinMapPanel要快速隐藏
+            if (app.canvasManager.IsLoadingSplashActive())//当背景图放大  UIinMapPanel要快速隐藏
             {
                 rect.anchoredPosition = hide_AnchorPos;
                 return;

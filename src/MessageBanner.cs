@@ -21,12 +21,12 @@ public class MessageBanner : Panel
         hidePos = new Vector2(showPos.x, showPos.y - 2f * rect.rect.height);
     }
     /// <summary>
-    /// The message is consumed from parkedMessage and cleared, so each banner shows it once.
+    /// The message is consumed from the canvas manager's param and cleared, so each banner shows it once.
     /// </summary>
     public override void OnOpen()
     {
-        message.text = app.canvasManager.parkedMessage;
-        app.canvasManager.parkedMessage = string.Empty;
+        message.text = app.canvasManager.getParam();
+        app.canvasManager.setParam(string.Empty);
 
         rect.anchoredPosition = hidePos;
         timer = 0f;

@@ -6,7 +6,7 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// 消息提示窗口
-/// 关联CanvasManager的parkedMessage
+/// 关联CanvasManager的setParam/getParam
 /// </summary>
 public class MessageTip : Panel
 {
@@ -32,13 +32,13 @@ public class MessageTip : Panel
 
 	/* 
 	 * 消息托管机制
-	 * 当调用PushPanel方法时，会将消息托管给CanvasManager的parkedMessage
-	 * 该方法会调用 OnOpen()，可以在OnOpen()方法中，从parkedMessage获取消息
+	 * 调用PushPanel方法前，先用CanvasManager的setParam托管消息
+	 * 该方法会调用 OnOpen()，可以在OnOpen()方法中，从getParam()获取消息
 	*/
     public override void OnOpen()
 	{
         clickText.gameObject.SetActive(false);
-		text.text = app.canvasManager.parkedMessage;
+		text.text = app.canvasManager.getParam();
 
 		anim.Play();
         GetComponent<AudioSource>().Play();

@@ -1,7 +1,5 @@
 public class MiraGame : MiraLesson
 {
-	public int pickCoinRequirement;
-
 	public MiraGame ()
 	{
 

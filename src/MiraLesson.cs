@@ -14,6 +14,8 @@ public abstract class MiraLesson
 
     public string payload;
 
+    public int pickCoinRequirement;
+
 	protected MiraLesson()
 	{
 
@@ -59,6 +61,11 @@ public abstract class LessonState
     }
 
 	public abstract void Finish();
+
+	public virtual bool GetEnabledStateConsideringPurchase()
+	{
+		return isEnabled;
+	}
 
 	public virtual void SetData(Json_progress data)
 	{

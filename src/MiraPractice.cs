@@ -8,8 +8,6 @@ public class MiraPractice : MiraLesson
 
 	public string loadingDescription = string.Empty;
 
-    public int pickCoinRequirement;
-
 	public MiraPractice()
 	{
 
@@ -60,6 +58,8 @@ public class PracticeState : LessonState
 
 	public bool isPurchased;
 
+	public bool isPaid;
+
 	public PracticeState()
 	{
 
@@ -72,6 +72,12 @@ public class PracticeState : LessonState
 		highestScore = float.Parse(data.highestScore);
 
 		isPurchased = ParseHelper.ToBool(data.isPurchased);
+		isPaid = ParseHelper.ToBool(data.isPaid);
+	}
+
+	public override bool GetEnabledStateConsideringPurchase()
+	{
+		return isEnabled && isPurchased;
 	}
 
 	public override void SetData(Json_progress data)

@@ -86,7 +86,7 @@ public class PlayIslandLessonItem : MiraElement
 
         starController.gameObject.SetActive(binder);
         if (binder)
-            starController.SetViewImmediate(state.highestStarLevel);
+            starController.SetViewImmediate(MiraTools.ScoreToStarLevel(state.highestScore));
 
 
         // Toggles spacing between n and n+0.1 on each call, e.g. 10 becomes 10.1 and 10.1 becomes
@@ -100,7 +100,7 @@ public class PlayIslandLessonItem : MiraElement
     {
         if (state.isEnabled)
         {
-            starController.SetViewWithAnim(0.5f, 0.5f, state.highestStarLevel);
+            starController.SetViewWithAnim(0.5f, 0.5f, MiraTools.ScoreToStarLevel(state.highestScore));
         }
     }
 
@@ -110,7 +110,7 @@ public class PlayIslandLessonItem : MiraElement
         // own practice.
         if (app.playgroundManager.GetLessonData().pickCoinRequirement > app.userManager.me.pickCoin)
         {
-            app.canvasManager.messageBox.SetMessageBox("拨片币不够啦..", OpenPromotionPanel, "好     的");
+            MessageBox.Instance.Show().Set("拨片币不够啦..", "好     的").SetRightButtonAction(OpenPromotionPanel);
         }
         else
         {
@@ -128,12 +128,11 @@ public class PlayIslandLessonItem : MiraElement
         // the lesson.
         if (practice.pickCoinRequirement > 0)
         {
-            AudioManager.Instance.audioSource_UsePickCoinSound.Play();
-            app.canvasManager.messageBox.SetMessageBox("购买成功，开始弹奏这首歌吧！",
-               app.canvasManager.messageBox.PopMe, () =>
+            AudioManager.Instance.PlaySFXOnClickFunItem();
+            MessageBox.Instance.Show().Set("购买成功，开始弹奏这首歌吧！", "稍     后", "开     始").SetRightButtonAction(() =>
                {
                    app.playgroundManager.LoadLesson();
-               }, "稍     后", "开     始");
+               });
             UpdateView();
         }
         else
@@ -144,21 +143,19 @@ public class PlayIslandLessonItem : MiraElement
 
     private void OpenPromotionPanel()
     {
-        app.canvasManager.messageBox.PopMe();
-        // The promotion panel is skipped once isProduct198Purchased is set; the box is closed
-        // either way.
-        if (!app.userManager.me.isProduct198Purchased)
+        // The package panel is skipped once isStudyPlanProductPurchased is set; the box has closed
+        // itself either way.
+        if (!app.userManager.me.isStudyPlanProductPurchased)
         {
-            app.canvasManager.PushPanel(MiraPanel.PromotionPanel);
+            app.canvasManager.PushPanel(MiraPanel.GiftBagPanel);
         }
     }
 
     public void OpenHint()
     {
-        app.canvasManager.PushPanel(MiraPanel.MessageBox);
-        app.canvasManager.messageBox.SetMessageBox("购买本首歌需支付" +
+        MessageBox.Instance.Show().Set("购买本首歌需支付" +
             app.playgroundManager.GetLessonData().pickCoinRequirement + "个拨片币",
-            app.canvasManager.messageBox.PopMe, PurchasePractice, "稍     后", "好     的");
+            "稍     后", "好     的").SetRightButtonAction(PurchasePractice);
     }
 
 }

@@ -39,9 +39,9 @@ public class PlayIslandLessonParent : MiraElement, IBeginDragHandler, IEndDragHa
         }
         MoveByLessonOrder(currentItemOrder);
         // The flag is cleared first so the star animation plays only once per new record.
-        if (app.playgroundManager.isLastPracticeReachedNewHighestScore)
+        if (GetCurrentShowItem().state.isPlayStarAnim)
         {
-            app.playgroundManager.isLastPracticeReachedNewHighestScore = false;
+            GetCurrentShowItem().state.isPlayStarAnim = false;
             GetCurrentShowItem().PlayStarAnim();
         }
 

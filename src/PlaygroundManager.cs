@@ -18,6 +18,7 @@ public class PlaygroundManager :MiraElement{
     private Dictionary<string, MiraMap> maps;
     private Dictionary<string, MapState> mapStates;
     public Json_courses[] newEnabledCourses;
+    public bool isNewPracticeEnabled;
     private Dictionary<Instrument, Json_Levels> _levelDatas = new Dictionary<Instrument, Json_Levels>() ;
     
     private Dictionary<Instrument, SimpleJson.JsonNode> _instrument2Map = new Dictionary<Instrument, SimpleJson.JsonNode>();

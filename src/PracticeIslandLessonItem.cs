@@ -80,13 +80,13 @@ public class PracticeIslandLessonItem : MiraElement
 
     public void UpdateView()
     {
-        starController.SetViewImmediate(state.highestStarLevel);
+        starController.SetViewImmediate(MiraTools.ScoreToStarLevel(state.highestScore));
     }
 
     public void PlayStarAnim()
     {
         // The star animation runs from the state's highest star level, so state must be assigned
         // before this is called.
-        starController.SetViewWithAnim(0.5f,0.5f, state.highestStarLevel);
+        starController.SetViewWithAnim(0.5f,0.5f, MiraTools.ScoreToStarLevel(state.highestScore));
     }
 }

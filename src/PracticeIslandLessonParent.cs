@@ -45,9 +45,9 @@ public class PracticeIslandLessonParent : MiraElement, IBeginDragHandler, IEndDr
         }
         MoveByLessonOrder(currentItemOrder);
         // Cleared before animating so returning to this screen doesn't replay the stars.
-        if (app.playgroundManager.isLastPracticeReachedNewHighestScore)
+        if (GetCurrentShowItem().state.isPlayStarAnim)
         {
-            app.playgroundManager.isLastPracticeReachedNewHighestScore = false;
+            GetCurrentShowItem().state.isPlayStarAnim = false;
             GetCurrentShowItem().PlayStarAnim();
         }
 

@@ -60,9 +60,7 @@ public class StudyCourseEntryItem : MiraElement
     {   
         if(UnityEngine.PlayerPrefs.GetString("loginType").Equals("visitor"))
         {
-            app.canvasManager.PushPanel(MiraPanel.MessageBox);
-            MessageBox messageBox = app.canvasManager.messageBox;
-            messageBox.SetMessageBox("游客登录不支持该操作，请以其它方式登录",app.userManager.LogOutReset,"重新登录",1);
+            MessageBox.Instance.Show().Set("游客登录不支持该操作，请以其它方式登录","重新登录",MessageBoxPanel.Style.Blue).SetRightButtonAction(app.userManager.LogOutReset);
             return;
         }
 
@@ -76,13 +74,10 @@ public class StudyCourseEntryItem : MiraElement
             // starts after it is confirmed.
             if (app.playgroundManager.GetCourseData().order == 0 && lessonData.order == 1)
             {
-                app.canvasManager.PushPanel(MiraPanel.MessageBox);
-                MessageBox messageBox = app.canvasManager.messageBox;
-                messageBox.SetMessageBox("我们为你准备了一些拨片币,\n使用它们开启课程吧", () => 
+                MessageBox.Instance.Show().Set("我们为你准备了一些拨片币,\n使用它们开启课程吧", "好的", MessageBoxPanel.Style.Yellow).SetRightButtonAction(() => 
                 {
-                    messageBox.PopMe();
                     PurchasePractice();
-                }, "好的",0);
+                });
             }
             else
             {
@@ -108,9 +103,7 @@ public class StudyCourseEntryItem : MiraElement
         // Guests may still open video lessons; every other lesson type needs a real login.
         if (loginType.Equals("visitor") && app.playgroundManager.GetLessonData().type != LessonType.Video)//视频以外为互动
         {
-            app.canvasManager.PushPanel(MiraPanel.MessageBox);
-            MessageBox messageBox = app.canvasManager.messageBox;
-            messageBox.SetMessageBox("游客登录不支持该操作，请以其它方式登录",app.userManager.LogOutReset,"重新登录",1);
+            MessageBox.Instance.Show().Set("游客登录不支持该操作，请以其它方式登录","重新登录",MessageBoxPanel.Style.Blue).SetRightButtonAction(app.userManager.LogOutReset);
 
                 
         }
@@ -235,10 +228,8 @@ public class StudyCourseEntryItem : MiraElement
         {
             PlayFailSound();
 
-            app.canvasManager.PushPanel(MiraPanel.MessageBox);
-            MessageBox messageBox = app.canvasManager.messageBox;
             string message ="拨片币不够啦..";
-            messageBox.SetMessageBox(message, OpenPromotionPanel, "好     的",0);
+            MessageBox.Instance.Show().Set(message, "好     的", MessageBoxPanel.Style.Yellow).SetRightButtonAction(OpenPromotionPanel);
             
             
         }
@@ -254,11 +245,10 @@ public class StudyCourseEntryItem : MiraElement
 
     private void OpenPromotionPanel()
     {
-        app.canvasManager.messageBox.PopMe();
-        // The promotion panel is skipped once that product has been bought.
-        if (!app.userManager.me.isProduct198Purchased)
+        // The package panel is skipped once that product has been bought.
+        if (!app.userManager.me.isStudyPlanProductPurchased)
         {
-            app.canvasManager.PushPanel(MiraPanel.PromotionPanel);
+            app.canvasManager.PushPanel(MiraPanel.GiftBagPanel);
         }
     }
 

@@ -70,9 +70,9 @@ public class StudyLessonParent : MiraElement, IBeginDragHandler, IEndDragHandler
         // Runs after unit is known, since the target position is unit times the lesson order.
         MoveByLessonOrder(courseState.latestLessonIdx);
 
-        if(app.playgroundManager.isLastPracticeReachedNewHighestScore)
+        if(GetShowLessonItem().lessonState.isPlayStarAnim)
         {
-            app.playgroundManager.isLastPracticeReachedNewHighestScore = false;
+            GetShowLessonItem().lessonState.isPlayStarAnim = false;
             GetShowLessonItem().PlayStarAnim();
         }
     }
@@ -178,7 +178,7 @@ public class StudyLessonParent : MiraElement, IBeginDragHandler, IEndDragHandler
             // 2.
             currentShowItemOrder = (int)Mathf.Round(targetHorizontalNormalizedPosition / unit);
         }
-        GetShowLessonItem().toggle_LessonPoint.SetToggleState(true);
+        GetShowLessonItem().lessonPoint.SetToggleState(true);
         app.playgroundManager.GetCourseState().latestLessonIdx = currentShowItemOrder;
     }
 
@@ -186,7 +186,7 @@ public class StudyLessonParent : MiraElement, IBeginDragHandler, IEndDragHandler
     {
         for (int i = 0; i < lessonItems.Length; i++)
         {
-            lessonItems[i].UpdateLockState();
+            lessonItems[i].UpdateView();
         }
     }
 }

@@ -191,8 +191,7 @@ namespace UnityEngine
 
         internal static void Report(Exception e)
         {
-            string at = e.StackTrace == null ? "" : e.StackTrace.Split('\n')[0].Trim();
-            Console.Error.WriteLine(e.GetType().FullName + ": " + e.Message + (at.Length > 0 ? " (" + at + ")" : ""));
+            Console.Error.WriteLine(e.ToString());
         }
 
         internal static bool Send(GameObject go, string name, object value, bool withArg)
@@ -531,6 +530,7 @@ namespace UnityEngine
 
         internal static void Frame()
         {
+            WebTransport.AwaitPending();
             Time.Advance();
             Input.NextFrame();
             foreach (Component c in scripts.ToArray())

@@ -25,7 +25,15 @@ namespace UnityEngine
 
         public int childCount => children.Count;
 
-        public Transform GetChild(int index) => children[index];
+        // A child the prefab would have held at that index is made as an empty GameObject, as Find does.
+        public Transform GetChild(int index)
+        {
+            while (index >= children.Count && index >= 0)
+            {
+                new GameObject(go.name + "_" + children.Count).transform.SetParent(this, false);
+            }
+            return children[index];
+        }
 
         public Vector3 position
         {

@@ -19,12 +19,31 @@ namespace UnityEngine
     internal static class WebTransport
     {
         private static readonly HttpClient client = new HttpClient(new HttpClientHandler { UseProxy = false });
+        private static readonly List<Task> pending = new List<Task>();
+
+        // Called before each frame: requests in flight finish before game time moves on, so a reply
+        // takes no game time and runs are repeatable.
+        internal static void AwaitPending()
+        {
+            Task[] tasks;
+            lock (pending)
+            {
+                tasks = pending.ToArray();
+                pending.Clear();
+            }
+            Task.WaitAll(tasks, TimeSpan.FromSeconds(30));
+        }
 
         public static Task<WebResponse> Send(string method, string url, byte[] body, Dictionary<string, string> headers)
         {
             if (url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) || url.StartsWith("https://", StringComparison.OrdinalIgnoreCase))
             {
-                return Fetch(method, url, body, headers);
+                Task<WebResponse> task = Fetch(method, url, body, headers);
+                lock (pending)
+                {
+                    pending.Add(task);
+                }
+                return task;
             }
             try
             {

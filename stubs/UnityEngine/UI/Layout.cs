@@ -81,6 +81,7 @@ namespace UnityEngine.UI
     {
     }
 
+    [RequireComponent(typeof(Canvas))]
     public class CanvasScaler : UIBehaviour
     {
         [SerializeField] private Vector2 m_ReferenceResolution = new Vector2(800f, 600f);

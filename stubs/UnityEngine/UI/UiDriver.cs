@@ -11,6 +11,10 @@ namespace UnityEngine.EventSystems
         // that object is also the first click handler up the chain (as Unity's input module decides).
         public static bool Click(GameObject go)
         {
+            if (!Touchable(go))
+            {
+                return false;
+            }
             PointerEventData data = Press(go);
             return Release(go, data, true);
         }
@@ -74,21 +78,38 @@ namespace UnityEngine.EventSystems
             return found;
         }
 
-        // Every active, enabled Text in hierarchy order, with its object's path.
-        public static List<(string path, string text)> DumpTexts()
+        // The screen as a person reads it, in hierarchy order: every active, enabled Text with its text, and the
+        // buttons, toggles and input fields that can be touched, each with its object's path.
+        public static List<string> DumpScreen()
         {
-            List<(string path, string text)> texts = new List<(string path, string text)>();
+            List<string> lines = new List<string>();
             Walk((t, path) =>
             {
-                foreach (Text c in t.GetComponents<Text>())
+                foreach (Component c in t.GetComponents<Component>())
                 {
-                    if (Usable(c))
+                    if (!Usable(c))
                     {
-                        texts.Add((path, c.text));
+                        continue;
+                    }
+                    if (c is Text text && !string.IsNullOrEmpty(text.text))
+                    {
+                        lines.Add(path + ": " + text.text.Replace("\n", "\\n"));
+                    }
+                    else if (c is Button)
+                    {
+                        lines.Add(path + " [button]");
+                    }
+                    else if (c is Toggle toggle)
+                    {
+                        lines.Add(path + (toggle.isOn ? " [toggle on]" : " [toggle off]"));
+                    }
+                    else if (c is InputField)
+                    {
+                        lines.Add(path + " [input]");
                     }
                 }
             });
-            return texts;
+            return lines;
         }
 
         private static void Walk(Action<Transform, string> visit)
@@ -141,6 +162,26 @@ namespace UnityEngine.EventSystems
             data.pointerPress = pressed;
             Execute<IPointerClickHandler>(pressed, h => h.OnPointerClick(data));
             data.pointerPress = null;
+            return true;
+        }
+
+        // A touch passes through an object under a CanvasGroup that blocks no raycasts, as Unity's raycaster does.
+        public static bool Touchable(GameObject go)
+        {
+            for (Transform t = go.transform; t != null; t = t.parent)
+            {
+                if (t.TryGetComponent(out CanvasGroup group))
+                {
+                    if (!group.blocksRaycasts)
+                    {
+                        return false;
+                    }
+                    if (group.ignoreParentGroups)
+                    {
+                        return true;
+                    }
+                }
+            }
             return true;
         }
 
