@@ -62,7 +62,7 @@ namespace UnityEngine
                 object v = f.GetValue(target);
                 if (v is Object uo ? !uo : v == null)
                 {
-                    object blank = Blank(owner, f.Name, f.FieldType, depth);
+                    object blank = f.FieldType.IsArray ? Elements(owner, f) : Blank(owner, f.Name, f.FieldType, depth);
                     if (blank != null)
                     {
                         f.SetValue(target, blank);
@@ -96,6 +96,89 @@ namespace UnityEngine
                 return inst;
             }
             return null;
+        }
+
+        // An array holds as many elements as the scripts reach by a constant index (items[5] means six), each a
+        // child named after the field and its index, carrying the element type, or a blank asset.
+        private static Array Elements(Component owner, FieldInfo f)
+        {
+            Type type = f.FieldType.GetElementType();
+            int n = typeof(Object).IsAssignableFrom(type) && !type.IsAbstract ? IndexedLength(f) : 0;
+            Array items = Array.CreateInstance(type, n);
+            for (int i = 0; i < n; i++)
+            {
+                string name = f.Name + "_" + i;
+                if (type == typeof(GameObject) || type == typeof(Transform) || type == typeof(RectTransform))
+                {
+                    GameObject child = Child(owner, name);
+                    items.SetValue(type == typeof(GameObject) ? (object)child : child.transform, i);
+                }
+                else if (typeof(Component).IsAssignableFrom(type))
+                {
+                    items.SetValue(GameObject.CanAdd(type) ? Child(owner, name).AddComponent(type) : null, i);
+                }
+                else
+                {
+                    items.SetValue(Blank(type), i);
+                }
+            }
+            return items;
+        }
+
+        private static readonly Dictionary<Module, Dictionary<int, int>> indexed = new Dictionary<Module, Dictionary<int, int>>();
+
+        // The highest constant index + 1 that any method of the field's module uses on it: "ldfld f; ldc.i4 k; ldelem".
+        private static int IndexedLength(FieldInfo f)
+        {
+            if (!indexed.TryGetValue(f.Module, out Dictionary<int, int> lengths))
+            {
+                lengths = new Dictionary<int, int>();
+                foreach (Type t in f.Module.GetTypes())
+                {
+                    foreach (MethodBase m in t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    {
+                        ScanIL(m, lengths);
+                    }
+                    foreach (MethodBase m in t.GetConstructors(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                    {
+                        ScanIL(m, lengths);
+                    }
+                }
+                indexed[f.Module] = lengths;
+            }
+            return lengths.TryGetValue(f.MetadataToken, out int n) ? n : 0;
+        }
+
+        private static void ScanIL(MethodBase m, Dictionary<int, int> lengths)
+        {
+            byte[] il = m.GetMethodBody()?.GetILAsByteArray();
+            for (int i = 0; il != null && i + 6 < il.Length; i++)
+            {
+                if (il[i] != 0x7B && il[i] != 0x7E)
+                {
+                    continue;
+                }
+                int token = BitConverter.ToInt32(il, i + 1);
+                int at = i + 5, k;
+                if (il[at] >= 0x16 && il[at] <= 0x1E)
+                {
+                    k = il[at] - 0x16;
+                    at += 1;
+                }
+                else if (il[at] == 0x1F)
+                {
+                    k = (sbyte)il[at + 1];
+                    at += 2;
+                }
+                else
+                {
+                    continue;
+                }
+                if (at < il.Length && (il[at] == 0x9A || il[at] == 0x8F || il[at] == 0xA3 || il[at] == 0xA2 || il[at] == 0xA4) && k >= 0)
+                {
+                    lengths[token] = Math.Max(lengths.TryGetValue(token, out int n) ? n : 0, k + 1);
+                }
+            }
         }
 
         private static object Reference(Component owner, string field, Type type)
