@@ -181,6 +181,7 @@ public class UserManager : MiraElement {
     }
     private void OnLoadWeeklyHistory(Json_listWeeklyHistoryByUserId data) {
         app.userManager.me.SetData(data);
+        SendLoginEndLog();
         // The callback may have been cleared by LogOutReset, so it is checked before calling.
         if (this.loginCompleteCallback != null) {
             this.loginCompleteCallback();

@@ -20,9 +20,17 @@ public sealed class App : IDisposable
     private readonly bool ownsServer;
     // One port for the whole run, since the app keeps the server address in statics as a process would.
     private static readonly int Port = FreePort();
+    // The app still running: a test that failed before disposing its app must not hold the port for the next.
+    private static App live;
+    private bool disposed;
 
     public App(string persistent = null, GameServer server = null)
     {
+        if (live != null && live.Server != server)
+        {
+            live.Dispose();
+        }
+        live = this;
         Persistent = persistent ?? Path.Combine(Path.GetTempPath(), "mira-test-" + Guid.NewGuid().ToString("N"));
         Assets = Path.Combine(Path.GetTempPath(), "mira-assets-" + Guid.NewGuid().ToString("N"));
         CopyFolder(Path.GetFullPath(Path.Combine(SourceFolder(), "..", "Assets")), Assets);
@@ -45,6 +53,7 @@ public sealed class App : IDisposable
     {
         App app = new App();
         app.Do("wait 10");
+        app.Until(() => app.Screen().Contains("_instruments/Guitar [button]"));
         return app;
     }
 
@@ -52,7 +61,10 @@ public sealed class App : IDisposable
     public static App SignedIn()
     {
         App app = Started();
-        app.Do("click Guitar", "wait 10", "click LoginPanel/toggle", "click button_visitorLogin", "wait 10");
+        app.Do("click Guitar", "wait 10");
+        app.Until(() => app.Screen().Contains("loginBoard/button_visitorLogin [button]"));
+        app.Do("click LoginPanel/toggle", "click button_visitorLogin", "wait 10");
+        app.Until(() => app.Mira.canvasManager.CheckTopPanel(MiraPanel.TopPanel));
         return app;
     }
 
@@ -67,6 +79,20 @@ public sealed class App : IDisposable
         return output.ToString();
     }
 
+    /// <summary>
+    /// Runs game time until the condition holds (the app's own threads, such as the hot update's file
+    /// writes, take real time), for at most a minute of game time.
+    /// </summary>
+    public void Until(Func<bool> condition)
+    {
+        for (int i = 0; i < 120 && !condition(); i++)
+        {
+            Do("wait 0.5");
+            System.Threading.Thread.Sleep(10);
+        }
+        Assert.True(condition());
+    }
+
     public string Screen()
     {
         return Do("show");
@@ -76,6 +102,11 @@ public sealed class App : IDisposable
 
     public void Dispose()
     {
+        if (disposed)
+        {
+            return;
+        }
+        disposed = true;
         EngineLoop.Reset();
         if (ownsServer)
         {

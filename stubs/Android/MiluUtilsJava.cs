@@ -1,10 +1,15 @@
 // Stand-in for the Java class com.zenvarel.milulib.Utils: channel, common parameters, notification type, audio buffer and latency from settings (MIRA_* environment variables); photo picking and the latency activity answer by UnitySendMessage.
+using System.IO;
 
 namespace JavaStandIns
 {
     public class MiluUtilsJava : JavaClass
     {
-        private static int latency = int.Parse(Setting("MIRA_LATENCY_MS", "120"));
+        // The latency the device has (MIRA_LATENCY_MS, -1 for "not measured yet"), or the one measured since, which the
+        // Java side keeps with the app's data as its preferences.
+        private static string MeasuredFile => Path.Combine(UnityEngine.Application.persistentDataPath, "latency_measured");
+
+        private static int latency => File.Exists(MeasuredFile) ? int.Parse(File.ReadAllText(MeasuredFile)) : int.Parse(Setting("MIRA_LATENCY_MS", "120"));
 
         public static string Channel => Setting("MIRA_CHANNEL", "mira_official");
 
@@ -28,7 +33,7 @@ namespace JavaStandIns
                     return false;
                 case "toLatencyActivity":
                     // MIRA_LATENCY_MS=-1 means "not measured yet"; measuring then finds 120 ms.
-                    latency = latency == -1 ? 120 : latency;
+                    File.WriteAllText(MeasuredFile, (latency == -1 ? 120 : latency).ToString());
                     if (!string.IsNullOrEmpty(args[1] as string))
                     {
                         SendMessage((string)args[1], "getLatencySuccess", latency.ToString());

@@ -1,7 +1,5 @@
-// Stand-in for the Java class com.zenvarel.milulib.PermissionUtils: every permission request is granted at once, by calling back the named GameObject's method with the app's PermissionUtils.SUCCESS.
-using System;
+// Stand-in for the Java class com.zenvarel.milulib.PermissionUtils: every permission request is granted at once, by calling back the named GameObject's method with "success".
 using System.Linq;
-using System.Reflection;
 
 namespace JavaStandIns
 {
@@ -15,22 +13,8 @@ namespace JavaStandIns
             {
                 return base.Call(method, args);
             }
-            SendMessage(names[0], names[1], Granted());
+            SendMessage(names[0], names[1], "success");
             return null;
-        }
-
-        // The answer is the app's own PermissionUtils.SUCCESS, so that the callbacks' comparison holds.
-        private static string Granted()
-        {
-            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                FieldInfo success = assembly.GetType("PermissionUtils")?.GetField("SUCCESS", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static);
-                if (success != null)
-                {
-                    return Convert.ToString(success.GetValue(null));
-                }
-            }
-            return "0";
         }
     }
 }

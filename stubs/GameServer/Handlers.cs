@@ -375,6 +375,12 @@ namespace GameServerStandIn
                 }
                 p["currentSubscription"] = new JsonObject { ["_id"] = "", ["userId"] = u.Id, ["productId"] = "", ["productName"] = "", ["expired"] = "", ["created"] = "", ["daysFromExpired"] = "0" };
                 p["addresses"] = new JsonArray(u.Addresses.Select(a => a.DeepClone()).ToArray());
+                foreach (JsonNode promo in p["normalPromotion"]["payload"].AsArray())
+                {
+                    promo["currentDate"] = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
+                    promo["imageBeforePurchase"] = q.Base + "/images/" + (string)promo["imageBeforePurchase"];
+                    promo["imageAfterPurchase"] = q.Base + "/images/" + (string)promo["imageAfterPurchase"];
+                }
                 return p;
             };
             r["order/alipay/buildOrderInfo"] = q =>
@@ -646,6 +652,8 @@ namespace GameServerStandIn
             }
             List<(List<string> Lessons, bool Finished)> days = s.PlanDays(u, inst);
             int current = days.FindIndex(d => !d.Finished);
+            // Days are numbered from 1; the target is the day the calendar has reached since the user started.
+            int target = Math.Min(days.Count - 1, (int)(DateTime.UtcNow - DateTime.Parse(u.Created, Inv, DateTimeStyles.RoundtripKind)).TotalDays);
             JsonArray list = new JsonArray();
             for (int i = 0; i < days.Count; i++)
             {
@@ -661,8 +669,8 @@ namespace GameServerStandIn
                 }
                 list.Add(new JsonObject
                 {
-                    ["contents"] = contents, ["day"] = i.ToString(), ["isPending"] = Str(current >= 0 && i > current), ["isTarget"] = Str(i == days.Count - 1),
-                    ["isFinished"] = Str(days[i].Finished), ["isCurrent"] = Str(i == current), ["isCheckIn"] = Str(u.CheckedInPlanDays.Contains(i))
+                    ["contents"] = contents, ["day"] = (i + 1).ToString(), ["isPending"] = Str(current >= 0 && i > current), ["isTarget"] = Str(i == target),
+                    ["isFinished"] = Str(days[i].Finished), ["isCurrent"] = Str(i == current), ["isCheckIn"] = Str(u.CheckedInPlanDays.Contains(i + 1))
                 });
             }
             return new JsonObject { ["contents"] = list };
@@ -736,7 +744,7 @@ namespace GameServerStandIn
             int worse = s.Users.Values.Count(x => x != u && value(x) < value(u));
             int better = s.Users.Values.Count(x => value(x) > value(u));
             int total = s.Users.Count;
-            return new JsonObject { ["worseThanMeCount"] = worse.ToString(), ["betterThanMeCount"] = better.ToString(), ["totalCount"] = total.ToString(), ["betterThanPercentage"] = (total <= 1 ? 100 : worse * 100 / (total - 1)).ToString() };
+            return new JsonObject { ["worseThanMeCount"] = worse.ToString(), ["betterThanMeCount"] = better.ToString(), ["totalCount"] = total.ToString(), ["betterThanPercentage"] = (total <= 1 ? 1f : worse / (float)(total - 1)).ToString("0.##", Inv) };
         }
 
         private static JsonObject Leaderboard(ServerState s, User me, string practiceId, string instrument)

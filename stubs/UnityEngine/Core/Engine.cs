@@ -532,6 +532,7 @@ namespace UnityEngine
         {
             WebTransport.AwaitPending();
             Time.Advance();
+            AudioPlayerClock.Tick(Time.deltaTime);
             Input.NextFrame();
             foreach (Component c in scripts.ToArray())
             {
@@ -556,6 +557,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            AudioPlayerClock.Reset();
             foreach (GameObject go in roots.ToArray())
             {
                 DestroyNow(go);

@@ -58,6 +58,8 @@ namespace UnityEngine
             do
             {
                 Engine.Frame();
+                // Game time runs ahead of the clock; a short sleep a frame lets the app's own threads (file writes) keep up.
+                System.Threading.Thread.Sleep(1);
             }
             while (Time.time < end - Time.step * 0.5f);
         }

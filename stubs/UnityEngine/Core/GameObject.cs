@@ -14,6 +14,8 @@ namespace UnityEngine
     {
         internal readonly List<Component> components = new List<Component>();
         internal bool template;
+        // The root of a prefab that a bundle or Resources made for a script, and of its instances.
+        internal bool prefabRoot;
         internal bool keepOnLoad;
         private bool active = true;
         private readonly Transform t;
@@ -119,11 +121,27 @@ namespace UnityEngine
         public Component GetComponent(Type type)
         {
             Component c = Find(type);
-            if (c == null && CanAdd(type))
+            return c == null ? AddMissing(type) : c;
+        }
+
+        private static readonly HashSet<Type> adding = new HashSet<Type>();
+
+        // The component the prefab would have held; one that is asked for again while its own adding (its Awake)
+        // is still running stays missing, so that nothing nests without end.
+        private Component AddMissing(Type type)
+        {
+            if (!CanAdd(type) || !adding.Add(type))
             {
-                c = AddComponent(type);
+                return null;
             }
-            return c;
+            try
+            {
+                return AddComponent(type);
+            }
+            finally
+            {
+                adding.Remove(type);
+            }
         }
 
         public bool TryGetComponent<T>(out T component)
@@ -145,11 +163,7 @@ namespace UnityEngine
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
             Component c = FindInChildren(type, includeInactive);
-            if (c == null && CanAdd(type))
-            {
-                c = AddComponent(type);
-            }
-            return c;
+            return c == null ? AddMissing(type) : c;
         }
 
         internal Component FindInChildren(Type type, bool includeInactive)
@@ -254,7 +268,8 @@ namespace UnityEngine
                     return go;
                 }
             }
-            return null;
+            // As with tags: a scene object named after what it carries (the "Canvas") is the one carrying that type.
+            return parts.Length == 1 ? Engine.SceneObjects(false).Find(go => go.components.Exists(c => c && c.GetType().Name == parts[0])) : null;
         }
 
         public static GameObject FindGameObjectWithTag(string tag)

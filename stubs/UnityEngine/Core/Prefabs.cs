@@ -2,6 +2,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -59,6 +60,11 @@ namespace UnityEngine
         {
             foreach (FieldInfo f in SerializedFields(target.GetType()))
             {
+                // A [HideInInspector] reference cannot be wired in the editor: the prefab holds none, the code sets it.
+                if (typeof(Object).IsAssignableFrom(f.FieldType) && f.IsDefined(typeof(HideInInspector), false))
+                {
+                    continue;
+                }
                 object v = f.GetValue(target);
                 if (v is Object uo ? !uo : v == null)
                 {
@@ -67,6 +73,28 @@ namespace UnityEngine
                     {
                         f.SetValue(target, blank);
                     }
+                }
+                else if (v is Array slots)
+                {
+                    FillSlots(owner, slots, f.FieldType.GetElementType(), depth);
+                }
+            }
+        }
+
+        // Unity's loader leaves no empty slot in a serialized array: a [Serializable] element is a new instance, and a
+        // missing asset (not a GameObject or component) is a blank one.
+        private static void FillSlots(Component owner, Array slots, Type type, int depth)
+        {
+            bool asset = typeof(Object).IsAssignableFrom(type) && type != typeof(GameObject) && !typeof(Component).IsAssignableFrom(type);
+            if (!asset && (!type.IsClass || type == typeof(string) || typeof(Object).IsAssignableFrom(type) || !Serializable(type, false)))
+            {
+                return;
+            }
+            for (int i = 0; i < slots.Length; i++)
+            {
+                if (slots.GetValue(i) == null)
+                {
+                    slots.SetValue(asset ? (type.IsAbstract ? null : Blank(type)) : Blank(owner, "", type, depth), i);
                 }
             }
         }
@@ -170,6 +198,12 @@ namespace UnityEngine
                     k = (sbyte)il[at + 1];
                     at += 2;
                 }
+                else if ((il[at] >= 0x06 && il[at] <= 0x09) || il[at] == 0x11)
+                {
+                    // An index kept in a local that a script method returned (items[GetIndex(x)]): as many as that method's constants reach.
+                    k = ReturnedIndex(m, il, il[at] == 0x11 ? il[at + 1] : il[at] - 0x06);
+                    at += il[at] == 0x11 ? 2 : 1;
+                }
                 else
                 {
                     continue;
@@ -179,6 +213,37 @@ namespace UnityEngine
                     lengths[token] = Math.Max(lengths.TryGetValue(token, out int n) ? n : 0, k + 1);
                 }
             }
+        }
+
+        // The highest small constant returned by the method whose result the method m stores in the local (call M; stloc), or -1.
+        private static int ReturnedIndex(MethodBase m, byte[] il, int local)
+        {
+            int max = -1;
+            for (int j = 5; j < il.Length; j++)
+            {
+                bool store = local < 4 ? il[j] == 0x0A + local : il[j] == 0x13 && j + 1 < il.Length && il[j + 1] == local;
+                if (!store || il[j - 5] != 0x28 || il[j - 1] != 0x06)
+                {
+                    continue;
+                }
+                try
+                {
+                    byte[] body = m.Module.ResolveMethod(BitConverter.ToInt32(il, j - 4))?.GetMethodBody()?.GetILAsByteArray();
+                    for (int i = 0; body != null && i + 1 < body.Length; i++)
+                    {
+                        bool next = body[i + 1] == 0x2A || (body[i + 1] >= 0x0A && body[i + 1] <= 0x0D) || body[i + 1] == 0x13;
+                        if (body[i] >= 0x16 && body[i] <= 0x1E && next)
+                        {
+                            max = Math.Max(max, body[i] - 0x16);
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                    // a byte that only looked like a call, or a method outside the scripts
+                }
+            }
+            return max;
         }
 
         private static object Reference(Component owner, string field, Type type)
@@ -263,11 +328,81 @@ namespace UnityEngine
             GameObject go = new GameObject(name);
             Engine.roots.Remove(go);
             go.template = true;
+            go.prefabRoot = true;
             if (script != null)
             {
-                go.AddComponent(script);
+                AddHandlerButtons(go.AddComponent(script));
             }
             return go;
+        }
+
+        private static readonly string[] messages = { "Awake", "Start", "Update", "LateUpdate", "FixedUpdate", "OnEnable", "OnDisable", "OnDestroy", "OnGUI", "Reset", "OnApplicationPause", "OnApplicationQuit", "OnApplicationFocus" };
+        private static readonly Dictionary<Module, HashSet<int>> calledTokens = new Dictionary<Module, HashSet<int>>();
+        private static readonly Dictionary<Module, HashSet<string>> literals = new Dictionary<Module, HashSet<string>>();
+
+        // A prefab wires its buttons to the script's handlers in the inspector: a public, parameterless void method of the
+        // prefab's script that no code calls, names or overrides is such a handler, and the prefab held a button named
+        // after it whose click calls it.
+        private static void AddHandlerButtons(Component script)
+        {
+            Module module = script.GetType().Module;
+            ScanCalls(module);
+            for (Type t = script.GetType(); t != null && t.Module == module; t = t.BaseType)
+            {
+                foreach (MethodInfo m in t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public))
+                {
+                    if (m.ReturnType == typeof(void) && m.GetParameters().Length == 0 && !m.IsSpecialName && !m.IsGenericMethod
+                        && m.GetBaseDefinition() == m && Array.IndexOf(messages, m.Name) < 0
+                        && !calledTokens[module].Contains(m.MetadataToken) && !literals[module].Contains(m.Name)
+                        && script.transform.Find(m.Name).GetComponents<UI.Button>().Length == 0)
+                    {
+                        script.transform.Find(m.Name).gameObject.AddComponent<UI.Button>().onClick.AddPersistentListener(script, m.Name);
+                    }
+                }
+            }
+        }
+
+        private static void ScanCalls(Module module)
+        {
+            if (calledTokens.ContainsKey(module))
+            {
+                return;
+            }
+            HashSet<int> tokens = new HashSet<int>();
+            HashSet<string> strings = new HashSet<string>();
+            foreach (Type t in module.GetTypes())
+            {
+                const BindingFlags all = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+                foreach (MethodBase m in t.GetMethods(all).Concat<MethodBase>(t.GetConstructors(all)))
+                {
+                    byte[] il = m.GetMethodBody()?.GetILAsByteArray();
+                    for (int i = 0; il != null && i + 4 < il.Length; i++)
+                    {
+                        // call, callvirt, newobj, ldftn and ldvirtftn name a method; ldstr a string (a method called by name).
+                        if (il[i] == 0x28 || il[i] == 0x6F || (il[i] == 0x06 || il[i] == 0x07) && i > 0 && il[i - 1] == 0xFE)
+                        {
+                            int token = BitConverter.ToInt32(il, i + 1);
+                            if (token >> 24 == 0x06)
+                            {
+                                tokens.Add(token);
+                            }
+                        }
+                        else if (il[i] == 0x72)
+                        {
+                            try
+                            {
+                                strings.Add(module.ResolveString(BitConverter.ToInt32(il, i + 1)));
+                            }
+                            catch (Exception)
+                            {
+                                // a byte that only looked like ldstr
+                            }
+                        }
+                    }
+                }
+            }
+            calledTokens[module] = tokens;
+            literals[module] = strings;
         }
 
         internal static Object Clone(Object original, Transform parent, bool worldPositionStays)
@@ -285,6 +420,7 @@ namespace UnityEngine
             {
                 GameObject root = CloneTree(src, map);
                 root.name = src.name + "(Clone)";
+                root.prefabRoot = src.prefabRoot;
                 foreach (KeyValuePair<Object, Object> pair in map)
                 {
                     if (pair.Key is Component from && !(from is Transform))

@@ -164,7 +164,41 @@ namespace UnityEngine
 
         public string[] GetAllAssetNames() => new[] { Path.GetFileName(file) };
 
-        public Object LoadAsset(string name) => LoadAsset(name, typeof(GameObject));
+        // A placeholder keeps no asset types, so an untyped load answers with the type that the calling code casts it to
+        // (`LoadAsset(n) as Texture` gets a blank texture), else with a prefab.
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public Object LoadAsset(string name) => LoadAsset(name, CallerCast() ?? typeof(GameObject));
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static Type CallerCast()
+        {
+            // The frame's offset is its statement's start: find the call to this method from there, then the cast after it.
+            System.Diagnostics.StackFrame frame = new System.Diagnostics.StackFrame(2, false);
+            System.Reflection.MethodBase m = frame.GetMethod();
+            byte[] il = m?.GetMethodBody()?.GetILAsByteArray();
+            int at = Math.Max(0, frame.GetILOffset());
+            System.Reflection.MethodBase self = typeof(AssetBundle).GetMethod("LoadAsset", 0, new[] { typeof(string) });
+            for (int p = at; il != null && p + 10 <= il.Length && p < at + 96; p++)
+            {
+                if ((il[p] == 0x6F || il[p] == 0x28) && (il[p + 5] == 0x75 || il[p + 5] == 0x74))
+                {
+                    try
+                    {
+                        Type[] ta = m.DeclaringType?.GetGenericArguments(), ma = m.IsGenericMethod ? m.GetGenericArguments() : null;
+                        if (m.Module.ResolveMethod(BitConverter.ToInt32(il, p + 1), ta, ma) != self)
+                        {
+                            continue;
+                        }
+                        Type t = m.Module.ResolveType(BitConverter.ToInt32(il, p + 6), ta, ma);
+                        return t == typeof(Texture) ? typeof(Texture2D) : typeof(Object).IsAssignableFrom(t) && t != typeof(Object) ? t : null;
+                    }
+                    catch (ArgumentException)
+                    {
+                    }
+                }
+            }
+            return null;
+        }
 
         public T LoadAsset<T>(string name) where T : Object => LoadAsset(name, typeof(T)) as T;
 

@@ -15,9 +15,28 @@ namespace UnityEngine
 
         public Vector3 localScale { get; set; } = Vector3.one;
 
+        // Set on a child that Find made by a single name: where the prefab's root is its parent, the prefab held such an
+        // element inside a group of its own.
+        internal bool made;
+
         public Transform parent
         {
-            get { return parentT; }
+            // When a script reaches for the parent of a made element (to show or hide its group, as
+            // `text.transform.parent.gameObject.SetActive`), the group is made between them, so the
+            // script toggles the element's group and not the whole prefab.
+            [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+            get
+            {
+                if (made && parentT != null && parentT.go.prefabRoot && System.Reflection.Assembly.GetCallingAssembly() != typeof(Transform).Assembly)
+                {
+                    made = false;
+                    Transform group = new GameObject(go.name + " (group)").transform;
+                    group.SetParent(parentT, false);
+                    group.SetSiblingIndex(GetSiblingIndex());
+                    SetParent(group, false);
+                }
+                return parentT;
+            }
             set { SetParent(value, true); }
         }
 
@@ -161,11 +180,13 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                Transform next = x.children.Find(c => c.go.name == part);
+                Transform next = x.children.Find(c => c.go.name == part)
+                    ?? x.children.Find(c => c.go.name == part + " (group)" && c.children.Exists(g => g.go.name == part))?.children.Find(g => g.go.name == part);
                 if (next == null)
                 {
                     next = new GameObject(part).transform;
                     next.SetParent(x, false);
+                    next.made = !n.Contains("/");
                 }
                 x = next;
             }

@@ -78,7 +78,7 @@ namespace UnityEngine.UI
         {
         }
 
-        private readonly ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
+        [SerializeField] private ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
 
         public ButtonClickedEvent onClick
         {

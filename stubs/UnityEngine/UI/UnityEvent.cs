@@ -1,6 +1,7 @@
-// Stand-in for UnityEngine.Events (UnityAction, UnityEventBase, UnityEvent, UnityEvent<T0>): runtime listeners only, no persistent ones.
+// Stand-in for UnityEngine.Events (UnityAction, UnityEventBase, UnityEvent, UnityEvent<T0>): runtime listeners, and the persistent calls a prefab holds (a target and a method name).
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -12,10 +13,35 @@ namespace UnityEngine.Events
     public abstract class UnityEventBase
     {
         protected readonly List<Delegate> listeners = new List<Delegate>();
+        [SerializeField] private List<PersistentCall> m_PersistentCalls = new List<PersistentCall>();
+
+        [Serializable]
+        private class PersistentCall
+        {
+            public Object target;
+            public string methodName;
+        }
 
         public void RemoveAllListeners()
         {
             listeners.Clear();
+        }
+
+        internal void AddPersistentListener(Object target, string methodName)
+        {
+            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+        }
+
+        // Persistent calls run after the runtime listeners are copied, and skip a destroyed target, as Unity's do.
+        protected void InvokePersistent()
+        {
+            foreach (PersistentCall call in m_PersistentCalls.ToArray())
+            {
+                if (call.target)
+                {
+                    call.target.GetType().GetMethod(call.methodName, BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null)?.Invoke(call.target, null);
+                }
+            }
         }
     }
 
@@ -38,6 +64,7 @@ namespace UnityEngine.Events
             {
                 call();
             }
+            InvokePersistent();
         }
     }
 

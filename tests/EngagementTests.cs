@@ -1,0 +1,202 @@
+using System;
+using System.Linq;
+using GameServerStandIn;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Daily quests, attendance, mail, the first-run guides and the 2018-05-01 campaigns (J53-J58).</summary>
+public class EngagementTests
+{
+    // A phone user (not a guest), so coins show and navigation progress is kept on the server.
+    private static App ByPhone()
+    {
+        App app = App.Started();
+        app.Do("click Guitar", "wait 10", "click LoginPanel/toggle", "type input_phoneNum 13800000000", "click button_getSMSCode", "wait 3",
+            "type input_smsCode 2468", "click button_phoneLogin", "wait 10");
+        return app;
+    }
+
+    private static User Me(App app) => app.Server.State.UserById(app.Mira.userManager.me.id);
+
+    private static bool Dot<T>(App app, string name) where T : Component
+    {
+        return app.Mira.canvasManager.mainViews.GetComponentInChildren<T>().transform.Find(name).gameObject.activeSelf;
+    }
+
+    private static void OpenLesson(App app, int course, int lesson)
+    {
+        PlaygroundManager playground = app.Mira.playgroundManager;
+        playground.LoadMap("GuitarStudyMap", () => playground.LoadCourse(course, () => playground.SetCurrentLesson("GuitarStudyMap", course, lesson)));
+        app.Do("wait 3");
+    }
+
+    [Fact]
+    public void ClaimingAFinishedDailyQuestBringsItsCoinsToTheUser()
+    {
+        using (App app = ByPhone())
+        {
+            app.Server.State.BumpQuests(Me(app), "finishPracticesWithRequirement", 2);
+            app.Do("click button_dailyQuest", "wait 2");
+            Assert.Contains("complete/UpTitleText: 勤学苦练", app.Screen());
+
+            app.Do("click dailyquest(Clone)/OnClickReceive", "wait 3");
+            Assert.True(Me(app).Quests[0].Redeemed);
+            Assert.Equal(40, Me(app).PickCoin);
+            Assert.Contains("TopPanel/pickcoinwidget: 40", app.Screen());
+        }
+    }
+
+    [Fact]
+    public void SwappingAQuestShowsTheSpareQuestInItsPlace()
+    {
+        using (App app = App.SignedIn())
+        {
+            app.Do("click button_dailyQuest", "wait 2", "click dailyquest(Clone)/OnClickRefresh", "wait 2");
+            string screen = app.Screen();
+            Assert.Contains("TitleText: 音乐细胞", screen);
+            Assert.DoesNotContain("勤学苦练", screen);
+            Assert.Equal("dq-cell", (string)Me(app).Quests[0].Quest["_id"]);
+        }
+    }
+
+    [Fact]
+    public void AQuestAtItsTargetLightsTheMenuDotUntilTheQuestsAreOpened()
+    {
+        using (App app = App.SignedIn())
+        {
+            Assert.False(Dot<MenuWidgetView_Top>(app, "dailyQuestRedDot"));
+            app.Server.State.BumpQuests(Me(app), "initOneShareActivity", 1);
+            app.Do("click TopPanel/Play", "wait 5");
+            Assert.True(Dot<MenuWidgetView_Map>(app, "dailyQuestRedDot"));
+
+            app.Do("click menuwidget_map/DailyQuestButton", "wait 2");
+            Assert.False(Dot<MenuWidgetView_Map>(app, "dailyQuestRedDot"));
+        }
+    }
+
+    [Fact]
+    public void CheckingInForTodayAddsTodaysRewardOnceADay()
+    {
+        using (App app = ByPhone())
+        {
+            int today = ((int)DateTime.Today.DayOfWeek + 6) % 7;
+            int reward = (int)app.Server.State.Seed["attendanceRewards"][today];
+            Assert.True(Dot<MenuWidgetView_Top>(app, "attendanceRedDot"));
+
+            app.Do("click button_dailyAttendance", "wait 2");
+            Assert.False(Dot<MenuWidgetView_Top>(app, "attendanceRedDot"));
+            Assert.Contains("Day" + (today + 1) + "/StateText: 今天", app.Screen());
+
+            app.Do("click AttendButton", "wait 2");
+            string screen = app.Screen();
+            Assert.Contains("Day" + (today + 1) + "/StateText: 已签到", screen);
+            Assert.Contains("TopPanel/pickcoinwidget: " + (30 + reward), screen);
+            Assert.DoesNotContain("AttendButton", screen);
+            Assert.Contains(DateTime.Today, Me(app).Attendance);
+            Assert.Equal(30 + reward, Me(app).PickCoin);
+            Assert.Contains(app.Server.State.Logs, l => (string)l["path"] == "event/redeemAttendanceRewardEvent");
+
+            app.Do("click DailyAttendancePanel/OnClickClose", "wait 1", "click button_dailyAttendance", "wait 2");
+            Assert.Contains("Day" + (today + 1) + "/StateText: 已签到", app.Screen());
+            Assert.DoesNotContain("AttendButton", app.Screen());
+        }
+    }
+
+    [Fact]
+    public void ReadingTheMailReceivesItsCoinsAndPutsOutTheMailDot()
+    {
+        using (App app = ByPhone())
+        {
+            app.Do("wait 1");
+            Assert.True(Dot<MenuWidgetView_Top>(app, "mailRedDot"));
+            app.Do("click button_announcement", "wait 2", "click Mail1", "wait 1", "click ReceiveButton", "wait 2");
+            Assert.Contains("Detail/RewardText: +20", app.Screen());
+            Assert.Equal(50, Me(app).PickCoin);
+            Assert.True(Dot<MenuWidgetView_Top>(app, "mailRedDot"));
+
+            app.Do("click Mail0", "wait 2");
+            Assert.Contains("Detail/PayloadText: 欢迎来到米鹿音乐，祝你练琴愉快！", app.Screen());
+            Assert.False(Dot<MenuWidgetView_Top>(app, "mailRedDot"));
+            Assert.Equal(new[] { "mail-gift", "mail-welcome" }, Me(app).ReadMails.OrderBy(m => m));
+            Assert.Contains(app.Server.State.Logs, l => (string)l["path"] == "event/enterAnnouncementPage");
+        }
+    }
+
+    [Fact]
+    public void AMailWithoutARewardOffersNoReceiveButton()
+    {
+        using (App app = App.SignedIn())
+        {
+            app.Do("click button_announcement", "wait 2", "click Mail0", "wait 1");
+            Assert.DoesNotContain("ReceiveButton", app.Screen());
+            app.Do("click Mail1", "wait 1");
+            Assert.Contains("Detail/ReceiveButton [button]", app.Screen());
+        }
+    }
+
+    [Fact]
+    public void TheFirstRunGuideStepsOnEachTapOfTheRecord()
+    {
+        using (App app = ByPhone())
+        {
+            Assert.Contains("guidanceTip/tipText: 欢迎来到星河世界!", app.Screen());
+            app.Do("click guidanceTip/button_cd", "wait 1");
+            Assert.Contains("guidanceTip/tipText: 这里有<学习>", app.Screen());
+            app.Do("click guidanceTip/button_cd", "wait 1");
+            Assert.Contains("guidanceTip/tipText: 走吧, 去逛逛<学习>乐园!", app.Screen());
+        }
+    }
+
+    [Fact]
+    public void NavigationProgressIsKeptOnTheServerForSignedInUsersOnly()
+    {
+        using (App app = ByPhone())
+        {
+            app.Mira.userManager.SetUserNavigationProgress("tuner1");
+            app.Do("wait 2");
+            Assert.Contains("tuner1", Me(app).NavigationProgress);
+            Assert.False(app.Mira.userManager.me.CheckNavigation("tuner1"));
+        }
+        using (App app = App.SignedIn())
+        {
+            app.Mira.userManager.SetUserNavigationProgress("tuner1");
+            app.Do("wait 2");
+            Assert.Empty(Me(app).NavigationProgress);
+            Assert.True(app.Mira.userManager.me.CheckNavigation("tuner1"));
+        }
+    }
+
+    [Fact]
+    public void TheSharePromotionPaysTenCoinsOnceAtItsLesson()
+    {
+        using (App app = ByPhone())
+        {
+            OpenLesson(app, 0, 1);
+            CampaignManager campaign = app.Mira.campaignManager;
+            Assert.True(campaign.IsMeet_20180501SharePromote());
+
+            campaign.Redeem_20180501SharePromote();
+            app.Do("wait 2");
+            Assert.Equal(40, app.Mira.userManager.me.pickCoin);
+            Assert.Equal(40, Me(app).PickCoin);
+            Assert.False(campaign.IsMeet_20180501SharePromote());
+        }
+    }
+
+    [Fact]
+    public void TheSurveyReplacesItsLessonOnceAndIsFlaggedOnTheServer()
+    {
+        using (App app = ByPhone())
+        {
+            OpenLesson(app, 1, 2);
+            app.Mira.playgroundManager.LoadLesson();
+            app.Do("wait 2");
+            Assert.Contains("/OnCancelQuesButton [button]", app.Screen());
+            Assert.Equal("true", Me(app).Flags["is20180501Survey"]);
+
+            app.Do("click OnCancelQuesButton", "wait 2");
+            Assert.Contains(app.Server.State.Logs, l => (string)l["path"] == "event/reactToQuestionnaire" && (string)l["arg_target"] == "false");
+            Assert.False(app.Mira.campaignManager.IsMeet_20180501Survey());
+        }
+    }
+}

@@ -1,0 +1,75 @@
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Xunit;
+
+// The mini games (J38-J41) and the chord trainer (J42) are not tested: their rounds and chord shapes are prefab and
+// bundle content that the stand-ins do not hold.
+public class GamesTests
+{
+    // J44: the settings show whether the latency is measured; the detect button (wired in the panel's prefab) starts the
+    // Android latency activity, and the status turns measured at the next poll.
+    [Fact]
+    public void LatencyCalibrationFromTheSettingsMarksTheLatencyMeasured()
+    {
+        Environment.SetEnvironmentVariable("MIRA_LATENCY_MS", "-1");
+        try
+        {
+            using (App app = App.SignedIn())
+            {
+                app.Do("click button_setting", "wait 1");
+                Assert.Contains("SettingPanel/detectionDescribeText: 未检测", app.Screen());
+                // The detect button, wired in the panel's prefab.
+                app.Mira.canvasManager.mainViews.GetComponentInChildren<SettingPanel>().StartDetect();
+                app.Do("wait 3");
+                Assert.Contains("SettingPanel/detectionDescribeText: 已检测", app.Screen());
+            }
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("MIRA_LATENCY_MS", null);
+        }
+    }
+
+    // J43: opening the tuner from the home menu starts its page-duration log; leaving it ends that log, flagged false
+    // since no string was tuned.
+    [Fact]
+    public void TunerPageLogsItsStartAndEnd()
+    {
+        using (App app = App.SignedIn())
+        {
+            app.Do("click Menu/button_tuner", "wait 2");
+            Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.TunerPanel));
+            JsonObject start = app.Server.State.Logs.Single(l => (string)l["path"] == "duration/tunerPageDuration");
+            Assert.Equal("ZENVAREL_MIRAMUSIC_UNITY_NULL", (string)start["arg_flag"]);
+
+            // The back button, wired in the panel's prefab.
+            app.Mira.canvasManager.mainViews.GetComponentInChildren<TunerPanel>().OnBackButtonClick();
+            app.Do("wait 1");
+            Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.TopPanel));
+            JsonObject end = app.Server.State.Logs.Last(l => (string)l["path"] == "duration/tunerPageDuration");
+            Assert.Equal((string)start["logId"], (string)end["arg_logId"]);
+            Assert.Equal("false", (string)end["arg_flag"]);
+        }
+    }
+
+    // The chord trainer's count per string: three hits in a row start a string, each later hit adds 2 (12 is a full
+    // string), and a miss takes 2 back.
+    [Fact]
+    public void ChordCountNeedsThreeHitsThenFillsByTwoAndMissesTakeBack()
+    {
+        ChordCaculator chords = new ChordCaculator();
+        int[] hit = { 1, 0, 0, 0, 0, 0 }, miss = new int[6];
+        for (int i = 0; i < 3; i++)
+        {
+            Assert.Equal(i < 2 ? i + 1 : 0, chords.ProcessChord(hit, 1)[0]);
+        }
+        int[] counts = null;
+        for (int i = 0; i < 6; i++)
+        {
+            counts = chords.ProcessChord(hit, 1);
+        }
+        Assert.Equal(12, counts[0]);
+        Assert.Equal(10, chords.ProcessChord(miss, 0)[0]);
+    }
+}
