@@ -59,6 +59,9 @@ public class ScorePanel : Panel
 
     private StarController starController;
 
+    // The bullet-comment board on the score screen (MessageBoard_ScorePanel).
+    private MessageBoard_ScorePanel messageBoard;
+
     public AudioSource audioSource;
 
     //娱乐模式的音乐
@@ -110,6 +113,7 @@ public class ScorePanel : Panel
         rhythmAnim = TransformHelper.FindChild<ScoreDataAnim>(transform, "_Rhythm");
         highestScoreAnim = TransformHelper.FindChild<ScoreDataAnim>(transform, "_HighestScore");
         starController = TransformHelper.FindChild<StarController>(transform, "_Stars");
+        messageBoard = TransformHelper.FindChild<MessageBoard_ScorePanel>(transform, "_MessageBoard");
         finishText = TransformHelper.FindChild<Text>(transform, "_FinishText");
         scoreText = scoreAnim.GetComponentInChildren<Text>();
     }
@@ -372,6 +376,9 @@ public class ScorePanel : Panel
         pitchAnim.gameObject.SetActive(_lessonType == LessonType.Practice);
         rhythmAnim.gameObject.SetActive(_lessonType == LessonType.Practice);
         finishText.gameObject.SetActive(_lessonType == LessonType.Practice);
+        // The board posts for a practice only; it starts unsent, coloured by the result.
+        messageBoard.gameObject.SetActive(_lessonType == LessonType.Practice);
+        messageBoard.SetStatus(_stars > 0, LastWordSendStatus.BeforeSend);
     }
 
     /// <summary>

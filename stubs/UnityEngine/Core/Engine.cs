@@ -27,6 +27,8 @@ namespace UnityEngine
         internal static readonly List<KeyValuePair<string, AsyncOperation>> sceneLoads = new List<KeyValuePair<string, AsyncOperation>>();
         private static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
         internal static int batch;
+        internal static Component awaking;
+        internal static readonly List<Component> deferred = new List<Component>();
         internal static bool quit;
 
         internal static void EndBatch()
@@ -66,7 +68,16 @@ namespace UnityEngine
                 {
                     scripts.Add(c);
                 }
+                Component outer = awaking;
+                int mark = deferred.Count;
+                awaking = c;
                 Call(c, "Awake");
+                awaking = outer;
+                List<Component> after = deferred.GetRange(mark, deferred.Count - mark);
+                deferred.RemoveRange(mark, after.Count);
+                batch++;
+                pendingAwake.AddRange(after);
+                EndBatch();
                 if (!c || !c.go.activeInHierarchy)
                 {
                     return;
@@ -565,6 +576,8 @@ namespace UnityEngine
             roots.Clear();
             scripts.Clear();
             pendingAwake.Clear();
+            awaking = null;
+            deferred.Clear();
             routines.Clear();
             invokes.Clear();
             destroyQueue.Clear();

@@ -134,13 +134,25 @@ namespace UnityEngine
             {
                 return null;
             }
+            // Held beside a component whose Awake asks for it, it wakes in its own turn, after that Awake.
+            bool beside = Engine.awaking != null && Engine.awaking.go == this;
+            Engine.batch += beside ? 1 : 0;
             try
             {
-                return AddComponent(type);
+                Component c = AddComponent(type);
+                if (beside && Engine.pendingAwake.Remove(c))
+                {
+                    Engine.deferred.Add(c);
+                }
+                return c;
             }
             finally
             {
                 adding.Remove(type);
+                if (beside)
+                {
+                    Engine.EndBatch();
+                }
             }
         }
 

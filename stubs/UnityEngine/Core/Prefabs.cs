@@ -222,6 +222,11 @@ namespace UnityEngine
             for (int j = 5; j < il.Length; j++)
             {
                 bool store = local < 4 ? il[j] == 0x0A + local : il[j] == 0x13 && j + 1 < il.Length && il[j + 1] == local;
+                if (store && il[j - 1] >= 0x16 && il[j - 1] <= 0x1E)
+                {
+                    // or a small constant that m itself stores in the local (index = 3; items[index])
+                    max = Math.Max(max, il[j - 1] - 0x16);
+                }
                 if (!store || il[j - 5] != 0x28 || il[j - 1] != 0x06)
                 {
                     continue;
