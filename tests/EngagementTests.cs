@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using GameServerStandIn;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 /// <summary>Daily quests, attendance, mail, the first-run guides and the 2018-05-01 campaigns (J53-J58).</summary>
@@ -30,19 +31,25 @@ public class EngagementTests
         app.Do("wait 3");
     }
 
+    // A practice-island lesson played to its score screen and its card shared finishes the share quest.
+    // (A practice can't finish 勤学苦练 here: no mic-scored hit lands, NoteBall has no string rings.)
     [Fact]
     public void ClaimingAFinishedDailyQuestBringsItsCoinsToTheUser()
     {
         using (App app = ByPhone())
         {
-            app.Server.State.BumpQuests(Me(app), "finishPracticesWithRequirement", 2);
-            app.Do("click button_dailyQuest", "wait 2");
-            Assert.Contains("complete/UpTitleText: 勤学苦练", app.Screen());
+            app.Do("click TopPanel/Practice", "wait 5", "click Content/Content_0", "wait 5", "click Lessons/View Port/Content/Content_0", "wait 20",
+                "click _ShareButton", "wait 3", "click SharePanel/shareButton", "wait 5", "click SharePanel/backButton", "wait 2",
+                "click ScorePanel/_BackButton", "wait 3", "click PracticePanel/_BackBtn", "wait 3", "click PracticeCoursePanel/button_back", "wait 3",
+                "click menuwidget_map/DailyQuestButton", "wait 2");
+            Assert.Contains("complete/UpTitleText: 分享快乐", app.Screen());
 
-            app.Do("click dailyquest(Clone)/OnClickReceive", "wait 3");
-            Assert.True(Me(app).Quests[0].Redeemed);
-            Assert.Equal(40, Me(app).PickCoin);
-            Assert.Contains("TopPanel/pickcoinwidget: 40", app.Screen());
+            // The share quest is the second card.
+            QuestAssign share = Me(app).Quests.Single(q => (string)q.Quest["_id"] == "dq-share");
+            app.Do("click dailyquest(Clone)[2]/OnClickReceive", "wait 3");
+            Assert.True(share.Redeemed);
+            Assert.Equal(35, Me(app).PickCoin);
+            Assert.Contains("PracticeMapPanel/pickcoinwidget: 35", app.Screen());
         }
     }
 
@@ -166,20 +173,21 @@ public class EngagementTests
         }
     }
 
+    // The first course's video watched, its practice bought (10 coins) and played to the score screen: the share card opens itself.
     [Fact]
     public void TheSharePromotionPaysTenCoinsOnceAtItsLesson()
     {
         using (App app = ByPhone())
         {
-            OpenLesson(app, 0, 1);
-            CampaignManager campaign = app.Mira.campaignManager;
-            Assert.True(campaign.IsMeet_20180501SharePromote());
+            app.Do("click MyPlanButton", "wait 3", "click StudyPlanPanel/entryItem/button", "wait 5", "click lesson0/entryItem", "wait 5",
+                "click lesson1/entryItem", "wait 2", "click lesson1/entryItem", "wait 5", "click NewMoviePanel(Clone)/_CloseButton", "wait 2",
+                "click _MainRect/_Button0", "wait 16");
+            Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.SharePanel));
 
-            campaign.Redeem_20180501SharePromote();
-            app.Do("wait 2");
-            Assert.Equal(40, app.Mira.userManager.me.pickCoin);
-            Assert.Equal(40, Me(app).PickCoin);
-            Assert.False(campaign.IsMeet_20180501SharePromote());
+            app.Do("click SharePanel/shareButton", "wait 5", "click SharePanel/backButton", "wait 2", "click _ShareButton", "wait 3", "click SharePanel/shareButton", "wait 5");
+            Assert.Equal(2, app.Server.State.Shares.Count);
+            Assert.Equal(30, app.Mira.userManager.me.pickCoin);
+            Assert.Equal(30, Me(app).PickCoin);
         }
     }
 

@@ -127,10 +127,13 @@ namespace UnityEngine.EventSystems
                 return;
             }
             visit(t, path);
+            // Siblings of one name are told apart as a person would point at them: the second is "name[2]", and so on.
+            Dictionary<string, int> seen = new Dictionary<string, int>();
             for (int i = 0; i < t.childCount; i++)
             {
                 Transform child = t.GetChild(i);
-                Walk(child, path + "/" + child.name, visit);
+                int n = seen[child.name] = seen.TryGetValue(child.name, out int before) ? before + 1 : 1;
+                Walk(child, path + "/" + child.name + (n > 1 ? "[" + n + "]" : ""), visit);
             }
         }
 
