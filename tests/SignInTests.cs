@@ -311,25 +311,20 @@ public class SignInTests
         }
     }
 
-    // J15: a start from a notification goes where its type says, once the home screen is up and the first guide is done.
+    // J15: a start from a notification goes where its type says, once the home screen is up and the first guide is done
+    // (a returning phone account of the server's seed has done it); an unknown type stays home.
     [Fact]
     public void NotificationOpensItsTarget()
     {
-        using (App first = AsGuest())
+        foreach ((string type, bool opens) in new[] { ("locateToPlayMapPanel", true), ("locateToNowhere", false) })
         {
-            first.Server.State.Users.Values.Single().NavigationProgress.Add("flow1");
-            using (new Env("MIRA_NOTIFICATION_TYPE", "locateToPlayMapPanel"))
-            using (App second = new App(first.Persistent, first.Server))
+            using (new Env("MIRA_NOTIFICATION_TYPE", type))
+            using (App app = OnTheLoginBoard())
             {
-                second.Until(() => second.Mira.canvasManager.CheckTopPanel(MiraPanel.PlayMapPanel));
-            }
-            using (new Env("MIRA_NOTIFICATION_TYPE", "locateToNowhere"))
-            using (App third = new App(first.Persistent, first.Server))
-            {
-                third.Until(() => third.Screen().Contains("avatarwidget/Main/UserName"));
-                third.Do("wait 5");
-                Assert.True(third.Mira.canvasManager.Contains(MiraPanel.TopPanel));
-                Assert.False(third.Mira.canvasManager.Contains(MiraPanel.PlayMapPanel));
+                app.Do("type input_phoneNum 13900000000", "click button_getSMSCode", "wait 2", "type input_smsCode 1234", "click button_phoneLogin", "wait 15");
+                app.Until(() => app.Mira.canvasManager.Contains(MiraPanel.TopPanel) || app.Mira.canvasManager.Contains(MiraPanel.PlayMapPanel));
+                Assert.Equal(opens, app.Mira.canvasManager.CheckTopPanel(MiraPanel.PlayMapPanel));
+                Assert.Equal(opens, app.Mira.canvasManager.Contains(MiraPanel.PlayMapPanel));
             }
         }
     }

@@ -137,6 +137,11 @@ namespace GameServerStandIn
                 u.Avatar = avatar ?? "";
                 u.Province = province ?? "";
                 u.Sex = sex ?? "";
+                // A returning account of the seed data keeps the guides it went through.
+                foreach (JsonNode step in Seed["returningUsers"]?[loginKey]?["navigationProgress"]?.AsArray() ?? new JsonArray())
+                {
+                    u.NavigationProgress.Add((string)step);
+                }
                 Users[u.Id] = u;
             }
             u.Token = Guid.NewGuid().ToString("N");
