@@ -37,8 +37,7 @@ public class SignInTests
         {
             Assert.True(LoginPanel.GetInstance().optionalGo.activeSelf);
             // The offered update's "not now" button of the prefab goes on to the instrument choice.
-            LoginPanel.GetInstance().checkVersion.NoUpdateVersion();
-            app.Do("wait 1");
+            app.Do("click checkVersion/NoUpdateVersion", "wait 1");
             Assert.Contains("_instruments/Guitar [button]", app.Screen());
         }
     }

@@ -227,8 +227,7 @@ public class StoreSettingsTests
             app.Server.Stop();
             app.Do("click giftbagwidget", "wait 6");
             Assert.DoesNotContain("网络错误，请检查", app.Screen());
-            app.Do("wait 8");
-            Assert.Contains("网络错误，请检查", app.Screen());
+            app.Until(() => app.Screen().Contains("网络错误，请检查"));
         }
     }
 }

@@ -268,7 +268,17 @@ namespace UnityEngine
                         return c;
                     }
                 }
-                return GameObject.CanAdd(type) ? Child(owner, field).AddComponent(type) : null;
+                if (!GameObject.CanAdd(type))
+                {
+                    return null;
+                }
+                Component made = Child(owner, field).AddComponent(type);
+                // A script that a prefab holds under its root has its inspector-wired buttons too.
+                if (owner.transform.root.gameObject.template && type.Module == owner.GetType().Module && type.Module != typeof(Prefabs).Module)
+                {
+                    AddHandlerButtons(made);
+                }
+                return made;
             }
             if (type.IsAbstract || type == typeof(Object) || type == typeof(AssetBundle) || type == typeof(AssetBundleManifest))
             {
