@@ -68,6 +68,22 @@ public sealed class App : IDisposable
         return app;
     }
 
+    /// <summary>
+    /// A first start on the guitar, signed in by phone (not a guest, so coins show and guide progress is kept), after
+    /// setUp has prepared the account on the server.
+    /// </summary>
+    public static App ByPhone(Action<User> setUp = null)
+    {
+        App app = Started();
+        setUp?.Invoke(app.Server.State.Login("phone:+8613800000000", null));
+        app.Do("click Guitar", "wait 10", "click LoginPanel/toggle", "type input_phoneNum 13800000000", "click button_getSMSCode", "wait 3",
+            "type input_smsCode 2468", "click button_phoneLogin", "wait 10");
+        return app;
+    }
+
+    /// <summary>The signed-in user as the server holds it.</summary>
+    public User Me => Server.State.UserById(Mira.userManager.me.id);
+
     /// <summary>Runs typed lines through the player and returns what it printed.</summary>
     public string Do(params string[] lines)
     {

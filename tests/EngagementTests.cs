@@ -8,17 +8,6 @@ using Xunit;
 /// <summary>Daily quests, attendance, mail, the first-run guides and the 2018-05-01 campaigns (J53-J58).</summary>
 public class EngagementTests
 {
-    // A phone user (not a guest), so coins show and navigation progress is kept on the server.
-    private static App ByPhone()
-    {
-        App app = App.Started();
-        app.Do("click Guitar", "wait 10", "click LoginPanel/toggle", "type input_phoneNum 13800000000", "click button_getSMSCode", "wait 3",
-            "type input_smsCode 2468", "click button_phoneLogin", "wait 10");
-        return app;
-    }
-
-    private static User Me(App app) => app.Server.State.UserById(app.Mira.userManager.me.id);
-
     private static bool Dot<T>(App app, string name) where T : Component
     {
         return app.Mira.canvasManager.mainViews.GetComponentInChildren<T>().transform.Find(name).gameObject.activeSelf;
@@ -36,7 +25,7 @@ public class EngagementTests
     [Fact]
     public void ClaimingAFinishedDailyQuestBringsItsCoinsToTheUser()
     {
-        using (App app = ByPhone())
+        using (App app = App.ByPhone())
         {
             app.Do("click TopPanel/Practice", "wait 5", "click Content/Content_0", "wait 5", "click Lessons/View Port/Content/Content_0", "wait 20",
                 "click _ShareButton", "wait 3", "click SharePanel/shareButton", "wait 5", "click SharePanel/backButton", "wait 2",
@@ -45,10 +34,10 @@ public class EngagementTests
             Assert.Contains("complete/UpTitleText: 分享快乐", app.Screen());
 
             // The share quest is the second card.
-            QuestAssign share = Me(app).Quests.Single(q => (string)q.Quest["_id"] == "dq-share");
+            QuestAssign share = app.Me.Quests.Single(q => (string)q.Quest["_id"] == "dq-share");
             app.Do("click dailyquest(Clone)[2]/OnClickReceive", "wait 3");
             Assert.True(share.Redeemed);
-            Assert.Equal(35, Me(app).PickCoin);
+            Assert.Equal(35, app.Me.PickCoin);
             Assert.Contains("PracticeMapPanel/pickcoinwidget: 35", app.Screen());
         }
     }
@@ -62,7 +51,7 @@ public class EngagementTests
             string screen = app.Screen();
             Assert.Contains("TitleText: 音乐细胞", screen);
             Assert.DoesNotContain("勤学苦练", screen);
-            Assert.Equal("dq-cell", (string)Me(app).Quests[0].Quest["_id"]);
+            Assert.Equal("dq-cell", (string)app.Me.Quests[0].Quest["_id"]);
         }
     }
 
@@ -72,7 +61,7 @@ public class EngagementTests
         using (App app = App.SignedIn())
         {
             Assert.False(Dot<MenuWidgetView_Top>(app, "dailyQuestRedDot"));
-            app.Server.State.BumpQuests(Me(app), "initOneShareActivity", 1);
+            app.Server.State.BumpQuests(app.Me, "initOneShareActivity", 1);
             app.Do("click TopPanel/Play", "wait 5");
             Assert.True(Dot<MenuWidgetView_Map>(app, "dailyQuestRedDot"));
 
@@ -84,7 +73,7 @@ public class EngagementTests
     [Fact]
     public void CheckingInForTodayAddsTodaysRewardOnceADay()
     {
-        using (App app = ByPhone())
+        using (App app = App.ByPhone())
         {
             int today = ((int)DateTime.Today.DayOfWeek + 6) % 7;
             int reward = (int)app.Server.State.Seed["attendanceRewards"][today];
@@ -99,8 +88,8 @@ public class EngagementTests
             Assert.Contains("Day" + (today + 1) + "/StateText: 已签到", screen);
             Assert.Contains("TopPanel/pickcoinwidget: " + (30 + reward), screen);
             Assert.DoesNotContain("AttendButton", screen);
-            Assert.Contains(DateTime.Today, Me(app).Attendance);
-            Assert.Equal(30 + reward, Me(app).PickCoin);
+            Assert.Contains(DateTime.Today, app.Me.Attendance);
+            Assert.Equal(30 + reward, app.Me.PickCoin);
             Assert.Contains(app.Server.State.Logs, l => (string)l["path"] == "event/redeemAttendanceRewardEvent");
 
             app.Do("click DailyAttendancePanel/OnClickClose", "wait 1", "click button_dailyAttendance", "wait 2");
@@ -112,19 +101,19 @@ public class EngagementTests
     [Fact]
     public void ReadingTheMailReceivesItsCoinsAndPutsOutTheMailDot()
     {
-        using (App app = ByPhone())
+        using (App app = App.ByPhone())
         {
             app.Do("wait 1");
             Assert.True(Dot<MenuWidgetView_Top>(app, "mailRedDot"));
             app.Do("click button_announcement", "wait 2", "click Mail1", "wait 1", "click ReceiveButton", "wait 2");
             Assert.Contains("Detail/RewardText: +20", app.Screen());
-            Assert.Equal(50, Me(app).PickCoin);
+            Assert.Equal(50, app.Me.PickCoin);
             Assert.True(Dot<MenuWidgetView_Top>(app, "mailRedDot"));
 
             app.Do("click Mail0", "wait 2");
             Assert.Contains("Detail/PayloadText: 欢迎来到米鹿音乐，祝你练琴愉快！", app.Screen());
             Assert.False(Dot<MenuWidgetView_Top>(app, "mailRedDot"));
-            Assert.Equal(new[] { "mail-gift", "mail-welcome" }, Me(app).ReadMails.OrderBy(m => m));
+            Assert.Equal(new[] { "mail-gift", "mail-welcome" }, app.Me.ReadMails.OrderBy(m => m));
             Assert.Contains(app.Server.State.Logs, l => (string)l["path"] == "event/enterAnnouncementPage");
         }
     }
@@ -144,7 +133,7 @@ public class EngagementTests
     [Fact]
     public void TheFirstRunGuideStepsOnEachTapOfTheRecord()
     {
-        using (App app = ByPhone())
+        using (App app = App.ByPhone())
         {
             Assert.Contains("guidanceTip/tipText: 欢迎来到星河世界!", app.Screen());
             app.Do("click guidanceTip/button_cd", "wait 1");
@@ -157,18 +146,18 @@ public class EngagementTests
     [Fact]
     public void NavigationProgressIsKeptOnTheServerForSignedInUsersOnly()
     {
-        using (App app = ByPhone())
+        using (App app = App.ByPhone())
         {
             app.Mira.userManager.SetUserNavigationProgress("tuner1");
             app.Do("wait 2");
-            Assert.Contains("tuner1", Me(app).NavigationProgress);
+            Assert.Contains("tuner1", app.Me.NavigationProgress);
             Assert.False(app.Mira.userManager.me.CheckNavigation("tuner1"));
         }
         using (App app = App.SignedIn())
         {
             app.Mira.userManager.SetUserNavigationProgress("tuner1");
             app.Do("wait 2");
-            Assert.Empty(Me(app).NavigationProgress);
+            Assert.Empty(app.Me.NavigationProgress);
             Assert.True(app.Mira.userManager.me.CheckNavigation("tuner1"));
         }
     }
@@ -177,7 +166,7 @@ public class EngagementTests
     [Fact]
     public void TheSharePromotionPaysTenCoinsOnceAtItsLesson()
     {
-        using (App app = ByPhone())
+        using (App app = App.ByPhone())
         {
             app.Do("click MyPlanButton", "wait 3", "click StudyPlanPanel/entryItem/button", "wait 5", "click lesson0/entryItem", "wait 5",
                 "click lesson1/entryItem", "wait 2", "click lesson1/entryItem", "wait 5", "click NewMoviePanel(Clone)/_CloseButton", "wait 2",
@@ -187,20 +176,20 @@ public class EngagementTests
             app.Do("click SharePanel/shareButton", "wait 5", "click SharePanel/backButton", "wait 2", "click _ShareButton", "wait 3", "click SharePanel/shareButton", "wait 5");
             Assert.Equal(2, app.Server.State.Shares.Count);
             Assert.Equal(30, app.Mira.userManager.me.pickCoin);
-            Assert.Equal(30, Me(app).PickCoin);
+            Assert.Equal(30, app.Me.PickCoin);
         }
     }
 
     [Fact]
     public void TheSurveyReplacesItsLessonOnceAndIsFlaggedOnTheServer()
     {
-        using (App app = ByPhone())
+        using (App app = App.ByPhone())
         {
             OpenLesson(app, 1, 2);
             app.Mira.playgroundManager.LoadLesson();
             app.Do("wait 2");
             Assert.Contains("/OnCancelQuesButton [button]", app.Screen());
-            Assert.Equal("true", Me(app).Flags["is20180501Survey"]);
+            Assert.Equal("true", app.Me.Flags["is20180501Survey"]);
 
             app.Do("click OnCancelQuesButton", "wait 2");
             Assert.Contains(app.Server.State.Logs, l => (string)l["path"] == "event/reactToQuestionnaire" && (string)l["arg_target"] == "false");

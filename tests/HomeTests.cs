@@ -15,17 +15,6 @@ public class HomeTests
         return app;
     }
 
-    static App PhoneUser(System.Action<User> setUp)
-    {
-        App app = App.Started();
-        setUp(app.Server.State.Login("phone:+8613800000000", null));
-        app.Do("click Guitar", "wait 10", "click LoginPanel/toggle", "type input_phoneNum 13800000000", "click button_getSMSCode", "wait 2",
-            "type input_smsCode 2468", "click button_phoneLogin", "wait 10");
-        return app;
-    }
-
-    static User Me(App app) => app.Server.State.UserById(app.Mira.userManager.me.id);
-
     // J16, J21: the park buttons open the play and practice maps with the server's courses; the map menu returns home.
     [Fact]
     public void ParkButtonsOpenThePlayAndPracticeMaps()
@@ -61,8 +50,8 @@ public class HomeTests
         using (App app = GuestWith(u => u.PickCoin = 80))
         {
             app.Do("click TopPanel/Play", "wait 5", "click Content/Content_0(Clone)", "wait 3", "click _MainRect/_Button1", "wait 5");
-            Assert.Equal(30, Me(app).PickCoin);
-            Assert.Contains("g-course-play-1", Me(app).Purchased);
+            Assert.Equal(30, app.Me.PickCoin);
+            Assert.Contains("g-course-play-1", app.Me.Purchased);
             Assert.Contains("PlayCoursePanel/courseTitleText: 流行金曲", app.Screen());
         }
     }
@@ -75,8 +64,8 @@ public class HomeTests
         {
             app.Do("click TopPanel/Play", "wait 5", "click Content/Content_0(Clone)", "wait 3");
             Assert.Contains("_MainRect/_Message: 拨片币不够啦..", app.Screen());
-            Assert.Equal(30, Me(app).PickCoin);
-            Assert.Empty(Me(app).Purchased);
+            Assert.Equal(30, app.Me.PickCoin);
+            Assert.Empty(app.Me.Purchased);
         }
     }
 
@@ -108,7 +97,7 @@ public class HomeTests
         using (App app = App.SignedIn())
         {
             app.Do("click MyPlanButton", "wait 3", "click StudyPlanPanel/entryItem/button", "wait 5", "click lesson0/entryItem", "wait 5");
-            Assert.Contains("g-video-1", Me(app).Passed);
+            Assert.Contains("g-video-1", app.Me.Passed);
             Assert.Equal(LessonType.Video, app.Mira.playgroundManager.GetLessonData().type);
         }
     }
@@ -117,11 +106,11 @@ public class HomeTests
     [Fact]
     public void EnabledLessonIsUnlockedWithPickCoins()
     {
-        using (App app = PhoneUser(u => u.Passed.Add("g-video-1")))
+        using (App app = App.ByPhone(u => u.Passed.Add("g-video-1")))
         {
             app.Do("click MyPlanButton", "wait 3", "click StudyPlanPanel/entryItem/button", "wait 5", "click lesson1/entryItem", "wait 2", "click lesson1/entryItem", "wait 3");
-            Assert.Equal(20, Me(app).PickCoin);
-            Assert.Contains("g-practice-1", Me(app).Purchased);
+            Assert.Equal(20, app.Me.PickCoin);
+            Assert.Contains("g-practice-1", app.Me.Purchased);
             Assert.Equal(20, app.Mira.userManager.me.pickCoin);
         }
     }
@@ -130,18 +119,18 @@ public class HomeTests
     [Fact]
     public void LessonTapsThatDoNotUnlock()
     {
-        using (App app = PhoneUser(u => { u.Passed.Add("g-video-1"); u.PickCoin = 5; }))
+        using (App app = App.ByPhone(u => { u.Passed.Add("g-video-1"); u.PickCoin = 5; }))
         {
             app.Do("click MyPlanButton", "wait 3", "click StudyPlanPanel/entryItem/button", "wait 5", "click lesson1/entryItem", "wait 2", "click lesson1/entryItem", "wait 2");
             Assert.Contains("_MainRect/_Message: 拨片币不够啦..", app.Screen());
-            Assert.Equal(5, Me(app).PickCoin);
-            Assert.Empty(Me(app).Purchased);
+            Assert.Equal(5, app.Me.PickCoin);
+            Assert.Empty(app.Me.Purchased);
         }
         using (App app = App.SignedIn())
         {
             app.Do("click MyPlanButton", "wait 3", "click StudyPlanPanel/entryItem/button", "wait 5", "click lesson1/entryItem", "wait 2", "click lesson1/entryItem", "wait 1");
             Assert.Contains("_Message: 游客登录不支持该操作，请以其它方式登录", app.Screen());
-            Assert.Empty(Me(app).Purchased);
+            Assert.Empty(app.Me.Purchased);
         }
     }
 

@@ -9,11 +9,6 @@ using Xunit;
 
 public class ProfileTests
 {
-    private static User Me(App app)
-    {
-        return app.Server.State.Users[app.Mira.userManager.me.id];
-    }
-
     private static App OnProfile(Action<App> beforeOpening = null)
     {
         App app = App.SignedIn();
@@ -35,7 +30,7 @@ public class ProfileTests
     {
         using (App app = OnProfile(a =>
         {
-            User me = Me(a);
+            User me = a.Me;
             me.ActiveTime.Add((DateTime.Now, 135 * 60));
             me.BestScores["some-practice"] = 0.75f;
             a.Server.State.Login("visitor:more", null).ActiveTime.Add((DateTime.Now, 200 * 60));
@@ -57,7 +52,7 @@ public class ProfileTests
         {
             app.Do("click _ChangeNameButton", "type _ChangeNameInput 小明", "wait 3");
             Assert.Contains("ProfilePanel/_UserNameText: 小明", app.Screen());
-            Assert.Equal("小明", Me(app).Nickname);
+            Assert.Equal("小明", app.Me.Nickname);
 
             using (App next = new App(app.Persistent, app.Server))
             {
@@ -76,7 +71,7 @@ public class ProfileTests
             UiDriver.Type(UiDriver.FindActive<InputField>("_ChangeNameInput"), "");
             app.Do("wait 3");
             Assert.Contains("ProfilePanel/_ChangeNameInput [input]", app.Screen());
-            Assert.Equal(0, Me(app).NicknameChanges);
+            Assert.Equal(0, app.Me.NicknameChanges);
 
             app.Do("type _ChangeNameInput 一", "wait 3", "click _ChangeNameButton", "type _ChangeNameInput 二", "wait 3",
                 "click _ChangeNameButton", "type _ChangeNameInput 三", "wait 3", "click _ChangeNameButton");
@@ -85,7 +80,7 @@ public class ProfileTests
             string screen = app.Screen();
             Assert.Contains("messagebox(Clone)/_MainRect/_Message: 已达到今日改名上限", screen);
             Assert.Contains("ProfilePanel/_UserNameText: 三", screen);
-            Assert.Equal("三", Me(app).Nickname);
+            Assert.Equal("三", app.Me.Nickname);
         }
     }
 
@@ -100,7 +95,7 @@ public class ProfileTests
             using (App app = OnProfile())
             {
                 app.Do("click _AvatarWidget/Avatar", "wait 1", "click SelectBoard/Album", "wait 3");
-                Assert.Equal(File.ReadAllBytes(photo), Me(app).AvatarBytes);
+                Assert.Equal(File.ReadAllBytes(photo), app.Me.AvatarBytes);
                 Assert.NotNull(app.Mira.userManager.me.AvatarTex);
             }
         }
@@ -114,7 +109,7 @@ public class ProfileTests
     [Fact]
     public void SharingTheWeeksPracticeTimeIsRecordedOnTheServer()
     {
-        using (App app = OnProfile(a => Me(a).ActiveTime.Add((DateTime.Now, 75 * 60))))
+        using (App app = OnProfile(a => a.Me.ActiveTime.Add((DateTime.Now, 75 * 60))))
         {
             app.Do("click _RankWeekly", "wait 2");
             string card = app.Screen();
@@ -130,7 +125,7 @@ public class ProfileTests
     [Fact]
     public void TheTotalCardShowsLifetimeTimeAndSharesAsTotal()
     {
-        using (App app = OnProfile(a => Me(a).ActiveTime.Add((DateTime.Now.AddDays(-8), 90 * 60))))
+        using (App app = OnProfile(a => a.Me.ActiveTime.Add((DateTime.Now.AddDays(-8), 90 * 60))))
         {
             app.Do("click _RankTotal", "wait 2");
             string card = app.Screen();
@@ -190,7 +185,7 @@ public class ProfileTests
         {
             Assert.DoesNotContain("ProfilePanel/_refundBtn", app.Screen());
         }
-        using (App app = OnProfile(a => Me(a).ReferralCount = 1))
+        using (App app = OnProfile(a => a.Me.ReferralCount = 1))
         {
             Assert.Contains("ProfilePanel/_refundBtn [button]", app.Screen());
         }

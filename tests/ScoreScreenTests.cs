@@ -26,8 +26,6 @@ public class ScoreScreenTests
         return app;
     }
 
-    static User Me(App app) => app.Server.State.UserById(app.Mira.userManager.me.id);
-
     static string Pm(App app) => PracticeManager.getInstance().state.ToString();
 
     // J32: a missed island song offers replay and practice; replay plays again, practice switches the mode.

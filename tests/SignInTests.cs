@@ -119,7 +119,7 @@ public class SignInTests
     [Fact]
     public void SignInLoadsTheHomeAndTheNextStartUsesTheSavedToken()
     {
-        using (App first = AsGuest())
+        using (App first = App.SignedIn())
         {
             User user = first.Server.State.Users.Values.Single();
             Assert.Contains("avatarwidget/Main/UserName: " + user.Nickname, first.Screen());
@@ -146,7 +146,7 @@ public class SignInTests
     public void UnknownSavedTokenFailsAndLogsOut()
     {
         string persistent;
-        using (App first = AsGuest())
+        using (App first = App.SignedIn())
         {
             persistent = first.Persistent;
         }
@@ -166,7 +166,7 @@ public class SignInTests
     [Fact]
     public void GuestLoginOpensTheHomeWithoutPickCoins()
     {
-        using (App app = AsGuest())
+        using (App app = App.SignedIn())
         {
             User user = app.Server.State.Users.Values.Single();
             Assert.Equal("visitor:" + SystemInfo.deviceUniqueIdentifier, user.LoginKey);
@@ -276,7 +276,7 @@ public class SignInTests
     [Fact]
     public void LogOutClearsTheSavedToken()
     {
-        using (App app = AsGuest())
+        using (App app = App.SignedIn())
         {
             app.Do("click button_setting", "wait 1");
             Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.SettingPanel));
@@ -297,7 +297,7 @@ public class SignInTests
     [Fact]
     public void BackKeyAsksBeforeQuitting()
     {
-        using (App app = AsGuest())
+        using (App app = App.SignedIn())
         {
             app.Do("key Escape", "wait 1");
             Assert.Contains("_Message: 确定退出迷鹿音乐吗", app.Screen());
@@ -346,18 +346,6 @@ public class SignInTests
         app.Do("click LoginPanel/toggle");
         return app;
     }
-
-    // App.SignedIn with waits that hold until each stage is up.
-    private static App AsGuest()
-    {
-        App app = OnTheLoginBoard();
-        app.Do("click button_visitorLogin");
-        app.Until(() => app.Mira.canvasManager.CheckTopPanel(MiraPanel.TopPanel));
-        app.Do("wait 5");
-        return app;
-    }
-
-    // Runs game time until the condition holds: HotUpdater writes its files on threads of its own, which take real time.
 
     private static void AssertHomeOf(App app, string nickname)
     {
