@@ -161,20 +161,20 @@ namespace UnityEngine
             if (!indexed.TryGetValue(f.Module, out Dictionary<int, int> lengths))
             {
                 lengths = new Dictionary<int, int>();
-                foreach (Type t in f.Module.GetTypes())
+                foreach (MethodBase m in Methods(f.Module))
                 {
-                    foreach (MethodBase m in t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                    {
-                        ScanIL(m, lengths);
-                    }
-                    foreach (MethodBase m in t.GetConstructors(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-                    {
-                        ScanIL(m, lengths);
-                    }
+                    ScanIL(m, lengths);
                 }
                 indexed[f.Module] = lengths;
             }
             return lengths.TryGetValue(f.MetadataToken, out int n) ? n : 0;
+        }
+
+        // Every method and constructor of the module's types, whose IL the scans read.
+        private static IEnumerable<MethodBase> Methods(Module module)
+        {
+            const BindingFlags all = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
+            return module.GetTypes().SelectMany(t => t.GetMethods(all).Concat<MethodBase>(t.GetConstructors(all)));
         }
 
         private static void ScanIL(MethodBase m, Dictionary<int, int> lengths)
@@ -385,33 +385,29 @@ namespace UnityEngine
             }
             HashSet<int> tokens = new HashSet<int>();
             HashSet<string> strings = new HashSet<string>();
-            foreach (Type t in module.GetTypes())
+            foreach (MethodBase m in Methods(module))
             {
-                const BindingFlags all = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
-                foreach (MethodBase m in t.GetMethods(all).Concat<MethodBase>(t.GetConstructors(all)))
+                byte[] il = m.GetMethodBody()?.GetILAsByteArray();
+                for (int i = 0; il != null && i + 4 < il.Length; i++)
                 {
-                    byte[] il = m.GetMethodBody()?.GetILAsByteArray();
-                    for (int i = 0; il != null && i + 4 < il.Length; i++)
+                    // call, callvirt, newobj, ldftn and ldvirtftn name a method; ldstr a string (a method called by name).
+                    if (il[i] == 0x28 || il[i] == 0x6F || (il[i] == 0x06 || il[i] == 0x07) && i > 0 && il[i - 1] == 0xFE)
                     {
-                        // call, callvirt, newobj, ldftn and ldvirtftn name a method; ldstr a string (a method called by name).
-                        if (il[i] == 0x28 || il[i] == 0x6F || (il[i] == 0x06 || il[i] == 0x07) && i > 0 && il[i - 1] == 0xFE)
+                        int token = BitConverter.ToInt32(il, i + 1);
+                        if (token >> 24 == 0x06)
                         {
-                            int token = BitConverter.ToInt32(il, i + 1);
-                            if (token >> 24 == 0x06)
-                            {
-                                tokens.Add(token);
-                            }
+                            tokens.Add(token);
                         }
-                        else if (il[i] == 0x72)
+                    }
+                    else if (il[i] == 0x72)
+                    {
+                        try
                         {
-                            try
-                            {
-                                strings.Add(module.ResolveString(BitConverter.ToInt32(il, i + 1)));
-                            }
-                            catch (Exception)
-                            {
-                                // a byte that only looked like ldstr
-                            }
+                            strings.Add(module.ResolveString(BitConverter.ToInt32(il, i + 1)));
+                        }
+                        catch (Exception)
+                        {
+                            // a byte that only looked like ldstr
                         }
                     }
                 }
