@@ -119,12 +119,21 @@ public static class Player
                 break;
             case "type":
                 InputField field = parts.Length > 2 ? UiDriver.FindActive<InputField>(parts[1]) : null;
-                if (field == null)
+                // A Text that a script reads as typed input is the text component of the prefab's InputField.
+                Text typed = field == null && parts.Length > 2 ? UiDriver.FindActive<Text>(parts[1]) : null;
+                if (typed != null)
+                {
+                    typed.text = parts[2];
+                }
+                else if (field == null)
                 {
                     output.WriteLine("no active input field named " + (parts.Length > 1 ? parts[1] : ""));
                     break;
                 }
-                UiDriver.Type(field, parts[2]);
+                else
+                {
+                    UiDriver.Type(field, parts[2]);
+                }
                 EngineLoop.Frame();
                 break;
             case "key":

@@ -137,7 +137,9 @@ namespace GameServerStandIn
                 u.Avatar = avatar ?? "";
                 u.Province = province ?? "";
                 u.Sex = sex ?? "";
-                // A returning account of the seed data keeps the guides it went through.
+                // A returning account of the seed data keeps the guides it went through, and the friends it referred with their cash.
+                u.ReferralCount = (int?)Seed["returningUsers"]?[loginKey]?["referralCount"] ?? 0;
+                u.CashWaiting = (int?)Seed["returningUsers"]?[loginKey]?["amountInWaiting"] ?? 0;
                 foreach (JsonNode step in Seed["returningUsers"]?[loginKey]?["navigationProgress"]?.AsArray() ?? new JsonArray())
                 {
                     u.NavigationProgress.Add((string)step);

@@ -140,6 +140,11 @@ namespace UnityEngine
             try
             {
                 Component c = AddComponent(type);
+                // A script the prefab held on one of its children has its inspector-wired buttons too.
+                if (transform.root.gameObject.prefabRoot && type.Module != typeof(GameObject).Module)
+                {
+                    Prefabs.AddHandlerButtons(c);
+                }
                 if (beside && Engine.pendingAwake.Remove(c))
                 {
                     Engine.deferred.Add(c);

@@ -346,9 +346,84 @@ namespace UnityEngine
             go.prefabRoot = true;
             if (script != null)
             {
-                AddHandlerButtons(go.AddComponent(script));
+                Component made = go.AddComponent(script);
+                AddHandlerButtons(made);
+                AddMatchedChildren(made);
             }
             return go;
+        }
+
+        // A script that picks its widgets out of its children by name (child.name == "...", or a switch on it) finds
+        // them: the prefab held a child of each name that a method reading names compares with.
+        private static void AddMatchedChildren(Component script)
+        {
+            const BindingFlags own = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            foreach (MethodInfo m in script.GetType().GetMethods(own))
+            {
+                byte[] il = m.GetMethodBody()?.GetILAsByteArray();
+                List<string> names = new List<string>();
+                bool readsNames = false;
+                for (int i = 0; il != null && i + 9 < il.Length; i++)
+                {
+                    string called = CalledName(m.Module, il, i);
+                    readsNames |= called == "get_name";
+                    if (il[i] == 0x72 && CalledName(m.Module, il, i + 5) == "op_Equality")
+                    {
+                        names.Add(m.Module.ResolveString(BitConverter.ToInt32(il, i + 1)));
+                    }
+                }
+                foreach (string name in readsNames ? names : new List<string>())
+                {
+                    script.transform.Find(name);
+                }
+                AddListedChildren(script, m, il);
+            }
+        }
+
+        // A container whose children a script copies into an array field (Find("path"); new T[box.childCount]) held
+        // as many children, each carrying a T (an Image for a Graphic), as the scripts index that array by a constant.
+        private static void AddListedChildren(Component script, MethodInfo m, byte[] il)
+        {
+            string path = null;
+            for (int i = 0; il != null && i + 15 < il.Length; i++)
+            {
+                if (il[i] == 0x72 && CalledName(m.Module, il, i + 5) == "Find")
+                {
+                    path = m.Module.ResolveString(BitConverter.ToInt32(il, i + 1));
+                }
+                if (path != null && CalledName(m.Module, il, i) == "get_childCount" && il[i + 5] == 0x8D && il[i + 10] == 0x7D)
+                {
+                    FieldInfo f = m.Module.ResolveField(BitConverter.ToInt32(il, i + 11));
+                    Type item = typeof(UI.Graphic).IsAssignableFrom(f.FieldType.GetElementType()) ? typeof(UI.Image) : f.FieldType.GetElementType();
+                    Transform box = script.transform.Find(path);
+                    for (int k = box.childCount; k < IndexedLength(f); k++)
+                    {
+                        GameObject child = new GameObject(k.ToString());
+                        child.transform.SetParent(box, false);
+                        if (GameObject.CanAdd(item))
+                        {
+                            child.AddComponent(item);
+                        }
+                    }
+                }
+            }
+        }
+
+        // The name of the method that a call or callvirt at i names, or null.
+        private static string CalledName(Module module, byte[] il, int i)
+        {
+            if ((il[i] != 0x28 && il[i] != 0x6F) || i + 4 >= il.Length || (il[i + 4] != 0x0A && il[i + 4] != 0x06))
+            {
+                return null;
+            }
+            try
+            {
+                return module.ResolveMethod(BitConverter.ToInt32(il, i + 1))?.Name;
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
 
         private static readonly string[] messages = { "Awake", "Start", "Update", "LateUpdate", "FixedUpdate", "OnEnable", "OnDisable", "OnDestroy", "OnGUI", "Reset", "OnApplicationPause", "OnApplicationQuit", "OnApplicationFocus" };
@@ -358,7 +433,7 @@ namespace UnityEngine
         // A prefab wires its buttons to the script's handlers in the inspector: a public, parameterless void method of the
         // prefab's script that no code calls, names or overrides is such a handler, and the prefab held a button named
         // after it whose click calls it.
-        private static void AddHandlerButtons(Component script)
+        internal static void AddHandlerButtons(Component script)
         {
             Module module = script.GetType().Module;
             ScanCalls(module);
