@@ -6,8 +6,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using Xunit;
 
-// Store, coupons, settings and background (J59-J67). Handlers that only the prefab's persistent onClick
-// reaches (no script registers them) are called here as that listener would call them.
+// Store, coupons, settings and background (J59-J67).
 public class StoreSettingsTests
 {
     private static T Active<T>(string name) where T : Component
@@ -31,9 +30,7 @@ public class StoreSettingsTests
             Assert.Contains("_CourseContentBP/price: 限时价: 98元", screen);
             Assert.Contains("_GuitarToggleBP/Text: 吉他礼包", screen);
 
-            Active<GiftBagProduct>("_CourseContentBP").OnClickBuy();
-            Active<GiftBagPanel>("mainViews/GiftBagPanel").OnClickZhiFuBao();
-            app.Do("wait 0.5");
+            app.Do("click _CourseContentBP/OnClickBuy", "click GiftBagPanel/OnClickZhiFuBao", "wait 0.5");
 
             Order order = Assert.Single(Orders(app));
             Assert.Equal(("pack-course", "alipay", "created"), (order.ProductId, order.Channel, order.Status));
@@ -48,28 +45,21 @@ public class StoreSettingsTests
         using (App app = App.SignedIn())
         {
             app.Do("click giftbagwidget", "wait 3");
-            GiftBagPanel panel = Active<GiftBagPanel>("mainViews/GiftBagPanel");
-            GiftBagProduct course = Active<GiftBagProduct>("_CourseContentBP");
             foreach ((string channel, string platform) in new[] { ("mira_huawei", "Huawei"), ("mira_oppo", "Oppo"), ("mira_meizu", "Meizu") })
             {
                 app.Mira.channelType = channel;
-                course.OnClickBuy();
-                app.Do("wait 0.5");
+                app.Do("click _CourseContentBP/OnClickBuy", "wait 0.5");
                 Assert.Equal(platform, Orders(app).Last().Channel);
             }
             app.Mira.channelType = "mira_vivo";
-            course.OnClickBuy();
-            panel.OnClickWeiXin();
-            app.Do("wait 0.5");
+            app.Do("click _CourseContentBP/OnClickBuy", "click GiftBagPanel/OnClickWeiXin", "wait 0.5");
             Assert.Equal("Vivo", Orders(app).Last().Channel);
 
             app.Do("click _GuitarToggleBP", "wait 0.5");
             Assert.Contains(app.Server.State.Logs, l => (string)l["path"] == "event/switchPurchaseItemTab" && (string)l["arg_target"] == "pack-guitar");
-            Active<GiftBagProduct>("_GuitarContentBP").OnClickBuy();
-            Assert.Contains("购买未结束", app.Do("click _CloseButton", "wait 1", "show"));
+            Assert.Contains("购买未结束", app.Do("click _GuitarContentBP/OnClickBuy", "click _CloseButton", "wait 1", "show"));
             Assert.Empty(app.Do("click messagebox(Clone)/_MainRect/_Button1", "wait 1"));
-            panel.OnClickWeiXin();
-            app.Do("wait 0.5");
+            app.Do("click GiftBagPanel/OnClickWeiXin", "wait 0.5");
             Assert.Equal(("pack-guitar", "wechat"), (Orders(app).Last().ProductId, Orders(app).Last().Channel));
 
             Assert.All(Orders(app), o => Assert.Equal("created", o.Status));
@@ -90,9 +80,7 @@ public class StoreSettingsTests
             JavaClass.TestPaymentSucceeds = true;
             try
             {
-                Active<GiftBagProduct>("_GuitarContentBP").OnClickBuy();
-                Active<GiftBagPanel>("mainViews/GiftBagPanel").OnClickZhiFuBao();
-                app.Do("wait 0.5");
+                app.Do("click _GuitarContentBP/OnClickBuy", "click GiftBagPanel/OnClickZhiFuBao", "wait 0.5");
             }
             finally
             {
@@ -118,20 +106,14 @@ public class StoreSettingsTests
         {
             app.Do("click avatarwidget/Main", "wait 3", "click _PickCoinButton", "wait 3");
             Assert.Contains("BoJin/price: 30元", app.Screen());
-            MoonCardProductDatail gold = Active<MoonCardProductDatail>("BoJin");
-            gold.OnClickBuyButton();
-            KryptonGoldPanel panel = Active<MoonCard>("YueKaView").kryptonGoldPanel;
-            panel.OnClickZhiFuBao();
-            app.Do("wait 0.5");
+            app.Do("click BoJin/OnClickBuyButton", "click KryptonGoldPanel/OnClickZhiFuBao", "wait 0.5");
             Assert.Equal(("moon-gold", "alipay", "created"), (Orders(app).Last().ProductId, Orders(app).Last().Channel, Orders(app).Last().Status));
             Assert.Contains(AliPayStatusParser.getInfo("6001"), app.Screen());
 
             JavaClass.TestPaymentSucceeds = true;
             try
             {
-                gold.OnClickBuyButton();
-                panel.OnClickWeiXin();
-                app.Do("wait 0.5");
+                app.Do("wait 1", "click BoJin/OnClickBuyButton", "click KryptonGoldPanel/OnClickWeiXin", "wait 0.5");
             }
             finally
             {
@@ -148,21 +130,16 @@ public class StoreSettingsTests
     {
         using (App app = App.SignedIn())
         {
-            app.Do("click button_setting", "wait 2");
-            SettingPanel panel = Active<SettingPanel>("mainViews/SettingPanel");
-            panel.Exchange();
-            panel.inputText.text = " MILU100 ";
-            panel.StartExchange();
-            app.Do("wait 1");
+            app.Do("click button_setting", "wait 2", "click Exchange", "click StartExchange", "wait 1");
+            Assert.Contains("faildResultText: 兑换码输入有误或已失效", app.Screen());
+            app.Do("type inputText MILU100", "click StartExchange", "wait 1");
             Assert.Contains("successResultText: 获得100个拨片币", app.Screen());
             Assert.Equal(130, app.Mira.userManager.me.pickCoin);
 
-            foreach (string code in new[] { "MILU100", "", "NOPE" })
+            foreach (string code in new[] { "MILU100", "NOPE" })
             {
-                panel.inputText.text = code;
-                panel.StartExchange();
-                app.Do("wait 1");
-                Assert.Equal("兑换码输入有误或已失效", panel.faildResultText.text);
+                app.Do("type inputText " + code, "click StartExchange", "wait 1");
+                Assert.Contains("faildResultText: 兑换码输入有误或已失效", app.Screen());
             }
             Assert.Equal(130, app.Server.State.Users[app.Mira.userManager.me.id].PickCoin);
         }
@@ -177,12 +154,9 @@ public class StoreSettingsTests
             string screen = app.Screen();
             Assert.Contains("SettingPanel/versionText: " + Application.version, screen);
             Assert.Contains("SettingPanel/accountDescribe: 游客登录", screen);
-            SettingPanel panel = Active<SettingPanel>("mainViews/SettingPanel");
-            panel.About();
-            Assert.True(panel.aboutGo.activeInHierarchy);
-            panel.Evaluate();
-            panel.OnClickReturnBtn();
-            app.Do("wait 1");
+            app.Do("click About");
+            Assert.True(Active<SettingPanel>("mainViews/SettingPanel").aboutGo.activeInHierarchy);
+            app.Do("click Evaluate", "click OnClickReturnBtn", "wait 1");
             Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.TopPanel));
         }
     }
@@ -194,16 +168,30 @@ public class StoreSettingsTests
         {
             app.Do("click button_setting", "wait 2");
             SettingPanel panel = Active<SettingPanel>("mainViews/SettingPanel");
-            panel.ProblemEvaluate();
-            app.Do("click playProblem", "click otherProblem", "type describeText 调音没反应", "type contactText 13800000000");
-            panel.OnDescribeEndEdit();
-            panel.OnContactEndEdit();
-            panel.CommitButton();
-            app.Do("wait 1");
+            app.Do("click ProblemEvaluate", "click playProblem", "click otherProblem", "type describeText 调音没反应", "click OnDescribeEndEdit",
+                "type contactText 13800000000", "click OnContactEndEdit", "click CommitButton", "wait 1");
             var sent = app.Server.State.Feedback.Single();
             Assert.Equal(("弹奏识别不准,其他", "调音没反应", "13800000000"), ((string)sent["issues"], (string)sent["description"], (string)sent["contact"]));
             Assert.True(panel.CommitSucceedBack.activeInHierarchy);
             Assert.False(panel.playProblem.isOn);
+        }
+    }
+
+    // J64: each switch mutes its sound and is kept in PlayerPrefs, so the next start stays muted.
+    [Fact]
+    public void SoundSwitchesMuteAndAreKeptForTheNextStart()
+    {
+        using (App app = App.SignedIn())
+        {
+            app.Do("click button_setting", "wait 2", "click musicToggle");
+            Assert.Equal((true, false), (app.Mira.audioManager.MusicMute, app.Mira.audioManager.SFXMute));
+            using (App second = new App(app.Persistent, app.Server))
+            {
+                second.Until(() => second.Screen().Contains("avatarwidget/Main/UserName"));
+                second.Do("wait 5", "click button_setting", "wait 2");
+                Assert.Contains("musicToggle [toggle off]", second.Screen());
+                Assert.Contains("sfxToggle [toggle on]", second.Screen());
+            }
         }
     }
 
