@@ -353,31 +353,40 @@ namespace UnityEngine
             return go;
         }
 
-        // A script that picks its widgets out of its children by name (child.name == "...", or a switch on it) finds
-        // them: the prefab held a child of each name that a method reading names compares with.
+        // A script that picks its widgets out of its children by name (child.name == "...", or a switch on it, or a
+        // method of its own that looks a child up by name, as getChild("_up")) finds them: the prefab held a child of
+        // each name that a method reading names compares with or is given.
         private static void AddMatchedChildren(Component script)
         {
             const BindingFlags own = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             foreach (MethodInfo m in script.GetType().GetMethods(own))
             {
                 byte[] il = m.GetMethodBody()?.GetILAsByteArray();
-                List<string> names = new List<string>();
-                bool readsNames = false;
+                List<string> compared = new List<string>(), looked = new List<string>();
                 for (int i = 0; il != null && i + 9 < il.Length; i++)
                 {
-                    string called = CalledName(m.Module, il, i);
-                    readsNames |= called == "get_name";
-                    if (il[i] == 0x72 && CalledName(m.Module, il, i + 5) == "op_Equality")
+                    MethodBase callee = il[i] == 0x72 ? Called(m.Module, il, i + 5) : null;
+                    if (callee?.Name == "op_Equality")
                     {
-                        names.Add(m.Module.ResolveString(BitConverter.ToInt32(il, i + 1)));
+                        compared.Add(m.Module.ResolveString(BitConverter.ToInt32(il, i + 1)));
+                    }
+                    else if (callee != null && callee.Module == m.Module && ReadsNames(callee) && callee.GetParameters().Length == 1)
+                    {
+                        looked.Add(m.Module.ResolveString(BitConverter.ToInt32(il, i + 1)));
                     }
                 }
-                foreach (string name in readsNames ? names : new List<string>())
+                foreach (string name in ReadsNames(m) ? compared.Concat(looked) : looked)
                 {
                     script.transform.Find(name);
                 }
                 AddListedChildren(script, m, il);
             }
+        }
+
+        private static bool ReadsNames(MethodBase m)
+        {
+            byte[] il = m.GetMethodBody()?.GetILAsByteArray();
+            return il != null && Enumerable.Range(0, il.Length).Any(i => Called(m.Module, il, i)?.Name == "get_name");
         }
 
         // A container whose children a script copies into an array field (Find("path"); new T[box.childCount]) held
@@ -387,11 +396,11 @@ namespace UnityEngine
             string path = null;
             for (int i = 0; il != null && i + 15 < il.Length; i++)
             {
-                if (il[i] == 0x72 && CalledName(m.Module, il, i + 5) == "Find")
+                if (il[i] == 0x72 && Called(m.Module, il, i + 5)?.Name == "Find")
                 {
                     path = m.Module.ResolveString(BitConverter.ToInt32(il, i + 1));
                 }
-                if (path != null && CalledName(m.Module, il, i) == "get_childCount" && il[i + 5] == 0x8D && il[i + 10] == 0x7D)
+                if (path != null && Called(m.Module, il, i)?.Name == "get_childCount" && il[i + 5] == 0x8D && il[i + 10] == 0x7D)
                 {
                     FieldInfo f = m.Module.ResolveField(BitConverter.ToInt32(il, i + 11));
                     Type item = typeof(UI.Graphic).IsAssignableFrom(f.FieldType.GetElementType()) ? typeof(UI.Image) : f.FieldType.GetElementType();
@@ -409,8 +418,8 @@ namespace UnityEngine
             }
         }
 
-        // The name of the method that a call or callvirt at i names, or null.
-        private static string CalledName(Module module, byte[] il, int i)
+        // The method that a call or callvirt at i names, or null.
+        private static MethodBase Called(Module module, byte[] il, int i)
         {
             if ((il[i] != 0x28 && il[i] != 0x6F) || i + 4 >= il.Length || (il[i + 4] != 0x0A && il[i + 4] != 0x06))
             {
@@ -418,7 +427,7 @@ namespace UnityEngine
             }
             try
             {
-                return module.ResolveMethod(BitConverter.ToInt32(il, i + 1))?.Name;
+                return module.ResolveMethod(BitConverter.ToInt32(il, i + 1));
             }
             catch (Exception)
             {
