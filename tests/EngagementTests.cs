@@ -13,13 +13,6 @@ public class EngagementTests
         return app.Mira.canvasManager.mainViews.GetComponentInChildren<T>().transform.Find(name).gameObject.activeSelf;
     }
 
-    private static void OpenLesson(App app, int course, int lesson)
-    {
-        PlaygroundManager playground = app.Mira.playgroundManager;
-        playground.LoadMap("GuitarStudyMap", () => playground.LoadCourse(course, () => playground.SetCurrentLesson("GuitarStudyMap", course, lesson)));
-        app.Do("wait 3");
-    }
-
     // A practice-island lesson played to its score screen and its card shared finishes the share quest.
     // (A practice can't finish 勤学苦练 here: no mic-scored hit lands, NoteBall has no string rings.)
     [Fact]
@@ -183,11 +176,9 @@ public class EngagementTests
     [Fact]
     public void TheSurveyReplacesItsLessonOnceAndIsFlaggedOnTheServer()
     {
-        using (App app = App.ByPhone())
+        using (App app = App.ByPhone(u => { u.Passed.UnionWith(new[] { "g-video-1", "g-practice-1", "g-game-1", "g-practice-2", "g-game-2" }); u.EnabledCourses.Add("g-course-study-1"); }))
         {
-            OpenLesson(app, 1, 2);
-            app.Mira.playgroundManager.LoadLesson();
-            app.Do("wait 2");
+            app.Do("click MyPlanButton", "wait 3", "click StudyPlanPanel/entryItem/button", "wait 5", "click lesson2/entryItem", "wait 2");
             Assert.Contains("/OnCancelQuesButton [button]", app.Screen());
             Assert.Equal("true", app.Me.Flags["is20180501Survey"]);
 
