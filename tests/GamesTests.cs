@@ -1,10 +1,10 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
 
-// The mini games (J38-J41) and the chord trainer (J42) are not tested: their rounds and chord shapes are prefab and
-// bundle content that the stand-ins do not hold.
+// The mini games (J38-J41) are not tested: their rounds and answers are prefab content that the stand-ins do not hold.
 public class GamesTests
 {
     // J44: the settings show whether the latency is measured; the detect button (wired in the panel's prefab) starts the
@@ -20,8 +20,7 @@ public class GamesTests
                 app.Do("click button_setting", "wait 1");
                 Assert.Contains("SettingPanel/detectionDescribeText: 未检测", app.Screen());
                 // The detect button, wired in the panel's prefab.
-                app.Mira.canvasManager.mainViews.GetComponentInChildren<SettingPanel>().StartDetect();
-                app.Do("wait 3");
+                app.Do("click StartDetect", "wait 3");
                 Assert.Contains("SettingPanel/detectionDescribeText: 已检测", app.Screen());
             }
         }
@@ -50,6 +49,34 @@ public class GamesTests
             JsonObject end = app.Server.State.Logs.Last(l => (string)l["path"] == "duration/tunerPageDuration");
             Assert.Equal((string)start["logId"], (string)end["arg_logId"]);
             Assert.Equal("false", (string)end["arg_flag"]);
+        }
+    }
+
+    // J42: a learner on the plan's third day opens the chord trainer; the microphone file sounds C and G in turn but
+    // never Am, so C and G score 100 each, and Am, skipped once its timer has run out, costs 10 (one skip of three chords
+    // is past the 30 % mark): (100 + 100 - 10) / 3 = 63.
+    [Fact]
+    public void ChordTrainerScoresTheChordsHeardAndASkippedOne()
+    {
+        string mic = Path.GetTempFileName();
+        File.WriteAllText(mic, "2 64 2\n2 60 2\n2 55 2\n2 52 2\n2 48 2\n4 67 2\n4 59 2\n4 55 2\n4 50 2\n4 47 2\n4 43 2\n");
+        Environment.SetEnvironmentVariable("MIRA_MIC_FILE", mic);
+        try
+        {
+            string[] passed = { "g-video-1", "g-practice-1", "g-game-1", "g-practice-2", "g-game-2", "g-video-2", "g-practice-3" };
+            using (App app = App.ByPhone(u => { u.Passed.UnionWith(passed); u.EnabledCourses.UnionWith(new[] { "g-course-study-1", "g-course-study-2" }); }))
+            {
+                app.Do("click MyPlanButton", "wait 3", "click StudyPlanPanel/entryItem/button", "wait 5", "click lesson1/entryItem", "wait 8");
+                Assert.Contains("_chordNameTxt: Am", app.Screen());
+                app.Do("wait 70", "click _skipBtn", "wait 3");
+                Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.ScorePanel));
+                Assert.Equal(0.63, app.Me.BestScores["g-game-21"], 2);
+            }
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("MIRA_MIC_FILE", null);
+            File.Delete(mic);
         }
     }
 

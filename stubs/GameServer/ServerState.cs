@@ -137,7 +137,10 @@ namespace GameServerStandIn
                 u.Avatar = avatar ?? "";
                 u.Province = province ?? "";
                 u.Sex = sex ?? "";
-                // A returning account of the seed data keeps the guides it went through, and the friends it referred with their cash.
+                // A returning account of the seed data keeps the guides it went through, the lessons it passed and the courses
+                // they opened, and the friends it referred with their cash.
+                u.Passed.UnionWith(Seed["returningUsers"]?[loginKey]?["passed"]?.AsArray().Select(x => (string)x) ?? new string[0]);
+                u.EnabledCourses.UnionWith(Seed["returningUsers"]?[loginKey]?["enabledCourses"]?.AsArray().Select(x => (string)x) ?? new string[0]);
                 u.ReferralCount = (int?)Seed["returningUsers"]?[loginKey]?["referralCount"] ?? 0;
                 u.CashWaiting = (int?)Seed["returningUsers"]?[loginKey]?["amountInWaiting"] ?? 0;
                 foreach (JsonNode step in Seed["returningUsers"]?[loginKey]?["navigationProgress"]?.AsArray() ?? new JsonArray())

@@ -1,7 +1,8 @@
-// Stand-in for UnityEngine's Resources, AssetBundle, AssetBundleManifest and TextAsset (the engine is not rebuilt): files under dataPath/Resources load as text or blank images; a script name loads as a prefab carrying that script; bundle files are placeholders that hold one such prefab.
+// Stand-in for UnityEngine's Resources, AssetBundle, AssetBundleManifest and TextAsset (the engine is not rebuilt): files under dataPath/Resources load as text or blank images; a script name loads as a prefab carrying that script; bundle files are placeholders that hold one such prefab and the text assets written in them.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 
 namespace UnityEngine
@@ -218,7 +219,9 @@ namespace UnityEngine
                 }
                 return Resources.Cast(prefab, type);
             }
-            Object asset = type.IsAbstract ? null : Prefabs.Blank(type);
+            // A placeholder's further lines "NAME TEXT" are the text assets that the bundle holds.
+            string line = type == typeof(TextAsset) ? File.ReadLines(file).Skip(1).FirstOrDefault(l => l.StartsWith(asked + " ")) : null;
+            Object asset = line != null ? new TextAsset(line.Substring(asked.Length + 1)) : type.IsAbstract ? null : Prefabs.Blank(type);
             if (asset != null)
             {
                 asset.name = asked;
