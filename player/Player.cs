@@ -118,12 +118,14 @@ public static class Player
                 EngineLoop.Frame();
                 break;
             case "type":
-                InputField field = parts.Length > 2 ? UiDriver.FindActive<InputField>(parts[1]) : null;
+                // No TEXT types an empty field.
+                string text = parts.Length > 2 ? parts[2] : "";
+                InputField field = parts.Length > 1 ? UiDriver.FindActive<InputField>(parts[1]) : null;
                 // A Text that a script reads as typed input is the text component of the prefab's InputField.
-                Text typed = field == null && parts.Length > 2 ? UiDriver.FindActive<Text>(parts[1]) : null;
+                Text typed = field == null && parts.Length > 1 ? UiDriver.FindActive<Text>(parts[1]) : null;
                 if (typed != null)
                 {
-                    typed.text = parts[2];
+                    typed.text = text;
                 }
                 else if (field == null)
                 {
@@ -132,7 +134,7 @@ public static class Player
                 }
                 else
                 {
-                    UiDriver.Type(field, parts[2]);
+                    UiDriver.Type(field, text);
                 }
                 EngineLoop.Frame();
                 break;

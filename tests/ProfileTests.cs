@@ -3,8 +3,6 @@ using System.IO;
 using System.Linq;
 using GameServerStandIn;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.UI;
 using Xunit;
 
 public class ProfileTests
@@ -67,9 +65,7 @@ public class ProfileTests
     {
         using (App app = OnProfile())
         {
-            app.Do("click _ChangeNameButton");
-            UiDriver.Type(UiDriver.FindActive<InputField>("_ChangeNameInput"), "");
-            app.Do("wait 3");
+            app.Do("click _ChangeNameButton", "type _ChangeNameInput", "wait 3");
             Assert.Contains("ProfilePanel/_ChangeNameInput [input]", app.Screen());
             Assert.Equal(0, app.Me.NicknameChanges);
 

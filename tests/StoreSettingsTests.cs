@@ -130,13 +130,11 @@ public class StoreSettingsTests
     {
         using (App app = App.SignedIn())
         {
-            app.Do("click button_setting", "wait 2", "click Exchange", "click StartExchange", "wait 1");
-            Assert.Contains("faildResultText: 兑换码输入有误或已失效", app.Screen());
-            app.Do("type inputText MILU100", "click StartExchange", "wait 1");
+            app.Do("click button_setting", "wait 2", "click Exchange", "type inputText MILU100", "click StartExchange", "wait 1");
             Assert.Contains("successResultText: 获得100个拨片币", app.Screen());
             Assert.Equal(130, app.Mira.userManager.me.pickCoin);
 
-            foreach (string code in new[] { "MILU100", "NOPE" })
+            foreach (string code in new[] { "MILU100", "", "NOPE" })
             {
                 app.Do("type inputText " + code, "click StartExchange", "wait 1");
                 Assert.Contains("faildResultText: 兑换码输入有误或已失效", app.Screen());
