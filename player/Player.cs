@@ -127,14 +127,14 @@ public static class Player
                 {
                     typed.text = text;
                 }
-                else if (field == null)
+                else if (field != null)
                 {
-                    output.WriteLine("no active input field named " + (parts.Length > 1 ? parts[1] : ""));
-                    break;
+                    UiDriver.Type(field, text);
                 }
                 else
                 {
-                    UiDriver.Type(field, text);
+                    output.WriteLine("no active input field named " + (parts.Length > 1 ? parts[1] : ""));
+                    break;
                 }
                 EngineLoop.Frame();
                 break;

@@ -139,11 +139,12 @@ namespace GameServerStandIn
                 u.Sex = sex ?? "";
                 // A returning account of the seed data keeps the guides it went through, the lessons it passed and the courses
                 // they opened, and the friends it referred with their cash.
-                u.Passed.UnionWith(Seed["returningUsers"]?[loginKey]?["passed"]?.AsArray().Select(x => (string)x) ?? new string[0]);
-                u.EnabledCourses.UnionWith(Seed["returningUsers"]?[loginKey]?["enabledCourses"]?.AsArray().Select(x => (string)x) ?? new string[0]);
-                u.ReferralCount = (int?)Seed["returningUsers"]?[loginKey]?["referralCount"] ?? 0;
-                u.CashWaiting = (int?)Seed["returningUsers"]?[loginKey]?["amountInWaiting"] ?? 0;
-                foreach (JsonNode step in Seed["returningUsers"]?[loginKey]?["navigationProgress"]?.AsArray() ?? new JsonArray())
+                JsonNode returning = Seed["returningUsers"]?[loginKey];
+                u.Passed.UnionWith(returning?["passed"]?.AsArray().Select(x => (string)x) ?? new string[0]);
+                u.EnabledCourses.UnionWith(returning?["enabledCourses"]?.AsArray().Select(x => (string)x) ?? new string[0]);
+                u.ReferralCount = (int?)returning?["referralCount"] ?? 0;
+                u.CashWaiting = (int?)returning?["amountInWaiting"] ?? 0;
+                foreach (JsonNode step in returning?["navigationProgress"]?.AsArray() ?? new JsonArray())
                 {
                     u.NavigationProgress.Add((string)step);
                 }

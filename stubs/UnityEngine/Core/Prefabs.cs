@@ -365,7 +365,7 @@ namespace UnityEngine
                 List<string> compared = new List<string>(), looked = new List<string>();
                 for (int i = 0; il != null && i + 9 < il.Length; i++)
                 {
-                    MethodBase callee = il[i] == 0x72 ? Called(m.Module, il, i + 5) : null;
+                    MethodBase callee = il[i] == 0x72 && il[i + 4] == 0x70 ? Called(m.Module, il, i + 5) : null;
                     if (callee?.Name == "op_Equality")
                     {
                         compared.Add(m.Module.ResolveString(BitConverter.ToInt32(il, i + 1)));
@@ -396,7 +396,7 @@ namespace UnityEngine
             string path = null;
             for (int i = 0; il != null && i + 15 < il.Length; i++)
             {
-                if (il[i] == 0x72 && Called(m.Module, il, i + 5)?.Name == "Find")
+                if (il[i] == 0x72 && il[i + 4] == 0x70 && Called(m.Module, il, i + 5)?.Name == "Find")
                 {
                     path = m.Module.ResolveString(BitConverter.ToInt32(il, i + 1));
                 }
