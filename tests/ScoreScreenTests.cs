@@ -174,6 +174,27 @@ public class ScoreScreenTests
         }
     }
 
+    // J31: a phone over 60 % volume is warned when the song starts; the warning's button plays the song.
+    [Fact]
+    public void LoudPhoneIsWarnedBeforeTheSongPlays()
+    {
+        System.Environment.SetEnvironmentVariable("MIRA_VOLUME_PERCENT", "80");
+        try
+        {
+            using (App app = PlayingIslandLesson())
+            {
+                Assert.Contains("_Message: 监测到当前音量超过60 %", app.Screen());
+                app.Do("click messagebox(Clone)/_MainRect/_Button1", "wait 1");
+                Assert.DoesNotContain("监测到当前音量", app.Screen());
+                Assert.Equal("Playing", Pm(app));
+            }
+        }
+        finally
+        {
+            System.Environment.SetEnvironmentVariable("MIRA_VOLUME_PERCENT", null);
+        }
+    }
+
     // J31: in the study map's first courses the help button holds the song under the help panel until it closes.
     [Fact]
     public void HelpPanelHoldsTheSongUntilClosed()

@@ -1,4 +1,4 @@
-// Stand-in for the Java class com.zenvarel.milulib.Utils: channel, common parameters, notification type, audio buffer and latency from settings (MIRA_* environment variables); photo picking and the latency activity answer by UnitySendMessage.
+// Stand-in for the Java class com.zenvarel.milulib.Utils: channel, common parameters, notification type, audio buffer, volume and latency from settings (MIRA_* environment variables); photo picking and the latency activity answer by UnitySendMessage.
 using System.IO;
 
 namespace JavaStandIns
@@ -30,7 +30,8 @@ namespace JavaStandIns
                 case "isLatencyMeasure":
                     return latency != -1;
                 case "alertVolumeDialog":
-                    return false;
+                    // The media volume in percent (MIRA_VOLUME_PERCENT); the Java side alerts over 60.
+                    return int.Parse(Setting("MIRA_VOLUME_PERCENT", "50")) > 60;
                 case "toLatencyActivity":
                     // MIRA_LATENCY_MS=-1 means "not measured yet"; measuring then finds 120 ms.
                     File.WriteAllText(MeasuredFile, (latency == -1 ? 120 : latency).ToString());
