@@ -138,6 +138,16 @@ public static class Player
                 }
                 EngineLoop.Frame();
                 break;
+            case "slide":
+                Slider slider = parts.Length > 2 ? UiDriver.FindActive<Slider>(parts[1]) : null;
+                if (slider == null || !float.TryParse(parts[2], NumberStyles.Float, CultureInfo.InvariantCulture, out float to))
+                {
+                    output.WriteLine("no active slider named " + (parts.Length > 1 ? parts[1] : ""));
+                    break;
+                }
+                UiDriver.Slide(slider, to);
+                EngineLoop.Frame();
+                break;
             case "key":
                 if (parts.Length < 2 || !Enum.TryParse(parts[1], true, out KeyCode key))
                 {

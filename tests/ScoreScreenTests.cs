@@ -1,8 +1,6 @@
 using System.Linq;
 using GameServerStandIn;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -124,16 +122,9 @@ public class ScoreScreenTests
             PracticeManager pm = PracticeManager.getInstance();
             Assert.Equal(ModelType.Practice, pm.ModelType);
             Assert.Contains("_VariableSpeed/_SpeedSlider/_bg/_bpmValue: 80", app.Screen());
-            // The right loop handle dragged to the middle of the song: the loop ends there.
-            Slider right = GameObject.Find("_RightSlider").GetComponent<Slider>();
-            EventTrigger trigger = right.GetComponent<EventTrigger>();
-            trigger.OnPointerDown(new PointerEventData(EventSystem.current));
-            right.value = 0.5f;
-            trigger.OnPointerUp(new PointerEventData(EventSystem.current));
-            VariableSpeed speed = Object.FindObjectOfType<VariableSpeed>();
-            speed.OnPointerDown();
-            GameObject.Find("_SpeedSlider").GetComponent<Slider>().value = 0.5f;
-            speed.OnpointerUp();
+            // The right loop handle slid to the middle of the song: the loop ends there. The speed slider's press and
+            // release handlers are wired in the prefab.
+            app.Do("slide _RightSlider 0.5", "click _VariableSpeed/OnPointerDown", "slide _SpeedSlider 0.5", "click _VariableSpeed/OnpointerUp");
             Assert.Equal(0.75f, pm.vriableSpeed);
             app.Do("wait 9");
             Assert.InRange(pm.GetReferenceTime(), 0f, pm.songLengthInSeconds / 2 + 0.5f);

@@ -45,6 +45,14 @@ namespace UnityEngine.EventSystems
             }
         }
 
+        // A finger put on the slider, moved until it reads value, and lifted.
+        public static void Slide(Slider slider, float value)
+        {
+            PointerEventData data = Press(slider.gameObject);
+            slider.value = value;
+            Release(slider.gameObject, data, false);
+        }
+
         // A tap on the field, then the text typed and the edit ended; a read-only or non-interactable field takes no text.
         public static bool Type(InputField field, string text)
         {
@@ -106,6 +114,10 @@ namespace UnityEngine.EventSystems
                     else if (c is InputField)
                     {
                         lines.Add(path + " [input]");
+                    }
+                    else if (c is Slider slider)
+                    {
+                        lines.Add(path + " [slider " + slider.value.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) + "]");
                     }
                 }
             });
