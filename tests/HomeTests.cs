@@ -163,15 +163,14 @@ public class HomeTests
         }
     }
 
-    // J18: a locked study course loaded from the map opens the spoiler card with its preview.
+    // J18: a locked study course opens the spoiler card with its preview; here the plan's second day goes to the second
+    // course before the map has opened it.
     [Fact]
     public void LockedStudyCourseOpensTheSpoiler()
     {
-        using (App app = App.SignedIn())
+        using (App app = App.ByPhone(u => u.Passed.UnionWith(new[] { "g-video-1", "g-practice-1", "g-game-1" })))
         {
-            PlaygroundManager pm = app.Mira.playgroundManager;
-            pm.LoadMap("GuitarStudyMap", () => pm.LoadCourse(1));
-            app.Do("wait 5");
+            app.Do("click MyPlanButton", "wait 3", "click StudyPlanPanel/entryItem/button", "wait 5");
             Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.SpoilerPanel));
             Assert.Contains("TitleText: 第二课", app.Screen());
         }

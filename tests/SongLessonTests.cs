@@ -9,14 +9,13 @@ using Xunit;
 /// </summary>
 public class SongLessonTests
 {
-    // The lesson list of a study course calls these for the lesson item touched (the map and course
-    // panels are other jobs): the first course's practice, guitar.
+    // The first course's practice, guitar, opened from the study plan by a learner who watched the video before it and
+    // bought it.
     internal static App OpenPractice(string micFile)
     {
         Environment.SetEnvironmentVariable("MIRA_MIC_FILE", micFile ?? "");
-        App app = App.SignedIn();
-        PlaygroundManager pm = app.Mira.playgroundManager;
-        pm.LoadMap("GuitarStudyMap", () => pm.LoadCourse(0, () => { pm.SetCurrentLesson("GuitarStudyMap", 0, 1); pm.LoadLesson(); }));
+        App app = App.ByPhone(u => { u.Passed.Add("g-video-1"); u.Purchased.Add("g-practice-1"); });
+        app.Do("click MyPlanButton", "wait 3", "click StudyPlanPanel/entryItem/button", "wait 5", "click lesson1/entryItem");
         // The first lesson shows the new-movie card, then the guide asks whether to tune first.
         app.Do("wait 5", "click NewMoviePanel(Clone)/_CloseButton", "wait 2", "click _MainRect/_Button0");
         return app;
@@ -29,10 +28,10 @@ public class SongLessonTests
         {
             Assert.Contains("_SongName: C大调音阶", app.Screen());
             app.Do("wait 12");
-            Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.ScorePanel));
-            GameServerStandIn.User user = app.Server.State.UserById(app.Mira.userManager.me.id);
-            Assert.Equal(1, user.PracticeTimes["g-practice-1"]);
-            Assert.False(user.BestScores.ContainsKey("g-practice-1"));
+            // Under the share card that the campaign of this lesson opens.
+            Assert.True(app.Mira.canvasManager.Contains(MiraPanel.ScorePanel));
+            Assert.Equal(1, app.Me.PracticeTimes["g-practice-1"]);
+            Assert.False(app.Me.BestScores.ContainsKey("g-practice-1"));
         }
     }
 }
