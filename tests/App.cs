@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -81,6 +82,12 @@ public sealed class App : IDisposable
         return app;
     }
 
+    /// <summary>From the top panel through the study plan's "go" button to the course of today's lesson.</summary>
+    public void ToTodaysCourse()
+    {
+        Do("click MyPlanButton", "wait 3", "click StudyPlanPanel/entryItem/button", "wait 5");
+    }
+
     /// <summary>The signed-in user as the server holds it.</summary>
     public User Me => Server.State.UserById(Mira.userManager.me.id);
 
@@ -155,6 +162,29 @@ public sealed class App : IDisposable
         foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
         {
             File.Copy(file, file.Replace(from, to));
+        }
+    }
+}
+
+// Sets environment variables for one test and puts the old values back.
+public sealed class Env : IDisposable
+{
+    private readonly Dictionary<string, string> old = new Dictionary<string, string>();
+
+    public Env(params string[] pairs)
+    {
+        for (int i = 0; i < pairs.Length; i += 2)
+        {
+            old[pairs[i]] = Environment.GetEnvironmentVariable(pairs[i]);
+            Environment.SetEnvironmentVariable(pairs[i], pairs[i + 1]);
+        }
+    }
+
+    public void Dispose()
+    {
+        foreach (KeyValuePair<string, string> kv in old)
+        {
+            Environment.SetEnvironmentVariable(kv.Key, kv.Value);
         }
     }
 }

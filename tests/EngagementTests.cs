@@ -161,7 +161,8 @@ public class EngagementTests
     {
         using (App app = App.ByPhone())
         {
-            app.Do("click MyPlanButton", "wait 3", "click StudyPlanPanel/entryItem/button", "wait 5", "click lesson0/entryItem", "wait 5",
+            app.ToTodaysCourse();
+            app.Do("click lesson0/entryItem", "wait 5",
                 "click lesson1/entryItem", "wait 2", "click lesson1/entryItem", "wait 5", "click NewMoviePanel(Clone)/_CloseButton", "wait 2",
                 "click _MainRect/_Button0", "wait 16");
             Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.SharePanel));
@@ -178,7 +179,8 @@ public class EngagementTests
     {
         using (App app = App.ByPhone(u => { u.Passed.UnionWith(new[] { "g-video-1", "g-practice-1", "g-game-1", "g-practice-2", "g-game-2" }); u.EnabledCourses.Add("g-course-study-1"); }))
         {
-            app.Do("click MyPlanButton", "wait 3", "click StudyPlanPanel/entryItem/button", "wait 5", "click lesson2/entryItem", "wait 2");
+            app.ToTodaysCourse();
+            app.Do("click lesson2/entryItem", "wait 2");
             Assert.Contains("/OnCancelQuesButton [button]", app.Screen());
             Assert.Equal("true", app.Me.Flags["is20180501Survey"]);
 

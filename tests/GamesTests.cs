@@ -12,21 +12,14 @@ public class GamesTests
     [Fact]
     public void LatencyCalibrationFromTheSettingsMarksTheLatencyMeasured()
     {
-        Environment.SetEnvironmentVariable("MIRA_LATENCY_MS", "-1");
-        try
+        using (new Env("MIRA_LATENCY_MS", "-1"))
+        using (App app = App.SignedIn())
         {
-            using (App app = App.SignedIn())
-            {
-                app.Do("click button_setting", "wait 1");
-                Assert.Contains("SettingPanel/detectionDescribeText: 未检测", app.Screen());
-                // The detect button, wired in the panel's prefab.
-                app.Do("click StartDetect", "wait 3");
-                Assert.Contains("SettingPanel/detectionDescribeText: 已检测", app.Screen());
-            }
-        }
-        finally
-        {
-            Environment.SetEnvironmentVariable("MIRA_LATENCY_MS", null);
+            app.Do("click button_setting", "wait 1");
+            Assert.Contains("SettingPanel/detectionDescribeText: 未检测", app.Screen());
+            // The detect button, wired in the panel's prefab.
+            app.Do("click StartDetect", "wait 3");
+            Assert.Contains("SettingPanel/detectionDescribeText: 已检测", app.Screen());
         }
     }
 
@@ -60,24 +53,18 @@ public class GamesTests
     {
         string mic = Path.GetTempFileName();
         File.WriteAllText(mic, "2 64 2\n2 60 2\n2 55 2\n2 52 2\n2 48 2\n4 67 2\n4 59 2\n4 55 2\n4 50 2\n4 47 2\n4 43 2\n");
-        Environment.SetEnvironmentVariable("MIRA_MIC_FILE", mic);
-        try
+        string[] passed = { "g-video-1", "g-practice-1", "g-game-1", "g-practice-2", "g-game-2", "g-video-2", "g-practice-3" };
+        using (new Env("MIRA_MIC_FILE", mic))
+        using (App app = App.ByPhone(u => { u.Passed.UnionWith(passed); u.EnabledCourses.UnionWith(new[] { "g-course-study-1", "g-course-study-2" }); }))
         {
-            string[] passed = { "g-video-1", "g-practice-1", "g-game-1", "g-practice-2", "g-game-2", "g-video-2", "g-practice-3" };
-            using (App app = App.ByPhone(u => { u.Passed.UnionWith(passed); u.EnabledCourses.UnionWith(new[] { "g-course-study-1", "g-course-study-2" }); }))
-            {
-                app.Do("click MyPlanButton", "wait 3", "click StudyPlanPanel/entryItem/button", "wait 5", "click lesson1/entryItem", "wait 8");
-                Assert.Contains("_chordNameTxt: Am", app.Screen());
-                app.Do("wait 70", "click _skipBtn", "wait 3");
-                Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.ScorePanel));
-                Assert.Equal(0.63, app.Me.BestScores["g-game-21"], 2);
-            }
+            app.ToTodaysCourse();
+            app.Do("click lesson1/entryItem", "wait 8");
+            Assert.Contains("_chordNameTxt: Am", app.Screen());
+            app.Do("wait 70", "click _skipBtn", "wait 3");
+            Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.ScorePanel));
+            Assert.Equal(0.63, app.Me.BestScores["g-game-21"], 2);
         }
-        finally
-        {
-            Environment.SetEnvironmentVariable("MIRA_MIC_FILE", null);
-            File.Delete(mic);
-        }
+        File.Delete(mic);
     }
 
     // The chord trainer's count per string: three hits in a row start a string, each later hit adds 2 (12 is a full

@@ -96,7 +96,8 @@ public class HomeTests
     {
         using (App app = App.SignedIn())
         {
-            app.Do("click MyPlanButton", "wait 3", "click StudyPlanPanel/entryItem/button", "wait 5", "click lesson0/entryItem", "wait 5");
+            app.ToTodaysCourse();
+            app.Do("click lesson0/entryItem", "wait 5");
             Assert.Contains("g-video-1", app.Me.Passed);
             Assert.Equal(LessonType.Video, app.Mira.playgroundManager.GetLessonData().type);
         }
@@ -108,7 +109,8 @@ public class HomeTests
     {
         using (App app = App.ByPhone(u => u.Passed.Add("g-video-1")))
         {
-            app.Do("click MyPlanButton", "wait 3", "click StudyPlanPanel/entryItem/button", "wait 5", "click lesson1/entryItem", "wait 2", "click lesson1/entryItem", "wait 3");
+            app.ToTodaysCourse();
+            app.Do("click lesson1/entryItem", "wait 2", "click lesson1/entryItem", "wait 3");
             Assert.Equal(20, app.Me.PickCoin);
             Assert.Contains("g-practice-1", app.Me.Purchased);
             Assert.Equal(20, app.Mira.userManager.me.pickCoin);
@@ -121,14 +123,16 @@ public class HomeTests
     {
         using (App app = App.ByPhone(u => { u.Passed.Add("g-video-1"); u.PickCoin = 5; }))
         {
-            app.Do("click MyPlanButton", "wait 3", "click StudyPlanPanel/entryItem/button", "wait 5", "click lesson1/entryItem", "wait 2", "click lesson1/entryItem", "wait 2");
+            app.ToTodaysCourse();
+            app.Do("click lesson1/entryItem", "wait 2", "click lesson1/entryItem", "wait 2");
             Assert.Contains("_MainRect/_Message: 拨片币不够啦..", app.Screen());
             Assert.Equal(5, app.Me.PickCoin);
             Assert.Empty(app.Me.Purchased);
         }
         using (App app = App.SignedIn())
         {
-            app.Do("click MyPlanButton", "wait 3", "click StudyPlanPanel/entryItem/button", "wait 5", "click lesson1/entryItem", "wait 2", "click lesson1/entryItem", "wait 1");
+            app.ToTodaysCourse();
+            app.Do("click lesson1/entryItem", "wait 2", "click lesson1/entryItem", "wait 1");
             Assert.Contains("_Message: 游客登录不支持该操作，请以其它方式登录", app.Screen());
             Assert.Empty(app.Me.Purchased);
         }
@@ -170,7 +174,7 @@ public class HomeTests
     {
         using (App app = App.ByPhone(u => u.Passed.UnionWith(new[] { "g-video-1", "g-practice-1", "g-game-1" })))
         {
-            app.Do("click MyPlanButton", "wait 3", "click StudyPlanPanel/entryItem/button", "wait 5");
+            app.ToTodaysCourse();
             Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.SpoilerPanel));
             Assert.Contains("TitleText: 第二课", app.Screen());
         }

@@ -169,20 +169,13 @@ public class ScoreScreenTests
     [Fact]
     public void LoudPhoneIsWarnedBeforeTheSongPlays()
     {
-        System.Environment.SetEnvironmentVariable("MIRA_VOLUME_PERCENT", "80");
-        try
+        using (new Env("MIRA_VOLUME_PERCENT", "80"))
+        using (App app = PlayingIslandLesson())
         {
-            using (App app = PlayingIslandLesson())
-            {
-                Assert.Contains("_Message: 监测到当前音量超过60 %", app.Screen());
-                app.Do("click messagebox(Clone)/_MainRect/_Button1", "wait 1");
-                Assert.DoesNotContain("监测到当前音量", app.Screen());
-                Assert.Equal("Playing", Pm(app));
-            }
-        }
-        finally
-        {
-            System.Environment.SetEnvironmentVariable("MIRA_VOLUME_PERCENT", null);
+            Assert.Contains("_Message: 监测到当前音量超过60 %", app.Screen());
+            app.Do("click messagebox(Clone)/_MainRect/_Button1", "wait 1");
+            Assert.DoesNotContain("监测到当前音量", app.Screen());
+            Assert.Equal("Playing", Pm(app));
         }
     }
 

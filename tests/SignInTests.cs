@@ -354,27 +354,4 @@ public class SignInTests
         Assert.Contains("avatarwidget/Main/UserName: " + nickname, screen);
         Assert.Contains("TopPanel/pickcoinwidget: " + app.Server.State.Seed["initialPickCoin"], screen);
     }
-
-    // Sets environment variables for one test and puts the old values back.
-    private sealed class Env : IDisposable
-    {
-        private readonly Dictionary<string, string> old = new Dictionary<string, string>();
-
-        public Env(params string[] pairs)
-        {
-            for (int i = 0; i < pairs.Length; i += 2)
-            {
-                old[pairs[i]] = Environment.GetEnvironmentVariable(pairs[i]);
-                Environment.SetEnvironmentVariable(pairs[i], pairs[i + 1]);
-            }
-        }
-
-        public void Dispose()
-        {
-            foreach (KeyValuePair<string, string> kv in old)
-            {
-                Environment.SetEnvironmentVariable(kv.Key, kv.Value);
-            }
-        }
-    }
 }

@@ -15,9 +15,9 @@ public class SongLessonTests
     {
         Environment.SetEnvironmentVariable("MIRA_MIC_FILE", micFile ?? "");
         App app = App.ByPhone(u => { u.Passed.Add("g-video-1"); u.Purchased.Add("g-practice-1"); });
-        app.Do("click MyPlanButton", "wait 3", "click StudyPlanPanel/entryItem/button", "wait 5", "click lesson1/entryItem");
+        app.ToTodaysCourse();
         // The first lesson shows the new-movie card, then the guide asks whether to tune first.
-        app.Do("wait 5", "click NewMoviePanel(Clone)/_CloseButton", "wait 2", "click _MainRect/_Button0");
+        app.Do("click lesson1/entryItem", "wait 5", "click NewMoviePanel(Clone)/_CloseButton", "wait 2", "click _MainRect/_Button0");
         return app;
     }
 

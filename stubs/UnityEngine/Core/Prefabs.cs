@@ -348,7 +348,13 @@ namespace UnityEngine
             {
                 Component made = go.AddComponent(script);
                 AddHandlerButtons(made);
-                AddMatchedChildren(made);
+                const BindingFlags own = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+                foreach (MethodInfo m in script.GetMethods(own))
+                {
+                    byte[] il = m.GetMethodBody()?.GetILAsByteArray();
+                    AddMatchedChildren(made, m, il);
+                    AddListedChildren(made, m, il);
+                }
             }
             return go;
         }
@@ -356,30 +362,24 @@ namespace UnityEngine
         // A script that picks its widgets out of its children by name (child.name == "...", or a switch on it, or a
         // method of its own that looks a child up by name, as getChild("_up")) finds them: the prefab held a child of
         // each name that a method reading names compares with or is given.
-        private static void AddMatchedChildren(Component script)
+        private static void AddMatchedChildren(Component script, MethodInfo m, byte[] il)
         {
-            const BindingFlags own = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-            foreach (MethodInfo m in script.GetType().GetMethods(own))
+            List<string> compared = new List<string>(), looked = new List<string>();
+            for (int i = 0; il != null && i + 9 < il.Length; i++)
             {
-                byte[] il = m.GetMethodBody()?.GetILAsByteArray();
-                List<string> compared = new List<string>(), looked = new List<string>();
-                for (int i = 0; il != null && i + 9 < il.Length; i++)
+                MethodBase callee = il[i] == 0x72 && il[i + 4] == 0x70 ? Called(m.Module, il, i + 5) : null;
+                if (callee?.Name == "op_Equality")
                 {
-                    MethodBase callee = il[i] == 0x72 && il[i + 4] == 0x70 ? Called(m.Module, il, i + 5) : null;
-                    if (callee?.Name == "op_Equality")
-                    {
-                        compared.Add(m.Module.ResolveString(BitConverter.ToInt32(il, i + 1)));
-                    }
-                    else if (callee != null && callee.Module == m.Module && ReadsNames(callee) && callee.GetParameters().Length == 1)
-                    {
-                        looked.Add(m.Module.ResolveString(BitConverter.ToInt32(il, i + 1)));
-                    }
+                    compared.Add(m.Module.ResolveString(BitConverter.ToInt32(il, i + 1)));
                 }
-                foreach (string name in ReadsNames(m) ? compared.Concat(looked) : looked)
+                else if (callee != null && callee.Module == m.Module && ReadsNames(callee) && callee.GetParameters().Length == 1)
                 {
-                    script.transform.Find(name);
+                    looked.Add(m.Module.ResolveString(BitConverter.ToInt32(il, i + 1)));
                 }
-                AddListedChildren(script, m, il);
+            }
+            foreach (string name in ReadsNames(m) ? compared.Concat(looked) : looked)
+            {
+                script.transform.Find(name);
             }
         }
 
