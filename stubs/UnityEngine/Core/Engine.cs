@@ -211,7 +211,7 @@ namespace UnityEngine
             {
                 return false;
             }
-            bool any = false;
+            bool any = go.facts != null && !withArg && PrefabFacts.Apply(go, name);
             foreach (Component c in go.components.ToArray())
             {
                 MethodInfo m = c && !(c is Transform) ? FindMethod(c.GetType(), name, withArg) : null;

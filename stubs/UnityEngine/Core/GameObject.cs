@@ -16,6 +16,8 @@ namespace UnityEngine
         internal bool template;
         // The root of a prefab that a bundle or Resources made for a script, and of its instances.
         internal bool prefabRoot;
+        // A prefab root's fact lines (PrefabFacts), which its instances keep for the messages they receive.
+        internal string[] facts;
         internal bool keepOnLoad;
         private bool active = true;
         private readonly Transform t;

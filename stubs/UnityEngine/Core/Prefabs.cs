@@ -516,6 +516,7 @@ namespace UnityEngine
                 GameObject root = CloneTree(src, map);
                 root.name = src.name + "(Clone)";
                 root.prefabRoot = src.prefabRoot;
+                root.facts = src.facts;
                 foreach (KeyValuePair<Object, Object> pair in map)
                 {
                     if (pair.Key is Component from && !(from is Transform))

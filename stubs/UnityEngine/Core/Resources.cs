@@ -215,6 +215,8 @@ namespace UnityEngine
                 if (!prefabs.TryGetValue(asked, out GameObject prefab))
                 {
                     prefab = Prefabs.Template(asked, Prefabs.ScriptType(asked) ?? Prefabs.ScriptType(Path.GetFileName(file)));
+                    prefab.facts = File.ReadLines(file).Skip(1).ToArray();
+                    PrefabFacts.Apply(prefab, null);
                     prefabs[asked] = prefab;
                 }
                 return Resources.Cast(prefab, type);

@@ -1,6 +1,7 @@
-// Stand-in for UnityEngine.Events (UnityAction, UnityEventBase, UnityEvent, UnityEvent<T0>): runtime listeners, and the persistent calls a prefab holds (a target and a method name).
+// Stand-in for UnityEngine.Events (UnityAction, UnityEventBase, UnityEvent, UnityEvent<T0>): runtime listeners, and the persistent calls a prefab holds (a target, a method name and its argument).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine.Events
@@ -20,6 +21,7 @@ namespace UnityEngine.Events
         {
             public Object target;
             public string methodName;
+            public string argument;
         }
 
         public void RemoveAllListeners()
@@ -27,9 +29,9 @@ namespace UnityEngine.Events
             listeners.Clear();
         }
 
-        internal void AddPersistentListener(Object target, string methodName)
+        internal void AddPersistentListener(Object target, string methodName, string argument = null)
         {
-            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName });
+            m_PersistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
         }
 
         // Persistent calls run after the runtime listeners are copied, and skip a destroyed target, as Unity's do.
@@ -39,7 +41,8 @@ namespace UnityEngine.Events
             {
                 if (call.target)
                 {
-                    call.target.GetType().GetMethod(call.methodName, BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null)?.Invoke(call.target, null);
+                    MethodInfo m = call.target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).FirstOrDefault(x => x.Name == call.methodName && x.GetParameters().Length == (call.argument == null ? 0 : 1));
+                    m?.Invoke(call.target, call.argument == null ? null : new[] { Convert.ChangeType(call.argument, m.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture) });
                 }
             }
         }
