@@ -56,12 +56,10 @@ public class GuitarHeadVC : MonoBehaviour
         Note note = null;
 
         float temp = 0, delta;
-        // temp == 0 marks that no delta has been recorded yet, so an exact match (delta 0) gets
-        // replaced by the next note checked.
         foreach (Note item in notes)
         {
             delta = Mathf.Abs(item.midiPitch - midiPitch);
-            if (delta < temp || temp == 0)
+            if (delta < temp || note == null)
             {
                 note = item;
                 temp = delta;

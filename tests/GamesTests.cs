@@ -23,26 +23,58 @@ public class GamesTests
         }
     }
 
-    // J43: opening the tuner from the home menu starts its page-duration log; leaving it ends that log, flagged false
-    // since no string was tuned.
+    // J43: the tuner from the home menu logs its page; a string sounded 30 cents sharp turns the needle up and says so,
+    // the same string held in tune is matched and its tuning time logged; the back button returns and ends the page log,
+    // flagged false since not every string was tuned.
     [Fact]
-    public void TunerPageLogsItsStartAndEnd()
+    public void TunerShowsHowFarOffAndMatchesAStringHeldInTune()
     {
+        string mic = Path.GetTempFileName();
+        File.WriteAllText(mic, "2 64.3 2\n5 64 3\n");
+        using (new Env("MIRA_MIC_FILE", mic))
         using (App app = App.SignedIn())
         {
-            app.Do("click Menu/button_tuner", "wait 2");
-            Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.TunerPanel));
+            app.Do("click Menu/button_tuner", "wait 3.5");
             JsonObject start = app.Server.State.Logs.Single(l => (string)l["path"] == "duration/tunerPageDuration");
             Assert.Equal("ZENVAREL_MIRAMUSIC_UNITY_NULL", (string)start["arg_flag"]);
+            Assert.Contains("TunerPanel/MatchView/MidiDifferenceText: 30.0", app.Screen());
+            Assert.Contains("TunerPanel/HintText: 音太高啦, 要拧松些旋钮哦", app.Screen());
+            Assert.Equal(30, app.Mira.canvasManager.mainViews.GetComponentInChildren<MatchVC>().targetAngle, 1);
 
-            // The back button, wired in the panel's prefab.
-            app.Mira.canvasManager.mainViews.GetComponentInChildren<TunerPanel>().OnBackButtonClick();
-            app.Do("wait 1");
+            app.Do("wait 5");
+            JsonObject tuned = app.Server.State.Logs.Single(l => (string)l["path"] == "duration/tunerSingleDuration");
+            Assert.Equal("1", (string)tuned["arg_index"]);
+            Assert.Equal("True", (string)tuned["arg_flag"]);
+
+            app.Do("click OnBackButtonClick", "wait 1");
             Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.TopPanel));
             JsonObject end = app.Server.State.Logs.Last(l => (string)l["path"] == "duration/tunerPageDuration");
             Assert.Equal((string)start["logId"], (string)end["arg_logId"]);
             Assert.Equal("false", (string)end["arg_flag"]);
         }
+        File.Delete(mic);
+    }
+
+    // J43 manual mode: with the second string picked, the first string sounded is called the wrong one and nothing is
+    // matched; the picked string sounded in tune is matched and logged as a manual tuning.
+    [Fact]
+    public void ManualTunerJudgesOnlyThePickedString()
+    {
+        string mic = Path.GetTempFileName();
+        File.WriteAllText(mic, "2 64 1.5\n4.5 59 3\n");
+        using (new Env("MIRA_MIC_FILE", mic))
+        using (App app = App.SignedIn())
+        {
+            app.Do("click Menu/button_tuner", "wait 1", "click Switch", "click Note2", "wait 2.5");
+            Assert.Contains("TunerPanel/HintText: 音雄，请确认一下拨动的弦是选中的弦", app.Screen());
+            Assert.DoesNotContain(app.Server.State.Logs, l => (string)l["path"] == "duration/tunerSingleDuration");
+
+            app.Do("wait 5");
+            JsonObject tuned = app.Server.State.Logs.Single(l => (string)l["path"] == "duration/tunerSingleDuration");
+            Assert.Equal("2", (string)tuned["arg_index"]);
+            Assert.Equal("False", (string)tuned["arg_flag"]);
+        }
+        File.Delete(mic);
     }
 
     // J42: a learner on the plan's third day opens the chord trainer; the microphone file sounds C and G in turn but

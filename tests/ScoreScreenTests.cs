@@ -80,6 +80,8 @@ public class ScoreScreenTests
             Assert.Contains("OwnRank/RankText: 未上榜", screen);
             Assert.Contains("Content/0/NickNameText: " + other.Nickname, screen);
             Assert.Contains("Content/0/ScoreText: 80.00", screen);
+            app.Do("click LeaderboardPanel/ReturnBack", "wait 1");
+            Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.ScorePanel));
         }
     }
 
@@ -150,6 +152,20 @@ public class ScoreScreenTests
             app.Do("click _BackBtn", "wait 3");
             Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.PracticeCoursePanel));
             Assert.Contains(app.Server.State.Logs, l => (string)l["arg_action"] == "exit");
+        }
+    }
+
+    // J30: the tuner opened from the lesson's controls returns to the lesson.
+    [Fact]
+    public void TunerFromTheLessonReturnsToIt()
+    {
+        using (App app = PlayingIslandLesson())
+        {
+            app.Do("click PlayToggle/_Tuner", "wait 1");
+            Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.TunerPanel));
+            app.Do("click OnBackButtonClick", "wait 3");
+            Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.PracticePanel));
+            Assert.Contains("PracticePanel/_SongName (group)/_SongName: 音阶热身", app.Screen());
         }
     }
 

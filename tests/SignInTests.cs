@@ -11,7 +11,8 @@ using Xunit;
 /// <summary>Jobs J03 to J15: the version check, the first start, the hot update, the terms and each way of signing in and out.</summary>
 public class SignInTests
 {
-    // J03: the version check shows what the server's version data says, and stops or waits there.
+    // J03: the version check shows what the server's version data says; maintenance and a forced update have no way past
+    // it but the forced update's download, while an offered one can be passed.
     [Fact]
     public void VersionCheckStopsWhenOfflineAndWaitsForTheUpdateDialog()
     {
@@ -20,16 +21,16 @@ public class SignInTests
             string screen = app.Screen();
             Assert.Contains("checkVersion/messageText: 服务器维护中", screen);
             Assert.DoesNotContain("_instruments/Guitar", screen);
+            Assert.DoesNotContain("UpdateVersion", screen);
         }
         using (App app = StartedWithVersion("forcedUpdate", "forcedUpdateDescription", "请更新到新版本"))
         {
             Assert.Contains("checkVersion/messageText: 请更新到新版本", app.Screen());
             Assert.True(LoginPanel.GetInstance().mandatoryGo.activeSelf);
             Assert.DoesNotContain("_instruments/Guitar", app.Screen());
-            // The update button of the prefab: the package at downloadLink is fetched and handed to the installer.
-            LoginPanel.GetInstance().downloadLink = "http://127.0.0.1:" + app.Server.Port + "/bundles/android/__files.json";
-            LoginPanel.GetInstance().checkVersion.UpdateVersion(0);
-            app.Do("wait 2");
+            Assert.DoesNotContain("NoUpdateVersion", app.Screen());
+            // The update button: the package at downloadLink is fetched and handed to the installer.
+            app.Do("click mandatoryGo/UpdateVersion", "wait 2");
             Assert.True(File.Exists(Path.Combine(app.Persistent, "miluApp.apk")));
             Assert.Contains("checkVersion/hintText: 开始安装...", app.Screen());
         }
@@ -37,7 +38,7 @@ public class SignInTests
         {
             Assert.True(LoginPanel.GetInstance().optionalGo.activeSelf);
             // The offered update's "not now" button of the prefab goes on to the instrument choice.
-            app.Do("click checkVersion/NoUpdateVersion", "wait 1");
+            app.Do("click optionalGo/NoUpdateVersion", "wait 1");
             Assert.Contains("_instruments/Guitar [button]", app.Screen());
         }
     }
@@ -333,6 +334,8 @@ public class SignInTests
         App app = new App();
         app.Server.State.Seed["version"][flag] = true;
         app.Server.State.Seed["version"][descriptionField] = description;
+        // A file the server stand-in serves stands for the package.
+        app.Server.State.Seed["version"]["downloadLink"] = "http://127.0.0.1:" + app.Server.Port + "/bundles/android/__files.json";
         app.Do("wait 10");
         return app;
     }
