@@ -42,6 +42,8 @@ public class Json_product
     public string avatarFrame = "0";
     public string avatarFrameName;
     public string description;
+    public string discount;
+    public string originalPrice;
 }
 
 [Serializable]

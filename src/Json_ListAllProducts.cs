@@ -14,5 +14,9 @@ public class Json_ListAllProducts {
     public Json_package package;
     public Json_currentSubscription currentSubscription;
     public Json_AddressInfo[] addresses;
+    /// <summary>
+    /// The pick-coin products as one flat list, which the old coin store and 198 package read.
+    /// </summary>
+    public Json_product[] products;
 
 }
