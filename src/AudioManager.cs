@@ -17,6 +17,11 @@ public class AudioManager : MonoBehaviour {
     AudioClip map_item_click;
     [SerializeField]
     AudioClip lesson_item_click;
+    /// <summary>
+    /// One clip per course of the old single map, indexed by course order.
+    /// </summary>
+    [SerializeField]
+    AudioClip[] level_sounds;
     [SerializeField]
     AudioSource musicSource;
     [SerializeField]
@@ -137,6 +142,14 @@ public class AudioManager : MonoBehaviour {
 
     public void PlayLoginGuitarSound() {
         PlaySFX(audioClip_loginGuitarClip);
+    }
+
+    /// <summary>
+    /// Plays the sound of the course with this order on the old single map.
+    /// </summary>
+    public void PlayLevelSound(int order)
+    {
+        PlaySFX(level_sounds[order]);
     }
 
 }

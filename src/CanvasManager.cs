@@ -26,6 +26,12 @@ public class CanvasManager : MiraElement
     public float screenScale;
     [HideInInspector]
     public ProfileShareType profileShareType;
+    /// <summary>
+    /// The old single map's guide; MapPanel starts its steps only while this is set, and nothing in
+    /// this version sets it.
+    /// </summary>
+    [HideInInspector]
+    public Tutorial tutor;
 
     MiraPanel lastSwitchPanel;
     JsonNode _param;

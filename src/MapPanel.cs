@@ -70,7 +70,7 @@ public class MapPanel : Panel
     /// </summary>
     public void SetBigBagActive()
     {
-        bigBagGo.SetActive(!app.userManager.me.isProduct198Purchased && app.userManager.me.navigationProgress > 0 && !PlayerPrefs.GetString("loginType").Equals("visitor"));
+        bigBagGo.SetActive(!app.userManager.me.isStudyPlanProductPurchased && app.userManager.me.navigationProgress > 0 && !PlayerPrefs.GetString("loginType").Equals("visitor"));
     }
 
     IEnumerator LoadedMapAfterDailyAttendanceBox()
@@ -82,7 +82,7 @@ public class MapPanel : Panel
             #region DailyAttendance
             // Auto-opens check-in on the first map entry when step 4 is reached and today is
             // unattended; dayOfWeek is 1-based.
-            if (app.userManager.me.navigationProgress >= 4 && app.canvasManager.isFirstTimeEnteringMap && 
+            if (app.userManager.me.navigationProgress >= 4 && app.canvasManager.isFirstTimeEnteringTopPanel && 
                 !app.userManager.me.weeklyHistory.dailyHistorys[app.userManager.me.weeklyHistory.dayOfWeek - 1].isAttended)
             {
                 app.canvasManager.PushPanel(MiraPanel.DailyAttendancePanel);
@@ -100,14 +100,14 @@ public class MapPanel : Panel
 
         // Later entries start music at track 1; the first entry loads the map, which calls back
         // into OnMapIsLoaded.
-        if (!app.canvasManager.isFirstTimeEnteringMap)
+        if (!app.canvasManager.isFirstTimeEnteringTopPanel)
         {
             clipIndex = 1;
             OnMapIsLoaded();
         }
         else
         {
-            app.playgroundManager.LoadMap(MapType.Beginner, new UnityAction(OnMapIsLoaded));
+            app.playgroundManager.LoadMap(MapType.Beginner, new Action(OnMapIsLoaded));
         }
     }
 
@@ -121,7 +121,7 @@ public class MapPanel : Panel
     /// </summary>
     void Update()
     {
-        if (!audioSource.isPlaying && app.canvasManager.isPlayingBGM && needPlayBgAudio)
+        if (!audioSource.isPlaying && !app.audioManager.MusicMute && needPlayBgAudio)
             PlayNextMusic();
     }
 
@@ -146,7 +146,7 @@ public class MapPanel : Panel
         {
             // Visitors skip the last guide step and progress is set straight to 4.
             if (PlayerPrefs.GetString("loginType").Equals("visitor"))//游客登录
-                app.userManager.SetUserNavigationProgress(4);//如果是游客的话隐藏最后一步的引导
+                app.userManager.SetUserNavigationProgress("4");//如果是游客的话隐藏最后一步的引导
             else
                 app.canvasManager.tutor.StartGuide(3);
         }
@@ -157,12 +157,12 @@ public class MapPanel : Panel
         }
         else
         {
-            mapMoveController.BackToOriginPosition();
+            mapMoveController.MoveToOriginPosition();
         }
 
         needPlayBgAudio = true;
         // Cleared last so the checks above still see the first entry.
-        app.canvasManager.isFirstTimeEnteringMap = false;
+        app.canvasManager.isFirstTimeEnteringTopPanel = false;
     }
 
     public enum UpdateCourseItemState
@@ -298,7 +298,7 @@ public class MapPanel : Panel
             yield return new WaitUntil(() => { return (ResourceManager.Instance.isLevelImageLoaded == true); });
             app.userManager.me.isReachedNewLevel = false;
             yield return new WaitForSeconds(0.5f);
-            app.canvasManager.PushPanel(MiraPanel.LevelSplash, app.userManager.me.myLevel.name);
+            app.canvasManager.PushPanel(MiraPanel.LevelSplash);
             yield return new WaitUntil(() => { return (app.canvasManager.CheckTopPanel(MiraPanel.LevelSplash) == false); });//到这里都是升级status，下面过关贴图
         }
         // The UI mask blocks input during the whole unlock sequence.
@@ -308,7 +308,7 @@ public class MapPanel : Panel
             yield return new WaitForSeconds(0.5f);
             // order indexes coursesButtonRects and must be within its bounds.
             int order = int.Parse(newCourses[i].order);
-            mapMoveController.SetTargetPosByCourseOrder(order);
+            mapMoveController.MoveToTargetPos(order);
 
             yield return new WaitForSeconds(1f);
 
@@ -325,7 +325,8 @@ public class MapPanel : Panel
             // The description tip appears only when a single course unlocks.
             if (newCourses.Length == 1)
             {
-                app.canvasManager.PushPanel(MiraPanel.MessageTip, newCourses[i].description);
+                app.canvasManager.setParam(newCourses[i].description);
+                app.canvasManager.PushPanel(MiraPanel.MessageTip);
             }
 
             yield return new WaitForSeconds(2.5f);
@@ -348,9 +349,7 @@ public class MapPanel : Panel
         if (PlayerPrefs.GetString("loginType").Equals("visitor"))
         {
             //打开询问框 返回主界面
-            app.canvasManager.PushPanel(MiraPanel.MessageBox);
-            MessageBox messageBox = app.canvasManager.messageBox;
-            messageBox.SetMessageBox("游客登录不支持该操作，请以其它方式登录", new UnityAction(app.userManager.LogOutReset), "重新登录");
+            MessageBox.Instance.Show().Set("游客登录不支持该操作，请以其它方式登录", "重新登录").SetRightButtonAction(new UnityAction(app.userManager.LogOutReset));
             return;
         }
         menuButtonClickAudioSource.Play();
@@ -374,9 +373,7 @@ public class MapPanel : Panel
         if (PlayerPrefs.GetString("loginType").Equals("visitor"))
         {
             //打开询问框 返回主界面
-            app.canvasManager.PushPanel(MiraPanel.MessageBox);
-            MessageBox messageBox = app.canvasManager.messageBox;
-            messageBox.SetMessageBox("游客登录不支持该操作，请以其它方式登录", new UnityAction(app.userManager.LogOutReset), "重新登录");
+            MessageBox.Instance.Show().Set("游客登录不支持该操作，请以其它方式登录", "重新登录").SetRightButtonAction(new UnityAction(app.userManager.LogOutReset));
             return;
         }
         menuButtonClickAudioSource.Play();
@@ -462,22 +459,20 @@ public class MapPanel : Panel
     {
         menuButtonClickAudioSource.Play();
         // 16 and 15 are course orders passed to the map camera.
-        mapMoveController.SetTargetPosByCourseOrder(16);
+        mapMoveController.MoveToTargetPos(16);
     }
 
     public void OnCrazyIslandButtonClick()
     {
         menuButtonClickAudioSource.Play();
-        mapMoveController.SetTargetPosByCourseOrder(15);
+        mapMoveController.MoveToTargetPos(15);
     }
 
     public void OnAvatarClick()
     {
         if (PlayerPrefs.GetString("loginType").Equals("visitor"))
         {
-            app.canvasManager.PushPanel(MiraPanel.MessageBox);
-            MessageBox messageBox = app.canvasManager.messageBox;
-            messageBox.SetMessageBox("游客登录不支持该操作，请以其它方式登录", new UnityAction(app.userManager.LogOutReset), "重新登录");
+            MessageBox.Instance.Show().Set("游客登录不支持该操作，请以其它方式登录", "重新登录").SetRightButtonAction(new UnityAction(app.userManager.LogOutReset));
             return;
         }
         menuButtonClickAudioSource.Play();
@@ -486,7 +481,7 @@ public class MapPanel : Panel
 
     public void OnClickBigBag()
     {
-        app.canvasManager.PushPanel(MiraPanel.PromotionPanel);
+        app.canvasManager.PushPanel(MiraPanel.GiftBagPanel);
     }
 
 }

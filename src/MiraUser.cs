@@ -42,6 +42,20 @@ public class MiraUser{
 
 	private Texture2D avatarTex;
 	public List<string> navigationProgressList;
+	/// <summary>
+	/// The old single map guide's progress, 0 to 4: the highest of the steps "1" to "4" in the
+	/// progress list.
+	/// </summary>
+	public int navigationProgress{
+		get{
+			int progress = 0;
+			for (int step = 1; step <= 4; step++) {
+				if (navigationProgressList != null && navigationProgressList.Contains (step.ToString ()))
+					progress = step;
+			}
+			return progress;
+		}
+	}
 
 	public Texture2D AvatarTex{
 		get{

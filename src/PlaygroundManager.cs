@@ -19,6 +19,12 @@ public class PlaygroundManager :MiraElement{
     private Dictionary<string, MapState> mapStates;
     public Json_courses[] newEnabledCourses;
     public bool isNewPracticeEnabled;
+    /// <summary>
+    /// True when the lesson just finished was the newest practice challenge: the old single map
+    /// then plays its unlock effect without waiting for another panel to cover it first. Nothing in
+    /// this version sets it.
+    /// </summary>
+    public bool isLastestPracticeChallenge;
     private Dictionary<Instrument, Json_Levels> _levelDatas = new Dictionary<Instrument, Json_Levels>() ;
     
     private Dictionary<Instrument, SimpleJson.JsonNode> _instrument2Map = new Dictionary<Instrument, SimpleJson.JsonNode>();

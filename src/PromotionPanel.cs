@@ -183,16 +183,14 @@ public class PromotionPanel : Panel, IStoreListener
         }
         else
         {
-            app.canvasManager.PushPanel(MiraPanel.MessageBox);
-            MessageBox messagebox = app.canvasManager.messageBox;
-            messagebox.SetMessageBox("购买未结束", messagebox.PopMe, "确     定");
+            MessageBox.Instance.Show().Set("购买未结束", "确     定");
         }
     }
 
     IEnumerator AddCoinProcess(string coinCount)
     {
         // This page sells that one pack, so the purchase flag is set with no product check.
-        app.userManager.me.isProduct198Purchased = true;
+        app.userManager.me.isStudyPlanProductPurchased = true;
 
         MapPanel map = GameObject.FindObjectOfType<MapPanel>();
 

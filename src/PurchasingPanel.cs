@@ -146,9 +146,7 @@ public class PurchasingPanel : Panel, IStoreListener
         }
         else
         {
-            app.canvasManager.PushPanel(MiraPanel.MessageBox);
-            MessageBox messagebox = app.canvasManager.messageBox;
-            messagebox.SetMessageBox("购买未结束", messagebox.PopMe, "确     定");
+            MessageBox.Instance.Show().Set("购买未结束", "确     定");
         }
     }
 
@@ -156,9 +154,9 @@ public class PurchasingPanel : Panel, IStoreListener
     {
         // The first server product counts as the special pack; the flag and map update run only
         // the first time it is bought.
-        if (!app.userManager.me.isProduct198Purchased && products[0].productId.Equals(m_ProductId))
+        if (!app.userManager.me.isStudyPlanProductPurchased && products[0].productId.Equals(m_ProductId))
         {
-            app.userManager.me.isProduct198Purchased = true;
+            app.userManager.me.isStudyPlanProductPurchased = true;
 
             MapPanel map = GameObject.FindObjectOfType<MapPanel>();
 

@@ -66,7 +66,9 @@ public enum MiraPanel
     LevelSpoilerPanel = 29,
     GiftBagPanel = 30,
     ClockInSharePanel = 31,
-    ChordTrainerPanel = 32
+    ChordTrainerPanel = 32,
+    MapPanel = 33,
+    MessageTip = 34
 }
 
 public enum CourseType

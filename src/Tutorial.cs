@@ -169,7 +169,7 @@ public class Tutorial : MiraElement
             dialogBox.gameObject.SetActive(true);
             gameObject.SetActive(false);
             
-            app.userManager.SetUserNavigationProgress(1);//Tutorial_1
+            app.userManager.SetUserNavigationProgress("1");//Tutorial_1
 
             guideState = -1;
             UmengSender.Send_TutorialInfo("0_true");
@@ -214,7 +214,7 @@ public class Tutorial : MiraElement
         rayCastMask.SetActive(false);
         yield return new WaitForSeconds(DialogBoxWaitTime);
         gameObject.SetActive(false);
-        app.userManager.SetUserNavigationProgress(1);//Tutorial_1
+        app.userManager.SetUserNavigationProgress("1");//Tutorial_1
 
         guideState = -1;
         UmengSender.Send_TutorialInfo("0_true");
@@ -264,7 +264,7 @@ public class Tutorial : MiraElement
         this.image_Pointer.DOColor(new Color(1f, 1f, 1f, 0f), 0.8f);
         this.image_Pointer.gameObject.SetActive(false);
         gameObject.SetActive(false);
-        app.userManager.SetUserNavigationProgress(2);
+        app.userManager.SetUserNavigationProgress("2");
         guideState = -1;
         UmengSender.Send_TutorialInfo("1_true");
     }
@@ -350,7 +350,7 @@ public class Tutorial : MiraElement
 
         dialogBox.Hide();
         gameObject.SetActive(false);
-        app.userManager.SetUserNavigationProgress(3);
+        app.userManager.SetUserNavigationProgress("3");
         guideState = -1;
         UmengSender.Send_TutorialInfo("2_true");
     }
@@ -375,12 +375,12 @@ public class Tutorial : MiraElement
         // top of it.
         yield return new WaitUntil(() => app.playgroundManager.newEnabledCourses == null || app.playgroundManager.newEnabledCourses.Length == 0);
         yield return new WaitUntil(() => app.canvasManager.CheckTopPanel(MiraPanel.MapPanel));
-        app.canvasManager.PushPanel(MiraPanel.DailyAttendancePanel, null);
+        app.canvasManager.PushPanel(MiraPanel.DailyAttendancePanel);
         // Waits for the attendance panel to open and then close before the quest panel is pushed.
         yield return new WaitUntil(() => app.canvasManager.CheckTopPanel(MiraPanel.DailyAttendancePanel));
         yield return new WaitUntil(() => app.canvasManager.CheckTopPanel(MiraPanel.MapPanel));
-        app.canvasManager.PushPanel(MiraPanel.DailyQuestPanel, null);
-        app.userManager.SetUserNavigationProgress(4);//Tutorial_3
+        app.canvasManager.PushPanel(MiraPanel.DailyQuestPanel);
+        app.userManager.SetUserNavigationProgress("4");//Tutorial_3
         guideState = -1;
         UmengSender.Send_TutorialInfo("3_true");
         // The tutorial is finished, so it destroys itself and frees its assets.
