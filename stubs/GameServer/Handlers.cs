@@ -366,7 +366,6 @@ namespace GameServerStandIn
             {
                 User u = s.UserById(q["userId"]);
                 JsonObject p = s.Seed["products"].DeepClone().AsObject();
-                p["products"] = p["pickCoin"].DeepClone();
                 p.Remove("pickCoin");
                 foreach (JsonNode prod in p["package"]["products"].AsArray())
                 {
