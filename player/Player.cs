@@ -148,6 +148,11 @@ public static class Player
                 UiDriver.Slide(slider, to);
                 EngineLoop.Frame();
                 break;
+            case "tap":
+                // A finger on the screen away from any button, which scripts read as the mouse's first button.
+                EngineLoop.PressMouse(0, Vector2.zero);
+                EngineLoop.Frame();
+                break;
             case "key":
                 if (parts.Length < 2 || !Enum.TryParse(parts[1], true, out KeyCode key))
                 {
@@ -165,7 +170,7 @@ public static class Player
                 output.WriteLine("--");
                 break;
             default:
-                output.WriteLine("verbs: wait S, click NAME, type NAME TEXT, key NAME, show");
+                output.WriteLine("verbs: wait S, click NAME, type NAME TEXT, tap, key NAME, show");
                 break;
         }
         output.Flush();

@@ -1,3 +1,4 @@
+using System.IO;
 using GameServerStandIn;
 using Xunit;
 
@@ -7,12 +8,20 @@ public class HomeTests
     const string Guest = "visitor:standin-device-0001";
 
     /// <summary>Started, with the guest's account made on the server before the login so a test can set it up.</summary>
-    static App GuestWith(System.Action<User> setUp)
+    static App GuestWith(System.Action<User> setUp, string instrument = "Guitar")
     {
         App app = App.Started();
         setUp(app.Server.State.Login(Guest, null));
-        app.Do("click Guitar", "wait 10", "click LoginPanel/toggle", "click button_visitorLogin", "wait 10");
+        app.Do("click " + instrument, "wait 10");
+        app.Until(() => app.Screen().Contains("loginBoard/button_visitorLogin [button]"));
+        app.Do("click LoginPanel/toggle", "click button_visitorLogin", "wait 10");
         return app;
+    }
+
+    /// <summary>The sprite that a study map station or level button shows.</summary>
+    static string Sprite(App app, string path)
+    {
+        return app.Mira.canvasManager.mainViews.Find("StudyMapPanel/_Map/" + path).GetComponent<UnityEngine.UI.Image>().sprite.name;
     }
 
     // J16, J21: the park buttons open the play and practice maps with the server's courses; the map menu returns home.
@@ -167,16 +176,112 @@ public class HomeTests
         }
     }
 
-    // J18: a locked study course opens the spoiler card with its preview; here the plan's second day goes to the second
-    // course before the map has opened it.
+    // J16, J17 on the ukulele: Study opens the map with the server's lock state on each station and level button; a
+    // station opens its course, and the course's back button returns to the map.
     [Fact]
-    public void LockedStudyCourseOpensTheSpoiler()
+    public void StudyStationOpensItsCourseAndItsBackButtonReturnsToTheMap()
     {
-        using (App app = App.ByPhone(u => u.Passed.UnionWith(new[] { "g-video-1", "g-practice-1", "g-game-1" })))
+        using (App app = GuestWith(u => { }, "Ukulele"))
+        {
+            app.Do("click TopPanel/Study", "wait 5");
+            Assert.Contains("StudyMapPanel/_Map/_Pivots/2 [button]", app.Screen());
+            Assert.Equal(new[] { "0-r", "1-w", "lv0-r", "lv1-w" }, new[] { Sprite(app, "_Pivots/0/0_0"), Sprite(app, "_Pivots/1/1_0"), Sprite(app, "_LevelBtns/0"), Sprite(app, "_LevelBtns/1") });
+
+            app.Do("click _Pivots/0", "wait 5");
+            Assert.Contains("StudyCoursePanel/titleText: 认识尤克里里", app.Screen());
+            app.Do("click button_back", "wait 12");
+            Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.StudyMapPanel));
+        }
+    }
+
+    // J18: a locked station opens the spoiler card with the course's preview (event/enterSpoilerPanel), whose eyes open
+    // once it has pulled down; its close button returns to the map.
+    [Fact]
+    public void LockedStationOpensTheSpoiler()
+    {
+        using (App app = App.SignedIn())
+        {
+            app.Do("click TopPanel/Study", "wait 5", "click _Pivots/1", "wait 3");
+            string spoiler = app.Screen();
+            Assert.Contains("SpoilerPanel/bg/StationText: 第一首曲子", spoiler);
+            Assert.Contains("SpoilerPanel/bg/TitleText: 第二课", spoiler);
+            Assert.Contains("SpoilerPanel/bg/Content/Description: 弹一首完整的曲子", spoiler);
+            Assert.Contains(app.Server.State.Logs, l => (string)l["path"] == "event/enterSpoilerPanel");
+            Assert.Equal("eye0", app.Mira.canvasManager.mainViews.Find("SpoilerPanel/bg/EyesImage").GetComponent<UnityEngine.UI.Image>().sprite.name);
+
+            app.Do("click SpoilerPanel/bg/CloseButton", "wait 1");
+            Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.StudyMapPanel));
+        }
+    }
+
+    // J19: a level button opens the level board from level/list: a level ahead of the learner's shows its overview, a
+    // reached one its pass card.
+    [Fact]
+    public void LevelButtonsOpenTheLevelBoard()
+    {
+        using (App app = App.SignedIn())
+        {
+            app.Do("click TopPanel/Study", "wait 5", "click _LevelBtns/2", "wait 3");
+            string ahead = app.Screen();
+            Assert.Contains("LevelSpoilerPanel/bg/StationText: 渐入佳境", ahead);
+            Assert.Contains("LevelSpoilerPanel/bg/TitleText: 节奏练习", ahead);
+            Assert.Contains("LevelSpoilerPanel/bg/Description: 弹得不错\\n更进一步", ahead);
+
+            app.Do("click LevelSpoilerPanel/CloseButton", "wait 1", "click _LevelBtns/0", "wait 3");
+            string reached = app.Screen();
+            Assert.Contains("LevelSpoilerPanel/passBg/StationText: 初出茅庐", reached);
+            Assert.DoesNotContain("LevelSpoilerPanel/bg/", reached);
+        }
+    }
+
+    // J20: the chord trainer, heard right, passes the last lesson of the third course (the practice before it passed on
+    // the server) and reaches level 1: back on the map the level splash shows the new course's lessons and the level,
+    // and once tapped away the fourth station unlocks with its effect.
+    [Fact]
+    public void PassingACourseShowsTheLevelSplashAndUnlocksTheNextStation()
+    {
+        string mic = Path.GetTempFileName();
+        File.WriteAllText(mic, "2 64 2\n2 60 2\n2 55 2\n2 52 2\n2 48 2\n4 67 2\n4 59 2\n4 55 2\n4 50 2\n4 47 2\n4 43 2\n6 64 2\n6 60 2\n6 57 2\n6 52 2\n6 45 2\n");
+        string[] passed = { "g-video-1", "g-practice-1", "g-game-1", "g-practice-2", "g-game-2", "g-video-2", "g-practice-3" };
+        using (new Env("MIRA_MIC_FILE", mic))
+        using (App app = App.ByPhone(u => { u.Passed.UnionWith(passed); u.EnabledCourses.UnionWith(new[] { "g-course-study-1", "g-course-study-2" }); }))
         {
             app.ToTodaysCourse();
-            Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.SpoilerPanel));
-            Assert.Contains("TitleText: 第二课", app.Screen());
+            app.Do("click lesson1/entryItem", "wait 12", "click ScorePanel/_BackButton", "wait 2", "click ChordTrainerPanel/_backBtn", "wait 3", "click button_back", "wait 12");
+            string splash = app.Screen();
+            Assert.Contains("LevelSplash/StationNameText: 和弦转换", splash);
+            Assert.Contains("LevelSplash/ContentBoard/Description: 掌握基础\\n再接再厉", splash);
+            Assert.Equal("3_courseboard1", Sprite(app, "_Pivots/3/Image"));
+
+            app.Do("tap", "wait 5");
+            Assert.False(app.Mira.canvasManager.CheckTopPanel(MiraPanel.LevelSplash));
+            Assert.Equal("3_courseboard2", Sprite(app, "_Pivots/3/Image"));
+            Assert.True(app.Mira.canvasManager.mainViews.Find("StudyMapPanel/_UnlockParticle").GetComponent<UnityEngine.ParticleSystem>().isPlaying);
+            Assert.Contains("g-course-study-3", app.Me.EnabledCourses);
+        }
+        File.Delete(mic);
+    }
+
+    // J56: a new learner's first-run guide goes from the top panel through the study map to the course guide, asks
+    // whether they own a guitar (event/reactToIfGuitarOwner) and keeps its progress, so the next start shows no guide.
+    [Fact]
+    public void FirstRunGuideGoesThroughTheMapAndIsKept()
+    {
+        using (App app = App.ByPhone())
+        {
+            app.Do("click guidanceTip/button_cd", "wait 1", "click guidanceTip/button_cd", "wait 1", "click guideitem(Clone)/guideClickButton", "wait 5");
+            Assert.Contains("guidanceTip/tipText: 在这里，\\n你可以学习吉他\"技能\"和\"乐理\"", app.Screen());
+            app.Do("click guidanceTip/button_cd", "wait 1", "click guideitem(Clone)/guideClickButton", "wait 5");
+            Assert.Contains("guidanceTip/tipText: 先听听老师的讲解~", app.Screen());
+            app.Do("click guideitem(Clone)/guideClickButton", "wait 10", "click guideitem(Clone)/guideClickButton", "wait 3", "click _MainRect/_Button1", "wait 5");
+            Assert.Contains(app.Server.State.Logs, l => (string)l["path"] == "event/reactToIfGuitarOwner" && (string)l["arg_target"] == "true");
+            Assert.Contains("flow1", app.Me.NavigationProgress);
+
+            using (App next = new App(app.Persistent, app.Server))
+            {
+                next.Until(() => next.Mira != null && next.Mira.canvasManager.CheckTopPanel(MiraPanel.TopPanel));
+                Assert.DoesNotContain("guidanceTip/tipText", next.Screen());
+            }
         }
     }
 }
