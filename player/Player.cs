@@ -148,6 +148,17 @@ public static class Player
                 UiDriver.Slide(slider, to);
                 EngineLoop.Frame();
                 break;
+            case "drag":
+                Transform held = parts.Length > 2 ? UiDriver.FindActive<Transform>(parts[1]) : null;
+                Transform onto = held != null ? UiDriver.FindPlace(parts[2]) : null;
+                if (onto == null)
+                {
+                    output.WriteLine(held == null ? "no active object named " + (parts.Length > 1 ? parts[1] : "") : "no place named " + parts[2]);
+                    break;
+                }
+                UiDriver.Drag(held.gameObject, onto.position - held.position);
+                EngineLoop.Frame();
+                break;
             case "key":
                 if (parts.Length < 2 || !Enum.TryParse(parts[1], true, out KeyCode key))
                 {
@@ -165,7 +176,7 @@ public static class Player
                 output.WriteLine("--");
                 break;
             default:
-                output.WriteLine("verbs: wait S, click NAME, type NAME TEXT, key NAME, show");
+                output.WriteLine("verbs: wait S, click NAME, type NAME TEXT, slide NAME VALUE, drag NAME TARGET, key NAME, show");
                 break;
         }
         output.Flush();

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.Json.Nodes;
 using Xunit;
 
-// The mini games (J38-J41) are not tested: their rounds and answers are prefab content that the stand-ins do not hold.
+// The mini games (J38-J41) are in MiniGameTests.
 public class GamesTests
 {
     // J44: the settings show whether the latency is measured; the detect button (wired in the panel's prefab) starts the

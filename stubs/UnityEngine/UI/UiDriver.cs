@@ -86,6 +86,21 @@ namespace UnityEngine.EventSystems
             return found;
         }
 
+        // The object named name (a path suffix) whose parent is active, itself active or not: a place a finger can move
+        // onto, as the gap a hidden card leaves.
+        public static Transform FindPlace(string name)
+        {
+            Transform found = null;
+            Walk((t, path) =>
+            {
+                if (found == null && (path == name || path.EndsWith("/" + name)))
+                {
+                    found = t;
+                }
+            }, true);
+            return found;
+        }
+
         // The screen as a person reads it, in hierarchy order: every active, enabled Text with its text, and the
         // buttons, toggles and input fields that can be touched, each with its object's path.
         public static List<string> DumpScreen()
@@ -124,18 +139,23 @@ namespace UnityEngine.EventSystems
             return lines;
         }
 
-        private static void Walk(Action<Transform, string> visit)
+        // Active objects, and with places also each inactive object whose parent is active.
+        private static void Walk(Action<Transform, string> visit, bool places = false)
         {
             foreach (GameObject root in EngineLoop.RootObjects)
             {
-                Walk(root.transform, root.name, visit);
+                Walk(root.transform, root.name, visit, places);
             }
         }
 
-        private static void Walk(Transform t, string path, Action<Transform, string> visit)
+        private static void Walk(Transform t, string path, Action<Transform, string> visit, bool places)
         {
             if (!t.gameObject.activeSelf)
             {
+                if (places)
+                {
+                    visit(t, path);
+                }
                 return;
             }
             visit(t, path);
@@ -145,7 +165,7 @@ namespace UnityEngine.EventSystems
             {
                 Transform child = t.GetChild(i);
                 int n = seen[child.name] = seen.TryGetValue(child.name, out int before) ? before + 1 : 1;
-                Walk(child, path + "/" + child.name + (n > 1 ? "[" + n + "]" : ""), visit);
+                Walk(child, path + "/" + child.name + (n > 1 ? "[" + n + "]" : ""), visit, places);
             }
         }
 
