@@ -234,15 +234,14 @@ public class HomeTests
         }
     }
 
-    // J20: the chord trainer, heard right, passes the last lesson of the third course (the practice before it passed on
-    // the server) and reaches level 1: back on the map the level splash shows the new course's lessons and the level,
+    // J20: the chord trainer, heard right, passes the last lesson of the third course (the others passed on the server) and reaches level 1: back on the map the level splash shows the new course's lessons and the level,
     // and once tapped away the fourth station unlocks with its effect.
     [Fact]
     public void PassingACourseShowsTheLevelSplashAndUnlocksTheNextStation()
     {
         string mic = Path.GetTempFileName();
         File.WriteAllText(mic, "2 64 2\n2 60 2\n2 55 2\n2 52 2\n2 48 2\n4 67 2\n4 59 2\n4 55 2\n4 50 2\n4 47 2\n4 43 2\n6 64 2\n6 60 2\n6 57 2\n6 52 2\n6 45 2\n");
-        string[] passed = { "g-video-1", "g-practice-1", "g-game-1", "g-practice-2", "g-game-2", "g-video-2", "g-practice-3" };
+        string[] passed = { "g-video-1", "g-practice-1", "g-game-1", "g-practice-2", "g-game-2", "g-video-2", "g-practice-3", "g-game-3", "g-game-4" };
         using (new Env("MIRA_MIC_FILE", mic))
         using (App app = App.ByPhone(u => { u.Passed.UnionWith(passed); u.EnabledCourses.UnionWith(new[] { "g-course-study-1", "g-course-study-2" }); }))
         {
