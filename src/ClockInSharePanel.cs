@@ -97,8 +97,8 @@ public partial class ClockInSharePanel : Panel
         shareButton.onClick.AddListener(() =>
         {
             ResetAudioPlayControl();
-            // Idle starts a fresh capture and upload; otherwise a finished mp3 upload only
-            // re-shares the existing links, and without mp3 the card is captured again.
+            // With nothing uploaded yet a fresh capture and upload starts; otherwise a finished mp3
+            // upload only re-shares the existing links, and without mp3 the card is captured again.
             if (PracticeManager.getInstance().uploadState == UploadState.noupload)
             {
                 audioGameObject.SetActive(false);

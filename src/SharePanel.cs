@@ -137,8 +137,8 @@ public partial class SharePanel : Panel {
 		// mask is shown so the card shows no audio.
 		shareButton.onClick.AddListener (()=>{
 			ResetAudioPlayControl();
-			// When the recording's upload state is not Succeed and audio is chosen, the audio link
-			// is requested again instead of capturing.
+			// When the recording is not uploaded yet and audio is chosen, the audio link is
+			// requested again instead of capturing.
 			if(PracticeManager.getInstance().uploadState == UploadState.uploaded) {
 				if(shareMusic.isUploadMp3){
 					audioGameobject.SetActive(false);

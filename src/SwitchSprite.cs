@@ -26,8 +26,8 @@ public class SwitchSprite : MonoBehaviour
     void Update()
     {
 
-        // Polled every frame, so mode changes appear without events; every non-PERFORM mode shows
-        // the practice sprite.
+        // Polled every frame, so mode changes appear without events; every mode but Performance
+        // shows the practice sprite.
         if (practiceManager.ModelType == ModelType.Performance) {
             image.sprite = performSprite;
         }

@@ -3,9 +3,8 @@ using UnityEngine;
 public static class TransformHelper
 {
     /// <summary>
-    /// Finds the descendant named name at any depth (nearer levels first) and returns its T. When no
-    /// descendant has that name, Transform.Find is asked for a direct child, which the engine makes
-    /// as the prefab would have held it.
+    /// Finds the descendant named name at any depth (nearer levels first) and returns its T; when no
+    /// descendant has that name, the child that Transform.Find gives for name.
     /// </summary>
     public static T FindChild<T>(this Transform parent, string name) where T : Component
     {
