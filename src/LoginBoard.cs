@@ -238,7 +238,6 @@ public class LoginBoard : MiraElement {
 
 		// Swaps the button for the countdown text; SMSCodeItem restores the button after 60
 		// seconds.
-		Text_smsCodeMask.GetComponent<SMSCodeItem>().GetSMSCodeButton = button_getSMSCode.gameObject;
 		button_getSMSCode.gameObject.SetActive(false);
 		Text_smsCodeMask.gameObject.SetActive(true);
 		CreatePhoneUser(input_phoneNum.text);

@@ -45,8 +45,7 @@ public class ProfilePanel : Panel
     {
 
 		GetComponentsOnAwake ();
-		// The avatar and its camera/album board (J47) sit on this child.
-		transform.Find("_AvatarWidget").gameObject.AddComponent<AvatarWidgetView_Profile>();
+
 
         //获取内测退款按钮
         transform.Find("_refundBtn").gameObject.SetActive(false);
