@@ -187,7 +187,8 @@ public class ProfileTests
         }
     }
 
-    // J51: the panel shows the referred friends and the cash; an empty account sends nothing, a filled one asks to cash out.
+    // J51: the panel shows the referred friends and the cash; an empty account sends nothing, a filled one asks to cash out;
+    // with nothing left, withdraw gives way to the invite button for two seconds.
     [Fact]
     public void ReferralPanelCashesOutToTheTypedAccount()
     {
@@ -196,12 +197,18 @@ public class ProfileTests
             app.Do("click _refundBtn", "wait 3");
             Assert.Contains("refundpanel(Clone)/_cashTxt: 帐户余额:30元", app.Screen());
             Assert.Contains("_status/_share/_numberTxt: 02", app.Screen());
+            Assert.DoesNotContain("_withdrawNowBtn", app.Screen());
 
             app.Do("click _withdrawBtn", "wait 1", "click _withdrawNowBtn", "wait 2");
             Assert.Equal(30, app.Me.CashWaiting);
             app.Do("type _aliAccount pay@example.com", "click _withdrawNowBtn", "wait 3");
             Assert.Equal((0, 30, "pay@example.com"), (app.Me.CashWaiting, app.Me.CashReviewing, app.Me.AlipayAccount));
             Assert.Contains("_reviewing/_refundingTxt: 正在提现:30元", app.Screen());
+
+            app.Do("click _withdrawBtn", "wait 1");
+            Assert.DoesNotContain("_withdrawBtn", app.Screen());
+            app.Do("wait 2");
+            Assert.Contains("_status/_withdraw/_withdrawBtn [button]", app.Screen());
         }
     }
 }

@@ -29,8 +29,11 @@ public class StoreSettingsTests
             string screen = app.Screen();
             Assert.Contains("_CourseContentBP/price: 限时价: 98元", screen);
             Assert.Contains("_GuitarToggleBP/Text: 吉他礼包", screen);
+            Assert.Contains("_PromotionToggleBP/Text: 优惠活动", screen);
+            Assert.Contains("_daoJiShi/shi: 23", screen);
+            Assert.DoesNotContain("_ChoiceWay", screen);
 
-            app.Do("click _CourseContentBP/OnClickBuy", "click GiftBagPanel/OnClickZhiFuBao", "wait 0.5");
+            app.Do("click _CourseContentBP/OnClickBuy", "click _ChoiceWay/OnClickZhiFuBao", "wait 0.5");
 
             Order order = Assert.Single(Orders(app));
             Assert.Equal(("pack-course", "alipay", "created"), (order.ProductId, order.Channel, order.Status));
@@ -42,24 +45,26 @@ public class StoreSettingsTests
     [Fact]
     public void GiftBagBuildsOrdersOnEachChannelsRouteAndStaysOpenWhilePaying()
     {
+        foreach ((string channel, string platform) in new[] { ("mira_huawei", "Huawei"), ("mira_oppo", "Oppo"), ("mira_meizu", "Meizu") })
+        {
+            using (new Env("MIRA_CHANNEL", channel))
+            using (App phone = App.ByPhone())
+            {
+                phone.Do("click giftbagwidget", "wait 3", "click _CourseContentBP/OnClickBuy", "wait 0.5");
+                Assert.Equal(platform, Assert.Single(Orders(phone)).Channel);
+            }
+        }
+        using (new Env("MIRA_CHANNEL", "mira_vivo"))
         using (App app = App.SignedIn())
         {
-            app.Do("click giftbagwidget", "wait 3");
-            foreach ((string channel, string platform) in new[] { ("mira_huawei", "Huawei"), ("mira_oppo", "Oppo"), ("mira_meizu", "Meizu") })
-            {
-                app.Mira.channelType = channel;
-                app.Do("click _CourseContentBP/OnClickBuy", "wait 0.5");
-                Assert.Equal(platform, Orders(app).Last().Channel);
-            }
-            app.Mira.channelType = "mira_vivo";
-            app.Do("click _CourseContentBP/OnClickBuy", "click GiftBagPanel/OnClickWeiXin", "wait 0.5");
+            app.Do("click giftbagwidget", "wait 3", "click _CourseContentBP/OnClickBuy", "click _ChoiceWay/OnClickWeiXin", "wait 0.5");
             Assert.Equal("Vivo", Orders(app).Last().Channel);
 
             app.Do("click _GuitarToggleBP", "wait 0.5");
             Assert.Contains(app.Server.State.Logs, l => (string)l["path"] == "event/switchPurchaseItemTab" && (string)l["arg_target"] == "pack-guitar");
             Assert.Contains("购买未结束", app.Do("click _GuitarContentBP/OnClickBuy", "click _CloseButton", "wait 1", "show"));
             Assert.Empty(app.Do("click messagebox(Clone)/_MainRect/_Button1", "wait 1"));
-            app.Do("click GiftBagPanel/OnClickWeiXin", "wait 0.5");
+            app.Do("click _ChoiceWay/OnClickWeiXin", "wait 0.5");
             Assert.Equal(("pack-guitar", "wechat"), (Orders(app).Last().ProductId, Orders(app).Last().Channel));
 
             Assert.All(Orders(app), o => Assert.Equal("created", o.Status));
@@ -77,10 +82,11 @@ public class StoreSettingsTests
             app.Do("click giftbagwidget", "wait 3", "click _GuitarToggleBP", "wait 0.5", "click _GuitarContentBP/detailsBtn", "wait 1");
             Assert.Contains("detailpanel(Clone)/content3Title: 为什么是卡马D1C", app.Screen());
             app.Do("click detailpanel(Clone)/_backBtn", "wait 1");
+            Assert.DoesNotContain("_AddressContentAP", app.Screen());
             JavaClass.TestPaymentSucceeds = true;
             try
             {
-                app.Do("click _GuitarContentBP/OnClickBuy", "click GiftBagPanel/OnClickZhiFuBao", "wait 0.5");
+                app.Do("click _GuitarContentBP/OnClickBuy", "click _ChoiceWay/OnClickZhiFuBao", "wait 0.5");
             }
             finally
             {
@@ -159,19 +165,25 @@ public class StoreSettingsTests
         }
     }
 
+    // J65: the commit button takes no touch until a problem is ticked, so blank feedback is held back.
     [Fact]
-    public void FeedbackSendsTheTickedProblemsAndShowsTheThanks()
+    public void FeedbackWaitsForATickedProblemThenSendsItAndShowsTheThanks()
     {
         using (App app = App.SignedIn())
         {
             app.Do("click button_setting", "wait 2");
             SettingPanel panel = Active<SettingPanel>("mainViews/SettingPanel");
-            app.Do("click ProblemEvaluate", "click playProblem", "click otherProblem", "type describeText 调音没反应", "click OnDescribeEndEdit",
+            app.Do("click ProblemEvaluate", "click CommitButton", "click playProblem", "click playProblem", "click CommitButton", "wait 1");
+            Assert.Empty(app.Server.State.Feedback);
+
+            app.Do("click playProblem", "click otherProblem", "type describeText 调音没反应", "click OnDescribeEndEdit",
                 "type contactText 13800000000", "click OnContactEndEdit", "click CommitButton", "wait 1");
             var sent = app.Server.State.Feedback.Single();
             Assert.Equal(("弹奏识别不准,其他", "调音没反应", "13800000000"), ((string)sent["issues"], (string)sent["description"], (string)sent["contact"]));
             Assert.True(panel.CommitSucceedBack.activeInHierarchy);
             Assert.False(panel.playProblem.isOn);
+            app.Do("click CommitButton", "wait 1");
+            Assert.Single(app.Server.State.Feedback);
         }
     }
 

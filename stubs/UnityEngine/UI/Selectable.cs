@@ -102,7 +102,7 @@ namespace UnityEngine.UI
         {
         }
 
-        [NonSerialized] public ToggleEvent onValueChanged = new ToggleEvent();
+        public ToggleEvent onValueChanged = new ToggleEvent();
         [SerializeField] private bool m_IsOn;
         private ToggleGroup m_Group;
         private ToggleGroup m_Registered;

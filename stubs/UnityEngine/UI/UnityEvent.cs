@@ -90,6 +90,7 @@ namespace UnityEngine.Events
             {
                 call(arg0);
             }
+            InvokePersistent();
         }
     }
 }
