@@ -55,6 +55,7 @@ public class UserManager : MiraElement {
         app.playgroundManager.ResetData();
         app.guideManager.Reset();
         app.canvasManager.SwitchPanel(MiraPanel.LoginPanel);
+        plan.needRefresh = true;
         // me stays null until the next Login, so code reading me after sign-out must check for
         // null.
         me = null;

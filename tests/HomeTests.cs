@@ -90,6 +90,19 @@ public class HomeTests
         }
     }
 
+    // J52 after an account switch: signed out and in again as the seed's returning account, the plan is that account's.
+    [Fact]
+    public void AfterAnAccountSwitchThePlanIsTheNewAccounts()
+    {
+        using (App app = App.SignedIn())
+        {
+            app.Do("click MyPlanButton", "wait 3", "click StudyPlanPanel/backButton", "wait 2", "click button_setting", "wait 2", "click SettingPanel/LogOut", "wait 5",
+                "click LoginPanel/toggle", "type input_phoneNum 13900000000", "click button_getSMSCode", "wait 2", "type input_smsCode 1234", "click button_phoneLogin", "wait 15",
+                "click GiftBagPanel/_CloseButton", "wait 1", "click MyPlanButton", "wait 3");
+            Assert.Contains("StudyPlanPanel/lessonNamesText: 歌[稳定节拍], 听音[和弦训练]", app.Screen());
+        }
+    }
+
     // J27: the video plays through the Android player and progress/createOne marks it watched.
     [Fact]
     public void WatchingALessonVideoMarksItPassed()
