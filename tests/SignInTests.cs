@@ -310,20 +310,26 @@ public class SignInTests
         }
     }
 
-    // J15: a start from a notification goes where its type says, once the home screen is up and the first guide is done
-    // (a returning phone account of the server's seed has done it); an unknown type stays home.
+    // J15: a start from a notification goes where its type says, the play map or one of its albums, once the home screen is
+    // up and the first guide is done (a returning phone account of the server's seed has done it); an unknown type stays
+    // home, under the gift bag offered to that account.
     [Fact]
     public void NotificationOpensItsTarget()
     {
-        foreach ((string type, bool opens) in new[] { ("locateToPlayMapPanel", true), ("locateToNowhere", false) })
+        foreach ((string type, MiraPanel top, string album) in new[] { ("locateToPlayMapPanel", MiraPanel.PlayMapPanel, null),
+            ("locateToPinWeiGuDian", MiraPanel.PlayCoursePanel, "流行金曲"), ("locateToWanZhuanYaoGun", MiraPanel.PlayCoursePanel, "玩转摇滚"),
+            ("locateToQinXingMinYao", MiraPanel.PlayCoursePanel, "清新民谣"), ("locateToYingShiGeQu", MiraPanel.PlayCoursePanel, "影视歌曲"),
+            ("locateToNowhere", MiraPanel.GiftBagPanel, null) })
         {
             using (new Env("MIRA_NOTIFICATION_TYPE", type))
             using (App app = OnTheLoginBoard())
             {
                 app.Do("type input_phoneNum 13900000000", "click button_getSMSCode", "wait 2", "type input_smsCode 1234", "click button_phoneLogin", "wait 15");
-                app.Until(() => app.Mira.canvasManager.Contains(MiraPanel.TopPanel) || app.Mira.canvasManager.Contains(MiraPanel.PlayMapPanel));
-                Assert.Equal(opens, app.Mira.canvasManager.CheckTopPanel(MiraPanel.PlayMapPanel));
-                Assert.Equal(opens, app.Mira.canvasManager.Contains(MiraPanel.PlayMapPanel));
+                app.Until(() => app.Mira.canvasManager.CheckTopPanel(top));
+                if (album != null)
+                {
+                    Assert.Contains("PlayCoursePanel/courseTitleText: " + album, app.Screen());
+                }
             }
         }
     }
