@@ -7,8 +7,10 @@
  * Android_MiMuAU_TryNotes(pitches, count, precision, idx, callback): pitches holds count groups
  * of six MIDI numbers, one a string (string 1 first, 0 = not played). The check is called as a
  * note enters its window, precision seconds ahead of its time, so the note is expected at the
- * position of the call plus precision (times the ratio). When the window (precision either side)
- * has passed, callback(onsetDiff, matched, idx) reports: matched when every played string's pitch
+ * position of the call plus precision (times the ratio); a note already inside its window when
+ * playback started (the first one, at the song's start) is called at that start, so it is expected
+ * anywhere from there to the call plus precision. When the window (precision either side) has
+ * passed, callback(onsetDiff, matched, idx) reports: matched when every played string's pitch
  * started to sound in the window (within half a semitone), onsetDiff the milliseconds from the
  * expected time to the earliest such start (or to the nearest sound heard, or precision when
  * nothing was heard).
@@ -28,7 +30,7 @@ typedef int (*analysis_fn)(float onsetDiff, int isPitchMatched, int cbIdx);
 static struct
 {
     int loaded, playing, recording;
-    double duration, position, ratio;
+    double duration, position, ratio, started;
     status_fn status;
     char record_path[1024];
     double record_start;
@@ -37,7 +39,7 @@ static struct
 static struct
 {
     int used, idx, pitches[6];
-    double expected, window;
+    double from, expected, window;
     analysis_fn callback;
 } tries[MAX_TRIES];
 
@@ -63,7 +65,7 @@ static void check(int i)
         double found = INFINITY;
         for (int k = 0; k < n; k++)
         {
-            double d = notes[k].start - tries[i].expected;
+            double d = notes[k].start - fmax(tries[i].from, fmin(notes[k].start, tries[i].expected));
             if (fabs(d) > tries[i].window) continue;
             if (fabs(d) < fabs(nearest)) nearest = d;
             if (fabs(notes[k].midi - tries[i].pitches[s]) < 0.5 && d < found) found = d;
@@ -130,10 +132,15 @@ void Android_MiMuAU_SeekPlay(float seek)
 {
     drop_tries();
     song.position = seek < 0 ? 0 : seek > song.duration ? song.duration : seek;
+    song.started = song.position;
     song.playing = song.loaded;
 }
 
-void Android_MiMuAU_Play(void) { song.playing = song.loaded && song.position < song.duration; }
+void Android_MiMuAU_Play(void)
+{
+    song.started = song.position;
+    song.playing = song.loaded && song.position < song.duration;
+}
 
 void Android_MiMuAU_Stop(void) { song.playing = 0; }
 
@@ -163,6 +170,7 @@ int Android_MiMuAU_TryNotes(const int *pitches, int count, float precision, int 
                 if (pitches[g * 6 + s] > 0) tries[i].pitches[s] = pitches[g * 6 + s];
         tries[i].window = precision * (song.ratio > 0 ? song.ratio : 1);
         tries[i].expected = song.position + tries[i].window;
+        tries[i].from = song.position - song.started < tries[i].window ? song.started : tries[i].expected;
         tries[i].idx = cbIdx;
         tries[i].callback = callback;
         tries[i].used = 1;
