@@ -828,9 +828,9 @@ public class TablatureViewController : MiraElement
             noteBall.SetPos(new Vector3(0, locusBallMinY, 0), 0, false);
         }
 
-        // Chords appear only in modes other than Practice, while playing, when the song has
-        // harmonies and a target roll exists.
-        if (musicData.harmonyList.Count <= 0 || practiceM.ModelType == ModelType.Practice || r == null || !practiceM.IsPlaying()) { return; }
+        // Chords appear only in Practice mode, where the chord charts are shown, while playing, when
+        // the song has harmonies and a target roll exists.
+        if (musicData.harmonyList.Count <= 0 || practiceM.ModelType == ModelType.Performance || r == null || !practiceM.IsPlaying()) { return; }
 
         //显示和弦的时候，上限是2个
         int harmonyCount = 0;
