@@ -51,6 +51,7 @@ public class ChordTrainerPanel : GamePanel
     public override void Again()
     {
         InitFirstChord();
+        MobileBridgUtils.SetChordPithes(_twoContents[0].getMidi());
     }
 
 	/// <summary>
