@@ -70,14 +70,14 @@ public sealed class App : IDisposable
     }
 
     /// <summary>
-    /// A first start on the guitar, signed in by phone (not a guest, so coins show and guide progress is kept), after
-    /// setUp has prepared the account on the server.
+    /// A first start on the instrument (the guitar unless named), signed in by phone (not a guest, so coins show and guide
+    /// progress is kept), after setUp has prepared the account on the server.
     /// </summary>
-    public static App ByPhone(Action<User> setUp = null)
+    public static App ByPhone(Action<User> setUp = null, string instrument = "Guitar")
     {
         App app = Started();
         setUp?.Invoke(app.Server.State.Login("phone:+8613800000000", null));
-        app.Do("click Guitar", "wait 10", "click LoginPanel/toggle", "type input_phoneNum 13800000000", "click button_getSMSCode", "wait 3",
+        app.Do("click " + instrument, "wait 10", "click LoginPanel/toggle", "type input_phoneNum 13800000000", "click button_getSMSCode", "wait 3",
             "type input_smsCode 2468", "click button_phoneLogin", "wait 10");
         return app;
     }

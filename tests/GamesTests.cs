@@ -52,19 +52,50 @@ public class GamesTests
     public void ChordTrainerScoresTheChordsHeardAndASkippedOne()
     {
         string mic = Path.GetTempFileName();
-        File.WriteAllText(mic, "2 64 2\n2 60 2\n2 55 2\n2 52 2\n2 48 2\n4 67 2\n4 59 2\n4 55 2\n4 50 2\n4 47 2\n4 43 2\n");
-        string[] passed = { "g-video-1", "g-practice-1", "g-game-1", "g-practice-2", "g-game-2", "g-video-2", "g-practice-3" };
+        File.WriteAllText(mic, C(2) + G(4));
         using (new Env("MIRA_MIC_FILE", mic))
-        using (App app = App.ByPhone(u => { u.Passed.UnionWith(passed); u.EnabledCourses.UnionWith(new[] { "g-course-study-1", "g-course-study-2" }); }))
+        using (App app = OnTheChordTrainer())
         {
-            app.ToTodaysCourse();
-            app.Do("click lesson1/entryItem", "wait 8");
+            app.Do("wait 8");
             Assert.Contains("_chordNameTxt: Am", app.Screen());
             app.Do("wait 70", "click _skipBtn", "wait 3");
             Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.ScorePanel));
             Assert.Equal(0.63, app.Me.BestScores["g-game-21"], 2);
         }
         File.Delete(mic);
+    }
+
+    // J42: the score screen's replay starts again at the first chord and listens for it: the microphone file sounds C, G
+    // and Am, then C again after the replay, which moves the trainer on to the second chord.
+    [Fact]
+    public void ChordTrainerReplayHearsTheFirstChordAgain()
+    {
+        string mic = Path.GetTempFileName();
+        File.WriteAllText(mic, C(2) + G(4) + "6 64 2\n6 60 2\n6 57 2\n6 52 2\n6 45 2\n" + C(30));
+        using (new Env("MIRA_MIC_FILE", mic))
+        using (App app = OnTheChordTrainer())
+        {
+            // The trainer ends the plan's third day, so the clock-in card opens over the score screen.
+            app.Do("wait 15", "click ClockInSharePanel/backButton", "wait 1", "click ScorePanel/_LeftButton", "wait 2");
+            Assert.Contains("_progress/_indexTxt: 1/3", app.Screen());
+            app.Do("wait 20");
+            Assert.Contains("_progress/_indexTxt: 2/3", app.Screen());
+        }
+        File.Delete(mic);
+    }
+
+    static string C(int at) => $"{at} 64 2\n{at} 60 2\n{at} 55 2\n{at} 52 2\n{at} 48 2\n";
+
+    static string G(int at) => $"{at} 67 2\n{at} 59 2\n{at} 55 2\n{at} 50 2\n{at} 47 2\n{at} 43 2\n";
+
+    // A learner on the plan's third day, in the chord trainer that day holds.
+    static App OnTheChordTrainer()
+    {
+        string[] passed = { "g-video-1", "g-practice-1", "g-game-1", "g-practice-2", "g-game-2", "g-video-2", "g-practice-3" };
+        App app = App.ByPhone(u => { u.Passed.UnionWith(passed); u.EnabledCourses.UnionWith(new[] { "g-course-study-1", "g-course-study-2" }); });
+        app.ToTodaysCourse();
+        app.Do("click lesson1/entryItem");
+        return app;
     }
 
     // The chord trainer's count per string: three hits in a row start a string, each later hit adds 2 (12 is a full

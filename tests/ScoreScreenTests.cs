@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using GameServerStandIn;
 using UnityEngine;
@@ -133,6 +134,43 @@ public class ScoreScreenTests
         }
     }
 
+    // J29: the chord song's practice mode shows the charts of the chords ahead of the time line.
+    [Fact]
+    public void PracticeModeShowsTheChordCharts()
+    {
+        using (App app = App.SignedIn())
+        {
+            app.Do("click TopPanel/Play", "wait 5", "click Content/Content_0", "wait 5", "click gridLayout/0(Clone)/itemButton", "wait 4");
+            Assert.Contains("_SongName: 和弦弹唱", app.Screen());
+            app.Do("click PracticePanel/PlayToggle", "click _Model", "wait 1");
+            string screen = app.Screen();
+            Assert.Contains("_ChordChart/_chart/_nameBg/_Name: Am", screen);
+            Assert.Contains("_ChordChart/_chart[2]/_nameBg/_Name: C", screen);
+        }
+    }
+
+    // J35: a new ukulele learner whose first plan day ends on its song passes the day by playing the song right; the
+    // clock-in card opens over the score screen, and sharing it uploads the take and checks the day in.
+    [Fact]
+    public void PassingAPlanDayByItsSongOpensTheClockInShare()
+    {
+        string mic = Path.GetTempFileName();
+        File.WriteAllText(mic, "0 60\n0.75 62\n1.5 64\n2.25 65\n3 67\n3.75 69\n4.5 71\n5.25 72\n");
+        using (new Env("MIRA_MIC_FILE", mic))
+        using (App app = App.ByPhone(u => { u.Passed.Add("u-video-1"); u.Purchased.Add("u-practice-1"); }, "Ukulele"))
+        {
+            app.ToTodaysCourse();
+            app.Do("click lesson1/entryItem", "wait 20");
+            string screen = app.Screen();
+            Assert.Contains("ScorePanel/_ShareButton: 今日打卡", screen);
+            Assert.Contains("ClockInSharePanel/courseNameInCardText: 认识尤克里里", screen);
+            app.Do("click ClockInSharePanel/shareButton", "wait 5");
+            JsonObjectAssert(app.Server.State.AudioShares.Single(), "practiceId", "u-practice-1");
+            Assert.Equal(new[] { 1 }, app.Me.CheckedInPlanDays);
+        }
+        File.Delete(mic);
+    }
+
     // J30: pause stops the song, note names show on the frets, back leaves for the course.
     [Fact]
     public void PauseNoteNamesAndBack()
@@ -172,7 +210,10 @@ public class ScoreScreenTests
         using (new Env("MIRA_VOLUME_PERCENT", "80"))
         using (App app = PlayingIslandLesson())
         {
-            Assert.Contains("_Message: 监测到当前音量超过60 %", app.Screen());
+            app.Do("wait 3");
+            string screen = app.Screen();
+            Assert.Contains("_Message: 监测到当前音量超过60 %", screen);
+            Assert.Contains("_PerformProccessSlider [slider 0]", screen);
             app.Do("click messagebox(Clone)/_MainRect/_Button1", "wait 1");
             Assert.DoesNotContain("监测到当前音量", app.Screen());
             Assert.Equal("Playing", Pm(app));

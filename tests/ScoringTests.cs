@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -31,6 +32,28 @@ public class ScoringTests
             tab.AddNoteScore(Result(3, HitType.Perfect, 1f));
             Assert.Equal(3.75f / 12, tab.GetScore(), 4);
         }
+    }
+
+    // The onset heard against the note's time grades it (Perfect within 100 ms, Good within 150, Ok within 200, both ways);
+    // a wrong pitch or a note heard past the window misses. The first note, at the song's start, is heard on time too.
+    [Fact]
+    public void OnsetAndPitchGradeEachNote()
+    {
+        float[] late = { 0, 0.14f, 0.19f, -0.11f, -0.16f, 0, 0.3f, 0, 0, 0, 0, 0 };
+        string mic = Path.GetTempFileName();
+        File.WriteAllText(mic, SongLessonTests.Sounded(i => late[i], i => i == 5 ? 1 : 0));
+        using (new Env("MIRA_MIC_FILE", mic))
+        using (App app = SongLessonTests.OpenPractice(mic))
+        {
+            app.Do("wait 17", "click SharePanel/backButton", "wait 1");
+            string screen = app.Screen();
+            // Score (1 + 0.95 + 0.8 + 0.95 + 0.8 + 5 * 1) / 12, pitch 10 hits of 12, rhythm (1 + 0.8 + 0.6 + 0.8 + 0.6 + 5) / 10.
+            Assert.Contains("ScorePanel/_Score/Value: 79", screen);
+            Assert.Contains("ScorePanel/_Pitch/Value: 83", screen);
+            Assert.Contains("ScorePanel/_Rhythm/Value: 88", screen);
+            Assert.Equal(2, SongLessonTests.Stars());
+        }
+        File.Delete(mic);
     }
 
     [Fact]
