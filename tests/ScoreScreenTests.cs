@@ -159,10 +159,11 @@ public class ScoreScreenTests
         string mic = Path.GetTempFileName();
         File.WriteAllText(mic, "0 60\n0.75 62\n1.5 64\n2.25 65\n3 67\n3.75 69\n4.5 71\n5.25 72\n");
         using (new Env("MIRA_MIC_FILE", mic))
-        using (App app = App.ByPhone(u => { u.Passed.Add("u-video-1"); u.Purchased.Add("u-practice-1"); }, "Ukulele"))
+        using (App app = App.ByPhone(u => { u.Passed.UnionWith(new[] { "u-video-1", "u-video-tips" }); u.Purchased.Add("u-practice-1"); }, "Ukulele"))
         {
             app.ToTodaysCourse();
-            app.Do("click lesson1/entryItem", "wait 20");
+            // The first song after the tips: the guide asks whether to tune first.
+            app.Do("click lesson2/entryItem", "wait 5", "click _MainRect/_Button0", "wait 20");
             string screen = app.Screen();
             Assert.Contains("ScorePanel/_ShareButton: 今日打卡", screen);
             Assert.Contains("ClockInSharePanel/courseNameInCardText: 认识尤克里里", screen);
