@@ -14,7 +14,6 @@ public class EngagementTests
     }
 
     // A practice-island lesson played to its score screen and its card shared finishes the share quest.
-    // (A practice can't finish 勤学苦练 here: no mic-scored hit lands, NoteBall has no string rings.)
     [Fact]
     public void ClaimingAFinishedDailyQuestBringsItsCoinsToTheUser()
     {

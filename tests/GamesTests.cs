@@ -103,7 +103,7 @@ public class GamesTests
     public void ChordTrainerReplayHearsTheFirstChordAgain()
     {
         string mic = Path.GetTempFileName();
-        File.WriteAllText(mic, C(2) + G(4) + "6 64 2\n6 60 2\n6 57 2\n6 52 2\n6 45 2\n" + C(30));
+        File.WriteAllText(mic, C(2) + G(4) + Am(6) + C(30));
         using (new Env("MIRA_MIC_FILE", mic))
         using (App app = OnTheChordTrainer())
         {
@@ -116,15 +116,17 @@ public class GamesTests
         File.Delete(mic);
     }
 
-    static string C(int at) => $"{at} 64 2\n{at} 60 2\n{at} 55 2\n{at} 52 2\n{at} 48 2\n";
+    internal static string C(int at) => $"{at} 64 2\n{at} 60 2\n{at} 55 2\n{at} 52 2\n{at} 48 2\n";
 
-    static string G(int at) => $"{at} 67 2\n{at} 59 2\n{at} 55 2\n{at} 50 2\n{at} 47 2\n{at} 43 2\n";
+    internal static string G(int at) => $"{at} 67 2\n{at} 59 2\n{at} 55 2\n{at} 50 2\n{at} 47 2\n{at} 43 2\n";
 
-    // A learner on the plan's third day, in the chord trainer that day holds.
-    static App OnTheChordTrainer()
+    internal static string Am(int at) => $"{at} 64 2\n{at} 60 2\n{at} 57 2\n{at} 52 2\n{at} 45 2\n";
+
+    // A learner on the plan's third day (with alsoPassed passed too), in the chord trainer that day holds.
+    internal static App OnTheChordTrainer(params string[] alsoPassed)
     {
         string[] passed = { "g-video-1", "g-practice-1", "g-game-1", "g-practice-2", "g-game-2", "g-video-2", "g-practice-3" };
-        App app = App.ByPhone(u => { u.Passed.UnionWith(passed); u.EnabledCourses.UnionWith(new[] { "g-course-study-1", "g-course-study-2" }); });
+        App app = App.ByPhone(u => { u.Passed.UnionWith(passed.Concat(alsoPassed)); u.EnabledCourses.UnionWith(new[] { "g-course-study-1", "g-course-study-2" }); });
         app.ToTodaysCourse();
         app.Do("click lesson1/entryItem");
         return app;

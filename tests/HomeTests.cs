@@ -247,19 +247,18 @@ public class HomeTests
         }
     }
 
-    // J20: the chord trainer, heard right, passes the last lesson of the third course (the others passed on the server) and reaches level 1: back on the map the level splash shows the new course's lessons and the level,
-    // and once tapped away the fourth station unlocks with its effect.
+    // J20: the chord trainer, heard right, passes the last lesson of the third course (the others passed on the server)
+    // and reaches level 1: back on the map the level splash shows the new course's lessons and the level, and once
+    // tapped away the fourth station unlocks with its effect.
     [Fact]
     public void PassingACourseShowsTheLevelSplashAndUnlocksTheNextStation()
     {
         string mic = Path.GetTempFileName();
-        File.WriteAllText(mic, "2 64 2\n2 60 2\n2 55 2\n2 52 2\n2 48 2\n4 67 2\n4 59 2\n4 55 2\n4 50 2\n4 47 2\n4 43 2\n6 64 2\n6 60 2\n6 57 2\n6 52 2\n6 45 2\n");
-        string[] passed = { "g-video-1", "g-practice-1", "g-game-1", "g-practice-2", "g-game-2", "g-video-2", "g-practice-3", "g-game-3", "g-game-4" };
+        File.WriteAllText(mic, GamesTests.C(2) + GamesTests.G(4) + GamesTests.Am(6));
         using (new Env("MIRA_MIC_FILE", mic))
-        using (App app = App.ByPhone(u => { u.Passed.UnionWith(passed); u.EnabledCourses.UnionWith(new[] { "g-course-study-1", "g-course-study-2" }); }))
+        using (App app = GamesTests.OnTheChordTrainer("g-game-3", "g-game-4"))
         {
-            app.ToTodaysCourse();
-            app.Do("click lesson1/entryItem", "wait 12", "click ScorePanel/_BackButton", "wait 2", "click ChordTrainerPanel/_backBtn", "wait 3", "click button_back", "wait 12");
+            app.Do("wait 12", "click ScorePanel/_BackButton", "wait 2", "click ChordTrainerPanel/_backBtn", "wait 3", "click button_back", "wait 12");
             string splash = app.Screen();
             Assert.Contains("LevelSplash/StationNameText: 和弦转换", splash);
             Assert.Contains("LevelSplash/ContentBoard/Description: 掌握基础\\n再接再厉", splash);
