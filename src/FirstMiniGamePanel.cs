@@ -52,6 +52,7 @@ public class FirstMiniGamePanel : GamePanel
 
 	private void Awake()
 	{
+		base.Awake();
 		scoreText = TransformHelper.FindChild<Transform> (transform,"ScoreText").GetComponent<Text> ();
 		sliderText = TransformHelper.FindChild<Transform> (transform, "SliderText").GetComponent<Text> ();
 

@@ -53,6 +53,7 @@ public class FourthMiniGamePanel : GamePanel
 
 	private void Awake()
 	{
+		base.Awake();
 		BGImageRTF = TransformHelper.FindChild<RectTransform> (transform, "BgImage");
 		sliderImageRTF = TransformHelper.FindChild<RectTransform> (transform, "SliderImage");
 		sliderText = TransformHelper.FindChild<Transform> (transform, "SliderText").GetComponent<Text> ();

@@ -23,7 +23,7 @@ public abstract class GamePanel : Panel
     /// <summary>
     /// Each newly awoken game panel replaces the static instance.
     /// </summary>
-    void Awake()
+    protected void Awake()
     {
         instance = this;
     }

@@ -45,6 +45,7 @@ public class SecondMiniGamePanel : GamePanel
 
     void Awake()
     {
+        base.Awake();
         BGImageRTF = transform.FindChild<RectTransform>("BgImage");
         sliderImageRTF = transform.FindChild<RectTransform>("SliderImage");
         sliderText = transform.FindChild<Transform>("SliderText").GetComponent<Text>();

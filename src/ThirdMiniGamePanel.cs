@@ -105,6 +105,7 @@ public class ThirdMiniGamePanel : GamePanel
 
     void Awake()
     {
+        base.Awake();
         BGImageRTF = transform.FindChild<RectTransform>("BgImage");
         sliderImageRTF = transform.FindChild<RectTransform>("SliderImage");
         sliderText = transform.FindChild<Transform>("SliderText").GetComponent<Text>();

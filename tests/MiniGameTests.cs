@@ -4,8 +4,7 @@ using Xunit;
 /// <summary>
 /// J38-J41: the four mini games, each opened from its lesson in the study plan and answered by dragging its cards (the
 /// rounds and answers are the facts of the games' placeholder bundles); J58: the survey that takes the place of the
-/// plan's second day's last lesson. The server holds the lessons before each one as passed, since a practice can't be
-/// passed by playing here yet.
+/// plan's second day's last lesson. The server holds the lessons before each one as passed.
 /// </summary>
 public class MiniGameTests
 {
@@ -77,6 +76,12 @@ public class MiniGameTests
             // The day's last lesson passed: the plan's day is done and the next course, with the next lesson, is open.
             Assert.Contains("ClockInSharePanel/courseNameText: [认识吉他]", screen);
             Assert.Contains("g-course-study-1", app.Me.EnabledCourses);
+
+            // 重玩 starts the game again at its first round.
+            app.Do("click ClockInSharePanel/backButton", "wait 2", "click _LeftButton", "wait 3");
+            screen = app.Screen();
+            Assert.Contains("FirstMiniGamePanel/ScoreText: 得分：0", screen);
+            Assert.Contains("FirstMiniGamePanel/SliderText: 1/4", screen);
         }
     }
 

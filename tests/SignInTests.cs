@@ -20,6 +20,7 @@ public class SignInTests
         {
             string screen = app.Screen();
             Assert.Contains("checkVersion/messageText: 服务器维护中", screen);
+            Assert.Contains("checkVersion/offLineGo/Quit [button]", screen);
             Assert.DoesNotContain("_instruments/Guitar", screen);
             Assert.DoesNotContain("UpdateVersion", screen);
         }
@@ -37,6 +38,7 @@ public class SignInTests
         using (App app = StartedWithVersion("recommendedUpdate", "recommendedUpdateDescription", "有新版本"))
         {
             Assert.True(LoginPanel.GetInstance().optionalGo.activeSelf);
+            Assert.DoesNotContain("Quit", app.Screen());
             // The offered update's "not now" button of the prefab goes on to the instrument choice.
             app.Do("click optionalGo/NoUpdateVersion", "wait 1");
             Assert.Contains("_instruments/Guitar [button]", app.Screen());

@@ -27,13 +27,20 @@ public class StoreSettingsTests
         {
             app.Do("click giftbagwidget", "wait 3");
             string screen = app.Screen();
-            Assert.Contains("_CourseContentBP/price: 限时价: 98元", screen);
-            Assert.Contains("_GuitarToggleBP/Text: 吉他礼包", screen);
+            // The promotion's tab opens first.
             Assert.Contains("_PromotionToggleBP/Text: 优惠活动", screen);
             Assert.Contains("_daoJiShi/shi: 23", screen);
+            Assert.Contains("_GuitarToggleBP/Text: 吉他礼包", screen);
             Assert.DoesNotContain("_ChoiceWay", screen);
+            app.Do("click _CourseToggleBP");
+            Assert.Contains("_CourseContentBP/price: 限时价: 98元", app.Screen());
+            // The tabs are one group: the guitar tab's page takes the course page's place.
+            app.Do("click _GuitarToggleBP");
+            screen = app.Screen();
+            Assert.Contains("_GuitarContentBP/price: 限时价: 198元", screen);
+            Assert.DoesNotContain("_CourseContentBP", screen);
 
-            app.Do("click _CourseContentBP/OnClickBuy", "click _ChoiceWay/OnClickZhiFuBao", "wait 0.5");
+            app.Do("click _CourseToggleBP", "click _CourseContentBP/OnClickBuy", "click _ChoiceWay/OnClickZhiFuBao", "wait 0.5");
 
             Order order = Assert.Single(Orders(app));
             Assert.Equal(("pack-course", "alipay", "created"), (order.ProductId, order.Channel, order.Status));
@@ -50,14 +57,14 @@ public class StoreSettingsTests
             using (new Env("MIRA_CHANNEL", channel))
             using (App phone = App.ByPhone())
             {
-                phone.Do("click giftbagwidget", "wait 3", "click _CourseContentBP/OnClickBuy", "wait 0.5");
+                phone.Do("click giftbagwidget", "wait 3", "click _CourseToggleBP", "click _CourseContentBP/OnClickBuy", "wait 0.5");
                 Assert.Equal(platform, Assert.Single(Orders(phone)).Channel);
             }
         }
         using (new Env("MIRA_CHANNEL", "mira_vivo"))
         using (App app = App.SignedIn())
         {
-            app.Do("click giftbagwidget", "wait 3", "click _CourseContentBP/OnClickBuy", "click _ChoiceWay/OnClickWeiXin", "wait 0.5");
+            app.Do("click giftbagwidget", "wait 3", "click _CourseToggleBP", "click _CourseContentBP/OnClickBuy", "click _ChoiceWay/OnClickWeiXin", "wait 0.5");
             Assert.Equal("Vivo", Orders(app).Last().Channel);
 
             app.Do("click _GuitarToggleBP", "wait 0.5");

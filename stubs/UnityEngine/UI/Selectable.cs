@@ -104,7 +104,7 @@ namespace UnityEngine.UI
 
         public ToggleEvent onValueChanged = new ToggleEvent();
         [SerializeField] private bool m_IsOn;
-        private ToggleGroup m_Group;
+        [SerializeField, HideInInspector] private ToggleGroup m_Group; // kept in a copy, never guessed: most toggles have no group
         private ToggleGroup m_Registered;
 
         public bool isOn
