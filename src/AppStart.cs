@@ -59,6 +59,7 @@ public class AppStart : MonoBehaviour
 			var jo = SimpleJson.JsonNode.Parse(www.text);
 			var jr = jo["files"] as SimpleJson.JsonArray ;
 			Logger.Log("debug", "minimals count:" + jr.Count);
+			bool copyFailed = false;
 
 			for(int i=0;i< jr.Count;i++)
 			{
@@ -72,7 +73,14 @@ public class AppStart : MonoBehaviour
 					yield return 0;
 
 				Logger.Log("debug", path + " bytes size:" + www.bytes.Length);
-				System.IO.File.WriteAllBytes(f, www.bytes);
+				if (!string.IsNullOrEmpty(www.error))
+				{
+					copyFailed = true;
+				}
+				else
+				{
+					System.IO.File.WriteAllBytes(f, www.bytes);
+				}
 				Logger.Log("debug", "load error(null is fine):" + (string.IsNullOrEmpty(www.error)?"null":www.error));
 
 			}
@@ -83,7 +91,10 @@ public class AppStart : MonoBehaviour
 			{
 				System.IO.File.WriteAllText(fileListPath, minimal);
 			}
-			PlayerPrefs.SetString(buildId, Application.buildGUID);
+			if (!copyFailed)
+			{
+				PlayerPrefs.SetString(buildId, Application.buildGUID);
+			}
 		}
 		// This waits out the rest of the splash. For example, a 0.5 s copy leaves 1.3 s. A copy
 		// longer than 1.8 s makes this zero or negative.
