@@ -13,10 +13,10 @@ namespace COSXML.Utils
         /// </summary>
         public static long GetCurrentTime(TimeUnit timeUnit)
         {
-            // Both ends go through the same local conversion, so the span is measured from the
+            // Both ends are taken in UTC, so the span is measured from the
             // 1970-01-01 epoch.
-            TimeSpan ts = (TimeZone.CurrentTimeZone.ToLocalTime(DateTime.UtcNow) -
-                                 TimeZone.CurrentTimeZone.ToLocalTime(new DateTime(1970, 1, 1)));
+            TimeSpan ts = (DateTime.UtcNow -
+                                 new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc));
             long total = -1;
 
             switch (timeUnit)
