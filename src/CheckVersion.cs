@@ -49,6 +49,12 @@ public class CheckVersion : MiraElement
             yield return null;
             progressSlider.value = www.progress / 0.9f;
         }
+        if (!string.IsNullOrEmpty(www.error) || www.bytes == null || www.bytes.Length == 0)
+        {
+            Debug.Log("***********下载失败  " + www.error);
+            hintText.text = "安装包下载失败";
+            yield break;
+        }
         hintText.text = "正在准备安装...";
         string apkPath = Application.persistentDataPath + "/miluApp.apk";
         if (!File.Exists(apkPath))
