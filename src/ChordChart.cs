@@ -121,8 +121,8 @@ public class ChordChart : MonoBehaviour {
                     bool canLink = true;
                     // The barre is dropped if any ball between the strings sits below the barre
                     // fret.
-                    for (int j = lhPoint._string + 1; j < this.chordPointList.Count - 1; j++) {
-                        if (this.chordPointList[j]._fret < chordPoint._fret) {
+                    for (int j = 0; j < this.chordPointList.Count - 1; j++) {
+                        if (this.chordPointList[j]._string > lhPoint._string && this.chordPointList[j]._fret < chordPoint._fret) {
                             canLink = false;
                         }
                     }
