@@ -403,6 +403,7 @@ public class ChordTrainerPanel : GamePanel
             app.canvasManager.SwitchToCoursePanel();
         }
         void skipBtn_Click() {
+			_refreshEnabled = false;
 			++_skipCount;
 			// The penalty depends on the count. With 10 chords the threshold is 3: a count of 1–2
 			// costs 80, a count of 3 costs 40, and anything above 3 costs 10.
