@@ -43,6 +43,8 @@ public class FirstMiniGamePanel : GamePanel
 
 	private int selectedResult;
 
+	private bool isAnswered;
+
 	/// <summary>
 	/// Selection tints are half transparent (alpha 0.588). After the answer is confirmed they are
 	/// redrawn fully opaque.
@@ -121,6 +123,8 @@ public class FirstMiniGamePanel : GamePanel
 	/// </summary>
 	public override void RefreshView()
 	{
+		// Each round shown, the first one of a replay too, takes one answer.
+		isAnswered = false;
 		//当前总分
 		scoreText.text = scoreStr + score;
 		//当前任务
@@ -167,9 +171,13 @@ public class FirstMiniGamePanel : GamePanel
 	/// <param name="result">Result.</param>
 	public void SelectResult(int result)
 	{
+		if (isAnswered) {
+			return;
+		}
+		isAnswered = true;
 		selectedResult = result;
-		// Restarts by name so a fresh selection cancels any feedback still waiting on a previous
-		// answer.
+		// A selection made while the previous answer is still being handled, or after the last
+		// round, is ignored.
 		StopCoroutine ("ProcessAfterSelectResult");
 		StartCoroutine ("ProcessAfterSelectResult");
 	}
