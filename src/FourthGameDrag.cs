@@ -39,16 +39,18 @@ public class FourthGameDrag : Drag
 		// The cards overlap when their centres are within half of each width. Every later hit
 		// shrinks the threshold to that distance, so the nearest gap wins.
 		float distance = targetRTFs [0].rect.width / 2 + thisRTF.rect.width / 2;
-		for (int i = 0; i < targetRTFs.Length; i++) {
-			if (Vector2.Distance (thisRTF.anchoredPosition, targetRTFs [i].anchoredPosition) <= distance) {
+		// Choice cards aim at the gaps; a filled gap card aims at the choice card that filled it.
+		RectTransform[] targets = isChoice ? targetRTFs : (targetFourthGameDrag != null ? new RectTransform[] { targetFourthGameDrag.GetComponent<RectTransform> () } : new RectTransform[0]);
+		for (int i = 0; i < targets.Length; i++) {
+			if (Vector2.Distance (thisRTF.anchoredPosition, targets [i].anchoredPosition) <= distance) {
 				if (targetRTF != null) {
 					targetRTF.localScale = imgNormalScale;
 				}
-				targetRTFs [i].localScale = imgReduceScale;
-				targetRTF = targetRTFs [i];
-				distance = Vector2.Distance (thisRTF.anchoredPosition, targetRTFs [i].anchoredPosition);
+				targets [i].localScale = imgReduceScale;
+				targetRTF = targets [i];
+				distance = Vector2.Distance (thisRTF.anchoredPosition, targets [i].anchoredPosition);
 			} else {
-				targetRTFs [i].localScale = imgNormalScale;
+				targets [i].localScale = imgNormalScale;
 			}
 		}
 	}
