@@ -48,6 +48,12 @@ public class GuitarDetailPanel : MonoBehaviour
         drag.callback = new EventTrigger.TriggerEvent();
         drag.callback.AddListener(cpBtn_Drag);
         trigger.triggers.Add(drag);
+
+        EventTrigger.Entry up = new EventTrigger.Entry();
+        up.eventID = EventTriggerType.PointerUp;
+        up.callback = new EventTrigger.TriggerEvent();
+        up.callback.AddListener(d => _scrollRect.OnEndDrag(d as PointerEventData));
+        trigger.triggers.Add(up);
     }
     void cpBtn_Drag(BaseEventData data)
     {
