@@ -286,7 +286,7 @@ public class GuitarHeadVC : MonoBehaviour
                         loopNum = 0;
                         inLoop = false;
                     }
-                    else
+                    else if (lastNote != null)
                     {
                         // Below the miss limit, the last note is reported again at its last pitch
                         // so the pointer stays steady.
@@ -313,7 +313,7 @@ public class GuitarHeadVC : MonoBehaviour
     {
         Note nowNote = null;
         Note matchedNote = getCurrentPitch(midiPitch);
-        if (Mathf.Abs(lastmidiPitch - midiPitch) < 0.2f && midiPitch != 0)
+        if (matchedNote != null && Mathf.Abs(lastmidiPitch - midiPitch) < 0.2f && midiPitch != 0)
         {
             matchCounter++;
             if (matchCounter >= minCounterSteps)
