@@ -175,13 +175,13 @@ public class HttpRequest
                     {
                         if (i == 0)
                         {
-                            // Keys and values are added to the URL unescaped; the first pair
+                            // Keys and values are added to the URL escaped; the first pair
                             // starts with ?, the rest with &.
-                            str += string.Format("?{0}={1}", key, jo[key].Value);
+                            str += string.Format("?{0}={1}", Uri.EscapeDataString(key), Uri.EscapeDataString((string)jo[key].Value));
                         }
                         else
                         {
-                            str += string.Format("&{0}={1}", key, jo[key].Value);
+                            str += string.Format("&{0}={1}", Uri.EscapeDataString(key), Uri.EscapeDataString((string)jo[key].Value));
                         }
                         i++;
                     }
