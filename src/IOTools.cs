@@ -166,7 +166,7 @@ public class IOTools
     /// <returns></returns>
     public static string GetFileName(string filePath)
     {
-        int pos = filePath.LastIndexOf("\\");
+        int pos = filePath.LastIndexOfAny(new char[] { '\\', '/' });
         if (pos != -1)
             return filePath.Substring(pos + 1);
         return "error path";
