@@ -24,7 +24,7 @@ public class InstrumentIniter : MonoBehaviour
     private void Reset()
     {
         var inits = gameObject.GetComponents<InstrumentIniter>();
-        if (inits != null && inits.Length > 0)
+        if (inits != null && inits.Length > 1)
         {
             int maxId = 0;
             foreach (var init in inits)
@@ -102,10 +102,11 @@ public class InstrumentIniter : MonoBehaviour
                 // "self" means the parent; any other value is a path under it for Transform.Find.
                 Transform source_transform = source == "self" ? parent : parent.Find(source);
 
-                // Only logs; the next line throws on a missing transform.
+                // Logs and skips the entry on a missing transform.
                 if (source_transform == null)
                 {
                     Logger.Log("debug", "source is null:" + source);
+                    continue;
                 }
 
                 Vector3 localposition = source_transform.localPosition;
@@ -172,7 +173,7 @@ public class InstrumentIniter : MonoBehaviour
                 else
                 {
                     string target = (string)node["target"];
-                    Object t_obj = _bundle.LoadAsset(target);
+                    Object t_obj = target == null ? null : _bundle.LoadAsset(target);
                     if (t_obj == null)
                         continue;
                     if (t_obj is GameObject)
