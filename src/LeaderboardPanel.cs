@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using System.Collections;
+using System.Globalization;
 
 public class LeaderboardPanel : Panel {
     private GameObject hintImageGo;
@@ -124,8 +125,8 @@ public class LeaderboardPanel : Panel {
         Http_leaderboardOfOnePractice http = new Http_leaderboardOfOnePractice();
         http.userId = app.userManager.me.id;
         http.practiceId = lessonData.id;
-        http.latitude = latitude.ToString();
-        http.longitude = longitude.ToString();
+        http.latitude = latitude.ToString(CultureInfo.InvariantCulture);
+        http.longitude = longitude.ToString(CultureInfo.InvariantCulture);
         http.instrumentName = GlobalData.CurrInstrument.ToString();
         http.SetRecieveHandle(OnGetLeaderboard);
         app.server.TransferData<Http_leaderboardOfOnePractice, Json_leaderboardOfOnePractice>(http);
