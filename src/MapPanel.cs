@@ -80,12 +80,14 @@ public class MapPanel : Panel
             CheckHasNewHint();//显示红点判断：邮箱，每日签到，大任务挑战 
 
             #region DailyAttendance
+            bool attendancePanelOpened = false;
             // Auto-opens check-in on the first map entry when step 4 is reached and today is
             // unattended; dayOfWeek is 1-based.
             if (app.userManager.me.navigationProgress >= 4 && app.canvasManager.isFirstTimeEnteringTopPanel && 
                 !app.userManager.me.weeklyHistory.dailyHistorys[app.userManager.me.weeklyHistory.dayOfWeek - 1].isAttended)
             {
                 app.canvasManager.PushPanel(MiraPanel.DailyAttendancePanel);
+                attendancePanelOpened = true;
                 yield return null;
             }
             // Waits until the check-in panel is no longer on top before loading the map.
@@ -94,7 +96,8 @@ public class MapPanel : Panel
                 yield return null;
             }
 
-            attendanceRedDot.SetActive(false);
+            if (attendancePanelOpened)
+                attendanceRedDot.SetActive(false);
             #endregion
         }
 
