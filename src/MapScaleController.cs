@@ -53,8 +53,8 @@ public class MapScaleController : MiraElement
         // stays centred.
         Vector2 posBeforeScale = mapRect.anchoredPosition / mapRect.localScale.x;
 
-        // Multiplies rather than sets, so ScaleToMinValueImmediate passes the min value as a
-        // factor, not a target scale.
+        // Multiplies rather than sets, so ScaleToMinValueImmediate passes the factor that reaches
+        // the min value, not a target scale.
         mapRect.localScale *= scaleMagnification;//放缩
         mapRect.localScale = new Vector3(
             Mathf.Clamp(mapRect.localScale.x, minScaleValue, maxScaleValue),
@@ -71,7 +71,7 @@ public class MapScaleController : MiraElement
     /// </summary>
     public void ScaleToMinValueImmediate()
     {
-        ScaleImmediate(minScaleValue);
+        ScaleImmediate(minScaleValue / mapRect.localScale.x);
     }
 
     /// <summary>
@@ -79,7 +79,7 @@ public class MapScaleController : MiraElement
     /// </summary>
     public void ScaleToMaxValueImmediate()
     {
-        ScaleImmediate(maxScaleValue);
+        ScaleImmediate(maxScaleValue / mapRect.localScale.x);
     }
 
 
