@@ -46,12 +46,14 @@ public class MessageBoard_ScorePanel : MiraElement
     /// </summary>
     private int bytesLimit = Encoding.Default.GetBytes("这是十个汉字长度限制").Length;   //限制的字节数
     private bool isPass;    //是不是PASS了
+    private string afterSendText;   //发送后文本的初始内容
 
     void Awake()
     {
         // Taken from the submit button so OnValueChanged can swap its sprite without a lookup each
         // keystroke.
         summitImage = summitButton.GetComponent<Image>();   //一开始赋值
+        afterSendText = afterText.text;
         //初始状态
         beforeSendGo.SetActive(false);
         // sendingGo is not reset here, so nothing shows as sent or unsent until SetStatus picks a
@@ -177,6 +179,10 @@ public class MessageBoard_ScorePanel : MiraElement
             //如果是违规的文字
             StartCoroutine("NotPassApprovalDuration");
         }
+        else
+        {
+            afterText.text = afterSendText;
+        }
         // The after-send panel shows in both cases; after a rejection, the countdown coroutine
         // returns the board to BeforeSend three seconds later.
         SetSendStatus(LastWordSendStatus.AfterSend);    //设置发送状态
@@ -206,7 +212,7 @@ public class MessageBoard_ScorePanel : MiraElement
         //计算每个字的字节值
         int perWordByte = bytesLimit / 10;
         //计算emoji的字节值
-        int emojiByte = (Encoding.Default.GetBytes("弹").Length - 1);
+        int emojiByte = Mathf.Max(1, Encoding.Default.GetBytes("弹").Length - 1);
         //计算emoji的数量
         int emojiNumber = (Encoding.Default.GetBytes(str).Length - str.Length) / emojiByte;
         //计数器 -- 记录每一条弹幕所用的字节数
