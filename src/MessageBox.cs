@@ -152,11 +152,12 @@ public class MessageBoxPanel : MiraElement
     }
 
     /// <summary>
-    /// Shows both labels but does not re-enable the left button if a one-button Set hid it.
+    /// Shows both labels and re-enables the left button if a one-button Set hid it.
     /// </summary>
     public MessageBoxPanel Set(string message, string leftButtonText,string rightButtonText, Style style = Style.Blue)
     {
         this.message.text = message;
+        buttons[0].gameObject.SetActive(true);
         buttons[0].GetComponentInChildren<Text>().text = leftButtonText;
         buttons[1].GetComponentInChildren<Text>().text = rightButtonText;
         this.message.color = messageColors[(int)style];
