@@ -81,7 +81,8 @@ public class MicAnalyzer : MonoBehaviour {
 
 		if (thisBlockSize != 0) {
 			float[] highest = new float[2];
-			latestPitch = highest[0];
+			if (highest[0] > 0)
+				latestPitch = highest[0];
 
 			// Get the average volume.
 			float avgMag = 0;
