@@ -23,7 +23,8 @@ public class MidiPitchHelper
     public bool JudgeMatchStatus(float midiPitch, float salience)
     {
         bool isMatch = false;
-
+        float previousPitch = lastmidiPitch;
+        lastmidiPitch = midiPitch;
 
         // Arms only when salience more than doubles from the last call while idle, as on a newly
         // plucked note.
@@ -31,15 +32,16 @@ public class MidiPitchHelper
         {
             trigger1 = true;
         }
+        lastSalience = salience;
 
         if (trigger1 == true)
         {
             // A salience of -1 is also accepted as loud enough.
             if (salience > targetSalienc ||salience == -1)
             {
-                // lastmidiPitch is never updated, so the comparison is always against 0 and
+                // The comparison is against the pitch of the previous call, and
                 // targetMidi is not used here.
-                if (Mathf.Abs(lastmidiPitch - midiPitch) < 0.2f)
+                if (Mathf.Abs(previousPitch - midiPitch) < 0.2f)
                 {
                     matchCounter += 1;
 
