@@ -240,13 +240,13 @@ public class MiraUser{
         isStudyPlanProductPurchased = bool.Parse(data.isStudyPlanProductPurchased);
 		Level guitarLevel = new Level ();
 		guitarLevel.SetData (data.guitarLevel);
-		// Dictionary.Add throws on a second call for the same profile, because both instrument
-		// keys already exist.
-		_levels.Add (Instrument.Guitar, guitarLevel);
+		// A second call for the same profile replaces both instrument levels, because the
+		// indexer overwrites existing keys.
+		_levels[Instrument.Guitar] = guitarLevel;
 
 		Level ukuleleLevel = new Level ();
 		ukuleleLevel.SetData (data.ukuleleLevel);
-		_levels.Add (Instrument.Ukulele, ukuleleLevel);
+		_levels[Instrument.Ukulele] = ukuleleLevel;
         // Uses ToBool, unlike the bool.Parse calls around it.
         is20180501Survey = ParseHelper.ToBool(data.flags.is20180501Survey);
         spoilerPurchaseSwitch = bool.Parse(data.spoilerPurchaseSwitch);
