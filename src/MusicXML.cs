@@ -190,7 +190,11 @@ public class MusicXML
                     Note_Node note = new Note_Node();
                     note.isChord = ObjcObj.SearchForChildByTag("chord") == null ? false : true;
                     note.voice = int.Parse(ObjcObj.SearchForTextOfTag("voice"));
-                    note.duration = int.Parse(ObjcObj.SearchForTextOfTag("duration"));
+                    string durationString = ObjcObj.SearchForTextOfTag("duration");
+                    if (durationString != null)
+                    {
+                        note.duration = int.Parse(durationString);
+                    }
                     string noteType = ObjcObj.SearchForTextOfTag("type");
                     // The type must map to a DurationType member named "Duration_" + type, or
                     // Enum.Parse throws.
@@ -220,7 +224,8 @@ public class MusicXML
                     }
                     else if (accidentalString == "natural")
                     {
-
+                        theMeasure.sharpNoteLisst.RemoveAll(delegate (string p) { return p.Equals(note.step + note.octave); });
+                        theMeasure.flatNoteLisst.RemoveAll(delegate (string p) { return p.Equals(note.step + note.octave); });
                     }
                     else
                     {
