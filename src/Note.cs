@@ -18,7 +18,7 @@ public class Note : MonoBehaviour {
 
 	Sprite originSprite;
 
-	static Color c1 = new Color(243f / 255f, 203 / 255f, 65 / 255f);
+	static Color c1 = new Color(243f / 255f, 203f / 255f, 65f / 255f);
 	static Color c2 = new Color(1f, 1f, 1f);
 	Color matchColor = new Color(251f / 255f, 176f / 255f, 59f / 255f);
 
