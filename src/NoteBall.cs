@@ -234,6 +234,7 @@ public class NoteBall : MonoBehaviour {
 
 	void OnDisable() {
         StopCoroutine("DisableBallBg");
+        this.isStartDisableBallBg = false;
         StopCoroutine("OnRollHitResult");
 		for (int i = 0; i < noteBallRings.Length; ++i) {
 			noteBallRings [i].Disable ();
