@@ -184,12 +184,13 @@ public class PlaygroundManager :MiraElement{
                 callback();
         }
         else {
+            Instrument requestInstrument = GlobalData.CurrInstrument;
             new HttpRequest()
                     .setUrl("gameServer", "/map/list")
                   .setMethod("GET")
-                  .set("instrumentName", GlobalData.CurrInstrument.ToString())
+                  .set("instrumentName", requestInstrument.ToString())
                   .setOnResponse(jo=>{
-                          _instrument2Map.Add(GlobalData.CurrInstrument, jo);
+                          _instrument2Map[requestInstrument] = jo;
                            ParseMapFromJson(jo);
                            if (callback != null)
                                         callback();
