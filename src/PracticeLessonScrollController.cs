@@ -62,7 +62,7 @@ public class PracticeLessonScrollController : MiraElement
 		}
 	}
 
-	private void FixedUpdate()
+	private void Update()
 	{
 		// Any click or touch hands control back to the user and stops the automatic scroll.
 		if (Input.GetMouseButtonDown(0))
@@ -73,6 +73,10 @@ public class PracticeLessonScrollController : MiraElement
 		{
 			this.isAutoMove = false;
 		}
+	}
+
+	private void FixedUpdate()
+	{
 		if (this.isAutoMove)
 		{
 			// SmoothDamp needs a fixed timestep, so the glide runs here in FixedUpdate.
@@ -83,10 +87,10 @@ public class PracticeLessonScrollController : MiraElement
 
 	public void MoveByLessonOrder(int order)
 	{
-		// The grid holds three items per row. For example, order 6 with 12 lessons gives 2 / (4 +
-		// 1) = 0.4. The +1 row of padding keeps the value below 1. The clamp in FixedUpdate limits
-		// the result to the range 0 to 1.
-		this.targetVerticalNormalizedPosition = (float)order / 3f / ((float)this.lessonCount / 3f + 1f);
+		// The grid holds three items per row, and 1 is the top. For example, order 6 with 12
+		// lessons gives 1 - 2 / (4 + 1) = 0.6. The +1 row of padding keeps the value above 0. The
+		// clamp in FixedUpdate limits the result to the range 0 to 1.
+		this.targetVerticalNormalizedPosition = 1f - (float)order / 3f / ((float)this.lessonCount / 3f + 1f);
 		this.isAutoMove = true;
 	}
 }
