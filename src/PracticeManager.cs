@@ -707,6 +707,10 @@ public class PracticeManager : MiraElement
     {
 		// Pauses nest. Only the call that brings the count back to 0 restores the state saved by
 		// the first PauseAudio, and audio resumes only if that state was Playing.
+		if (pauseCount == 0)
+		{
+			return;
+		}
 		pauseCount--;
 
 		if (pauseCount > 0)
