@@ -131,8 +131,8 @@ public class PracticeModelScore : MonoBehaviour
     /// </summary>
     public void DisablePracticeScore()
     {
-        // Only resets the visuals. A running ShowScore is not stopped here and will keep
-        // animating.
+        // Stops a running ShowScore, then resets the visuals.
+        StopCoroutine("ShowScore");
         showRtf.localScale = new Vector3(0, 0, 1);
         rectRtf.anchoredPosition = originPos;
         rectRtf.sizeDelta = originSize;
