@@ -14,8 +14,8 @@ public class PracticeMoveControl : MonoBehaviour
         // Detaches level first so it keeps its place while this transform jumps and moves.
         level.SetParent(transform.parent);
         transform.GetComponent<RectTransform>().localPosition = new Vector3(0, 1500f, 0);
-        // DOMove tweens the world position, while the start point above is set in local space.
-        transform.GetComponent<RectTransform>().DOMove(new Vector3(0, f, 0), time);
+        // DOLocalMove tweens the local position, the same space as the start point above.
+        transform.GetComponent<RectTransform>().DOLocalMove(new Vector3(0, f, 0), time);
 
     }
 }
