@@ -29,11 +29,14 @@ public class Quote : MiraElement
         bg.color = shareImage.color;
         // A '^' in the content marks a line break.
         textEn.text = shareImage.content_en.Replace('^', '\n');
-        // An empty translation leaves the previous Chinese text in place, and its height still
-        // counts toward the card.
+        // An empty translation clears the Chinese text.
         if (!string.IsNullOrEmpty(shareImage.content_cn))
         {
             textCn.text = shareImage.content_cn.Replace('^', '\n');
+        }
+        else
+        {
+            textCn.text = string.Empty;
         }
         textArtistName.text = shareImage.artistName;
         artistNameRect.anchoredPosition = new Vector2(shareImage.artistNameXAxis, shareImage.artistNameYAxis);
