@@ -101,6 +101,10 @@ public class ResLoader : MonoBehaviour
             }
           
         }
+        if (tbundlePath != null && --_name2Bundle[tbundlePath].refCount > 0)
+        {
+            return;
+        }
         if (tbundlePath != null)
         {
             string[] allDependencies = manifest.GetAllDependencies(tbundlePath);
