@@ -834,6 +834,7 @@ public class Roll : MiraElement
         noteNameText.text = noteStep;
         isDetected = false;
         hasRecordingTime = false;
+        isNear = false;
         minString = 0;
         maxString = 0;
         arpeggioImage.gameObject.SetActive(false);
