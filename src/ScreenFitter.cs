@@ -6,14 +6,14 @@ public class ScreenFitter : MonoBehaviour
     void Start()
     {
         var rect = this.GetComponent<RectTransform>();
-        float screenRate = rect.sizeDelta.x / rect.sizeDelta.y;
+        float screenRate = (float)Screen.width / Screen.height;
         if (screenRate < 1.778f)
         {
             rect.sizeDelta = new Vector2((screenRate * 1080), 1080);
         }
         else
         {
-            rect.sizeDelta = new Vector2(1920, 1920 / rect.sizeDelta.x * rect.sizeDelta.y);
+            rect.sizeDelta = new Vector2(1920, 1920 / screenRate);
         }
     }
 }
