@@ -298,8 +298,8 @@ public class ServerInterface: MiraElement
             Debug.Log("name=" + allProps[i].Name + ";type=" + allProps[i].FieldType + "<br />");
             if ("callBack" != allProps[i].Name)
             {
-                // A public field holding null throws here on ToString.
-                form.AddField(allProps[i].Name, allProps[i].GetValue(httpOp).ToString());
+                // A public field holding null is sent as an empty string.
+                form.AddField(allProps[i].Name, Convert.ToString(allProps[i].GetValue(httpOp)));
             }
         }
         if (httpOp.binaryData != null)
