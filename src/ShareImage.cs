@@ -1,4 +1,5 @@
 using Api;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -32,8 +33,8 @@ public class ShareImage
         // whole constructor.
         contentTextAlign = int.Parse(data.customizedPayload.contentTextAlign);
         artistName = data.customizedPayload.artistName;
-        artistNameXAxis = float.Parse(data.customizedPayload.artistNameXAxis);
-        artistNameYAxis = float.Parse(data.customizedPayload.artistNameYAxis);
+        artistNameXAxis = float.Parse(data.customizedPayload.artistNameXAxis, CultureInfo.InvariantCulture);
+        artistNameYAxis = float.Parse(data.customizedPayload.artistNameYAxis, CultureInfo.InvariantCulture);
         artistFontsize = int.Parse(data.customizedPayload.artistNameFontSize);
         imageType = int.Parse(data.customizedPayload.imageType);
     }
@@ -48,10 +49,10 @@ public class ShareImage
         if (arr_str.Length != 4) {return Color.white;}
 
         Color color = new Color(
-            float.Parse(arr_str[0]) / 255f,
-            float.Parse(arr_str[1]) / 255f,
-            float.Parse(arr_str[2]) / 255f,
-            float.Parse(arr_str[3]));
+            float.Parse(arr_str[0], CultureInfo.InvariantCulture) / 255f,
+            float.Parse(arr_str[1], CultureInfo.InvariantCulture) / 255f,
+            float.Parse(arr_str[2], CultureInfo.InvariantCulture) / 255f,
+            float.Parse(arr_str[3], CultureInfo.InvariantCulture));
         return color;
     }
 
