@@ -324,7 +324,7 @@ public class SliderController : MiraElement {
          
       } else {
             // 左右滑动的时候跟随滑动方块移动
-            slider.value = leftSlider.value;
+            slider.value = rightSlider.value;
             RefreshViewOnRightDrag();
       }
    }
