@@ -158,6 +158,10 @@ public class StartScript : MonoBehaviour
 
                 WWW www = new WWW(data.localResources[i].link);
                 yield return www;
+                if (!string.IsNullOrEmpty(www.error))
+                {
+                    continue;
+                }
                 byte[] b = www.bytes;
                 System.IO.File.WriteAllBytes(path, b);
 
