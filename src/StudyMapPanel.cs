@@ -116,8 +116,8 @@ public class StudyMapPanel : Panel
                 if (needUnlockLevel)
                 {
                     needUnlockLevel = false;
-                    UnlockNewLevel();
                     state = StudyMapPanelState.UnlockingLevel;
+                    UnlockNewLevel();
                 }
                 else if (needUnlockCourse)
                 {
@@ -189,6 +189,7 @@ public class StudyMapPanel : Panel
         } else
         {
             Debug.LogError("LoadingLevelImageFail");
+            SetStatusToNormal();
         }
     }
 
