@@ -78,11 +78,18 @@ public class StudyPlanPanel : Panel {
     }
 
     /// <summary>
-    /// Adds button listeners and day items without clearing earlier ones, so each call adds more.
+    /// Adds button listeners and day items, replacing those added by an earlier call.
     /// </summary>
     private void Init() {
+        this.backButton.onClick.RemoveListener(this.PopMe);
+        this.bigBagButton.onClick.RemoveListener(OnBigBagClick);
         this.backButton.onClick.AddListener(this.PopMe);
         this.bigBagButton.onClick.AddListener(OnBigBagClick);
+        if (planLessonItemList != null) {
+            foreach (StudyPlanDayItem oldItem in planLessonItemList) {
+                if (oldItem != null) Destroy(oldItem.gameObject);
+            }
+        }
         planLessonItemList = new List<StudyPlanDayItem>();
 
         for (int i = 0; i < plan.planDaysList.Count; i++) {
