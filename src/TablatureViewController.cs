@@ -135,7 +135,7 @@ public class TablatureViewController : MiraElement
 
         // Takes the smaller of 15 and the song's note count, so a short song can still reach the
         // game-over check.
-        minCheckNoteCount = minCheckNoteCount < musicData.noteTotalCount ? minCheckNoteCount : musicData.noteTotalCount;
+        minCheckNoteCount = 15 < musicData.noteTotalCount ? 15 : musicData.noteTotalCount;
 
         DurationType dType = musicData.minNoteType;
         // Widening only happens when the rate is above 1. For example, if (int)dType is 30, the
