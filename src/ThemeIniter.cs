@@ -87,9 +87,10 @@ public class ThemeIniter : MonoBehaviour {
                 var source = (string)node["source"];
                 Transform source_transform = source == "self" ? parent : parent.Find(source);
 
-                // Only logs; the access to localPosition below throws on a missing transform.
+                // Logs and skips the entry on a missing transform.
                 if (source_transform == null) {
                     Logger.Error("debug", "source not found:" + source);
+                    continue;
                 }
 
                 Vector3 localposition = source_transform.localPosition;
