@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Classroom.PanelModule;
 using System.Collections;
+using System.Globalization;
 
 /// <summary>
 /// One card in the daily quest list. ShowQuest must run after Awake, because it writes to the text
@@ -114,7 +115,7 @@ public class DailyQuest : MiraElement
         // Both progress strings must parse as floats. For example, 3 of 5 gives 0.6. Any current
         // value at or past the target counts as finished, and the label then shows the target, so
         // 7 of 5 reads 5.
-        progress.value = float.Parse(currentProgress)/ float.Parse(targetProgress);
+        progress.value = float.Parse(currentProgress, CultureInfo.InvariantCulture)/ float.Parse(targetProgress, CultureInfo.InvariantCulture);
         if(progress.value >= 1)
         {
             isFinished = true;

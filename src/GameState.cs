@@ -16,7 +16,7 @@ public class GameState : LessonState
 	public override void SetState(Json_lessonsWithUnlock data)
 	{
 		base.SetState(data);
-		highestScore = float.Parse(data.highestScore);
+		highestScore = float.Parse(data.highestScore, System.Globalization.CultureInfo.InvariantCulture);
 
 		isPurchased = ParseHelper.ToBool(data.isPurchased);
 	}

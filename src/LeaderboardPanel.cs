@@ -190,7 +190,7 @@ public class LeaderboardPanel : Panel {
             RectTransform everyRankRTF = go.GetComponent<RectTransform>();
             everyRankRTF.localScale = Vector3.one;
             LeaderboardItem everyRankItem = everyRankRTF.GetComponent<LeaderboardItem>();
-            everyRankItem.SetRankMessage(data.leaderboardInfo[i].rank, data.leaderboardInfo[i].nickname.Replace(" ", "\u00A0"), data.leaderboardInfo[i].levelInfo.chineseName, (float.Parse(data.leaderboardInfo[i].score) * 100).ToString("f2"), app.userManager.GetAvatarFrameByOrder(int.Parse(data.leaderboardInfo[i].avatarFrame)));
+            everyRankItem.SetRankMessage(data.leaderboardInfo[i].rank, data.leaderboardInfo[i].nickname.Replace(" ", "\u00A0"), data.leaderboardInfo[i].levelInfo.chineseName, (float.Parse(data.leaderboardInfo[i].score, CultureInfo.InvariantCulture) * 100).ToString("f2"), app.userManager.GetAvatarFrameByOrder(int.Parse(data.leaderboardInfo[i].avatarFrame)));
             if (!string.IsNullOrEmpty(data.leaderboardInfo[i].avatar))
             {
                 Texture th = GameObjectPool.Instance.GetTextureFromPool(data.leaderboardInfo[i].avatar);

@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.IO;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// Loading overlay shown while a lesson loads: rotates hint text, or hint text with hand images
@@ -92,7 +93,7 @@ public class LoadingImage : MiraElement
             hintIndex = 2;
             isHasLodImage = true;
             // float.Parse throws when the second item is missing or not a number.
-            lodDurationTime = float.Parse(describes[1]);           
+            lodDurationTime = float.Parse(describes[1], CultureInfo.InvariantCulture);           
         }
 
     }

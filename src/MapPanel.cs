@@ -6,6 +6,7 @@ using UnityEngine.UI;
 using DG.Tweening;
 using UnityEngine.Events;
 using MiraDataTable;
+using System.Globalization;
 
 public class MapPanel : Panel
 {
@@ -442,7 +443,7 @@ public class MapPanel : Panel
                 // Dot shows for a quest that is not yet claimed but whose progress has reached its
                 // target; values are parsed from strings.
                 if (data.currentDailyQuests[i].completed.Trim().Equals("false") && 
-                    float.Parse(data.currentDailyQuests[i].currentProgress) >= float.Parse(data.currentDailyQuests[i].targetProgress))
+                    float.Parse(data.currentDailyQuests[i].currentProgress, CultureInfo.InvariantCulture) >= float.Parse(data.currentDailyQuests[i].targetProgress, CultureInfo.InvariantCulture))
                 {
                     dailyQuestRedDot.SetActive(true);
                     break;

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Map menu. It slides up from below and shows red dots for unread mail, unattended days and quests
@@ -155,7 +156,7 @@ public class MenuWidgetView_Map : WidgetViewBase {
             {
                 // A quest counts when completed is "false" and progress has reached the target,
                 // e.g. 5 of 5. Progress values arrive as numeric strings, and one match is enough.
-                if (data.currentDailyQuests[i].completed.Trim().Equals("false") && float.Parse(data.currentDailyQuests[i].currentProgress) >= float.Parse(data.currentDailyQuests[i].targetProgress))
+                if (data.currentDailyQuests[i].completed.Trim().Equals("false") && float.Parse(data.currentDailyQuests[i].currentProgress, CultureInfo.InvariantCulture) >= float.Parse(data.currentDailyQuests[i].targetProgress, CultureInfo.InvariantCulture))
                 {
                     dailyQuestRedDot.SetActive(true);
                     break;

@@ -6,6 +6,7 @@ using DG.Tweening;
 using UnityEngine.Networking;
 using BestHTTP;
 using RaldeTec.layout;
+using System.Globalization;
 
 
 /// <summary>
@@ -160,7 +161,7 @@ public class MenuWidgetView_Top : WidgetViewBase
                 // completed. For example, progress "5", target "5", completed "false" shows it.
                 // Progress and target arrive as text.
                 if (data.currentDailyQuests[i].completed.Trim().Equals("false") &&
-                    float.Parse(data.currentDailyQuests[i].currentProgress) >= float.Parse(data.currentDailyQuests[i].targetProgress))
+                    float.Parse(data.currentDailyQuests[i].currentProgress, CultureInfo.InvariantCulture) >= float.Parse(data.currentDailyQuests[i].targetProgress, CultureInfo.InvariantCulture))
                 {
                     dailyQuestRedDot.SetActive(true);
                     break;

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using UnityEngine.UI;
 using System.Text;
+using System.Globalization;
 /// <summary>
 /// 写分数UI脚本
 /// </summary>
@@ -159,7 +160,7 @@ public class MessageBoard_ScorePanel : MiraElement
         Http_createOneLastWord msg = new Http_createOneLastWord();
         msg.userId = app.userManager.me.id;
         msg.practiceId = lessonData.id;
-        msg.practiceProgress = practiceState.progress.ToString();
+        msg.practiceProgress = practiceState.progress.ToString(CultureInfo.InvariantCulture);
         // The server receives "success" or "fail" from the pass state last set through SetStatus.
         msg.lastWordType = isPass ? "success" : "fail";
         msg.payload = str;

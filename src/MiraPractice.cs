@@ -69,7 +69,7 @@ public class PracticeState : LessonState
 	{
 		base.SetState(data);
 		practiceTimes = int.Parse(data.practiceTimes);
-		highestScore = float.Parse(data.highestScore);
+		highestScore = float.Parse(data.highestScore, System.Globalization.CultureInfo.InvariantCulture);
 
 		isPurchased = ParseHelper.ToBool(data.isPurchased);
 		isPaid = ParseHelper.ToBool(data.isPaid);
@@ -83,7 +83,7 @@ public class PracticeState : LessonState
 	public override void SetData(Json_progress data)
 	{
 		base.SetData(data);
-		betterThanOtherUsersPercentage = float.Parse(data.practiceScoreBetterThanOtherUsersPercentage);
+		betterThanOtherUsersPercentage = float.Parse(data.practiceScoreBetterThanOtherUsersPercentage, System.Globalization.CultureInfo.InvariantCulture);
 		// bool.Parse accepts only "True" or "False" in any case, and throws on anything else.
 		isFirstTimePassingThisPractice = bool.Parse(data.isFirstTimePassingThisPractice);
 	}

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using NameDefine;
+using System.Globalization;
 
 /// <summary>
 /// Player profile filled from server replies; setters that raise Refresh messages notify listeners
@@ -259,11 +260,11 @@ public class MiraUser{
 
 		practiceTimeThisWeek = int.Parse (data.profileExtra.practiceTimeThisWeek);
 		practiceTimeThisWeekRank = int.Parse (data.profileExtra.practiceTimeThisWeekRank);
-		practiceTimeBetterThanPercentageThisWeek = float.Parse(data.profileExtra.practiceTimeThisWeekRankBetterThanOtherUsersPercentage.betterThanPercentage);
+		practiceTimeBetterThanPercentageThisWeek = float.Parse(data.profileExtra.practiceTimeThisWeekRankBetterThanOtherUsersPercentage.betterThanPercentage, CultureInfo.InvariantCulture);
 
 		practiceTimeLifetime = int.Parse (data.profileExtra.practiceTimeLifetime);
 		practiceTimeLifetimeRank = int.Parse (data.profileExtra.practiceTimeLifetimeRank);
-		practiceTimeBetterThanPercentageLifeTime = float.Parse(data.profileExtra.practiceTimeLifetimeRankBetterThanOtherUsersPercentage.betterThanPercentage);
+		practiceTimeBetterThanPercentageLifeTime = float.Parse(data.profileExtra.practiceTimeLifetimeRankBetterThanOtherUsersPercentage.betterThanPercentage, CultureInfo.InvariantCulture);
 
 		// Empty averages leave the previous value unchanged instead of failing to parse.
 		if (!string.IsNullOrEmpty (data.pitchAvg)) {

@@ -4,6 +4,7 @@ using UnityEngine;
 using System;
 using Newtonsoft.Json.Linq;
 using SimpleJson;
+using System.Globalization;
 
 /// <summary>
 /// Tracks the selected map and course index, keeps map and course data next to their per-user
@@ -521,10 +522,10 @@ public class PlaygroundManager :MiraElement{
             case LessonType.Practice:
                 PracticeState practiceState = GetLessonState() as PracticeState;
                 http.targetType = "practice";
-                http.pitch = practiceState.pitchScore.ToString();
-                http.rhythm = practiceState.rhythmScore.ToString();
-                http.progress = practiceState.progress.ToString();
-                http.score = practiceState.score.ToString();
+                http.pitch = practiceState.pitchScore.ToString(CultureInfo.InvariantCulture);
+                http.rhythm = practiceState.rhythmScore.ToString(CultureInfo.InvariantCulture);
+                http.progress = practiceState.progress.ToString(CultureInfo.InvariantCulture);
+                http.score = practiceState.score.ToString(CultureInfo.InvariantCulture);
                 //乘以100并向下取整，服务器端会进行除以100的操作
                 http.musicCell = Mathf.FloorToInt(practiceState.score * 100f).ToString();
                 http.isFromChallenge = "false";
@@ -535,7 +536,7 @@ public class PlaygroundManager :MiraElement{
                 http.pitch = "-1";
                 http.rhythm = "-1";
                 http.progress = "1";
-                http.score = gameState.score.ToString ();
+                http.score = gameState.score.ToString (CultureInfo.InvariantCulture);
                 //乘以100并向下取整，服务器端会进行除以100的操作
 				http.musicCell = Mathf.FloorToInt(gameState.score * 100f).ToString();
 				http.isFromChallenge = "false";

@@ -7,6 +7,7 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
+using System.Globalization;
 
 public class PracticeManager : MiraElement
 {
@@ -1306,7 +1307,7 @@ public class PracticeManager : MiraElement
         else
         {
             httpPerformance.logId = this.performanceModeLogId;
-            httpPerformance.score = tablatureVC.GetScore().ToString();
+            httpPerformance.score = tablatureVC.GetScore().ToString(CultureInfo.InvariantCulture);
         }
         app.server.TransferData<Http_log_onePracticePerformanceModeDuration, Json_log_onePracticePerformanceModeDuration>(httpPerformance);
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
+using System.Globalization;
 
 /// <summary>
 /// One price tier in the shop list, filled from a server product and wired to PurchasingPanel.
@@ -40,7 +41,7 @@ public class ProductDetail : MonoBehaviour {
         this.productId = productId;
         // The discount string must parse as a float under the current culture, or this throws. It
         // is shown with one decimal, so "8" becomes "8.0".
-        this.discount.text = float.Parse(discount).ToString("f1");
+        this.discount.text = float.Parse(discount, CultureInfo.InvariantCulture).ToString("f1");
         // The original-price label shows the reward count; the originPrice argument is never used.
         this.originPrice.text = count+" 元";
         this.buyPrice.text = buyPrice+" 元";

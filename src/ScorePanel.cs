@@ -2,6 +2,7 @@ using System.Collections;
 using DG.Tweening;
 using UnityEngine.UI;
 using UnityEngine;
+using System.Globalization;
 /// <summary>
 /// 分数面板
 /// </summary>
@@ -565,6 +566,6 @@ public class ScorePanel : Panel
 
         // The percentage is parsed as a fraction, so "0.85" shows as 85%; a value that will not
         // parse throws here.
-        finishText.text = "超越本关" + float.Parse(data.practiceScoreBetterThanOtherUsersPercentage) * 100 + "%的练习生";
+        finishText.text = "超越本关" + float.Parse(data.practiceScoreBetterThanOtherUsersPercentage, CultureInfo.InvariantCulture) * 100 + "%的练习生";
     }
 }
