@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using Xunit;
 
@@ -58,30 +59,46 @@ public class MiniGameTests
     [Fact]
     public void FirstGameScoresEachRightDragAndItsPassOpensTheNextCourse()
     {
-        using (App app = AtLesson(2, "g-video-1", "g-practice-1"))
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        // On a phone set to German, which writes decimals with a comma, the best score still reaches the server.
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
         {
-            Assert.Contains("FirstMiniGamePanel/SliderText: 1/4", app.Screen());
-            // The rounds are C, Am, G and Em.
-            app.Do("drag AudioImage BigChordsImage", "wait 2", "drag AudioImage BigChordsImage", "wait 2");
-            string screen = app.Screen();
-            Assert.Contains("FirstMiniGamePanel/ScoreText: 得分：25", screen);
-            Assert.Contains("FirstMiniGamePanel/SliderText: 3/4", screen);
+            using (App app = AtLesson(2, "g-video-1", "g-practice-1"))
+            {
+                Assert.Contains("FirstMiniGamePanel/SliderText: 1/4", app.Screen());
+                // The rounds are C, Am, G and Em.
+                app.Do("drag AudioImage BigChordsImage", "wait 2", "drag AudioImage BigChordsImage", "wait 2");
+                string screen = app.Screen();
+                Assert.Contains("FirstMiniGamePanel/ScoreText: 得分：25", screen);
+                Assert.Contains("FirstMiniGamePanel/SliderText: 3/4", screen);
 
-            app.Do("drag AudioImage BigChordsImage", "wait 2", "drag AudioImage SmallChordsImage", "wait 10");
-            screen = app.Screen();
-            Assert.Contains("ScorePanel/_Score/Value: 75", screen);
-            Assert.Contains("ScorePanel/_RightButtonText: 前进", screen);
-            Assert.Equal(0.75, app.Me.BestScores["g-game-1"], 2);
+                app.Do("drag AudioImage BigChordsImage", "wait 2", "drag AudioImage SmallChordsImage", "wait 10");
+                screen = app.Screen();
+                Assert.Contains("ScorePanel/_Score/Value: 75", screen);
+                Assert.Contains("ScorePanel/_RightButtonText: 前进", screen);
+                Assert.Equal(0.75, app.Me.BestScores["g-game-1"], 2);
 
-            // The day's last lesson passed: the plan's day is done and the next course, with the next lesson, is open.
-            Assert.Contains("ClockInSharePanel/courseNameText: [认识吉他]", screen);
-            Assert.Contains("g-course-study-1", app.Me.EnabledCourses);
+                // The day's last lesson passed: the plan's day is done and the next course, with the next lesson, is
+                // open.
+                Assert.Contains("ClockInSharePanel/courseNameText: [认识吉他]", screen);
+                Assert.Contains("g-course-study-1", app.Me.EnabledCourses);
 
-            // 重玩 starts the game again at its first round.
-            app.Do("click ClockInSharePanel/backButton", "wait 2", "click _LeftButton", "wait 3");
-            screen = app.Screen();
-            Assert.Contains("FirstMiniGamePanel/ScoreText: 得分：0", screen);
-            Assert.Contains("FirstMiniGamePanel/SliderText: 1/4", screen);
+                // 重玩 starts the game again at its first round, which takes an answer again.
+                app.Do("click ClockInSharePanel/backButton", "wait 2", "click _LeftButton", "wait 3");
+                screen = app.Screen();
+                Assert.Contains("FirstMiniGamePanel/ScoreText: 得分：0", screen);
+                Assert.Contains("FirstMiniGamePanel/SliderText: 1/4", screen);
+
+                app.Do("drag AudioImage BigChordsImage", "wait 2");
+                screen = app.Screen();
+                Assert.Contains("FirstMiniGamePanel/ScoreText: 得分：25", screen);
+                Assert.Contains("FirstMiniGamePanel/SliderText: 2/4", screen);
+            }
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
         }
     }
 
@@ -144,6 +161,12 @@ public class MiniGameTests
             string screen = app.Screen();
             Assert.Contains("ChordsAudioImageBG/AudioImage_2: 选项2", screen);
             Assert.DoesNotContain("SubmitButton", screen);
+            // A filled gap dragged back onto its choice card empties, and the card comes back to be chosen again.
+            app.Do("drag AudioImage_2 ChoiceAudioImage_2", "wait 1");
+            screen = app.Screen();
+            Assert.DoesNotContain("ChordsAudioImageBG/AudioImage_2: 选项2", screen);
+            Assert.Contains("Choices/ChoiceAudioImage_2: 选项2", screen);
+            app.Do("drag ChoiceAudioImage_2 AudioImage_2", "wait 1");
             app.Do("drag ChoiceAudioImage_1 AudioImage_3", "wait 1", "click SubmitButton", "wait 2");
             Assert.Contains("FourthMiniGamePanel/ScoreText: 得分：33.33", app.Screen());
 
