@@ -177,11 +177,11 @@ public class HttpRequest
                         {
                             // Keys and values are added to the URL escaped; the first pair
                             // starts with ?, the rest with &.
-                            str += string.Format("?{0}={1}", Uri.EscapeDataString(key), Uri.EscapeDataString((string)jo[key].Value));
+                            str += string.Format("?{0}={1}", Uri.EscapeDataString(key), Uri.EscapeDataString(jo[key].Value));
                         }
                         else
                         {
-                            str += string.Format("&{0}={1}", Uri.EscapeDataString(key), Uri.EscapeDataString((string)jo[key].Value));
+                            str += string.Format("&{0}={1}", Uri.EscapeDataString(key), Uri.EscapeDataString(jo[key].Value));
                         }
                         i++;
                     }
@@ -195,7 +195,7 @@ public class HttpRequest
                 {
                     foreach (string key in jo.Keys)
                     {
-                        form.AddField(key, (string)jo[key].Value);
+                        form.AddField(key, jo[key].Value);
                         Logger.Log("refund", "post add field:" + key + " v:" + jo[key].ToString());
                     }
                 }
