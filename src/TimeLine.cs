@@ -18,8 +18,7 @@ public class TimeLine : MonoBehaviour
     public void OnRollHitTimeLine(Message msg)
     {
         HitMsg hitMsg = msg as HitMsg;
-        // Restarting means a new hit cancels any bounce in progress and starts the wait over.
-        StopCoroutine("OnRollHitTL");
+        // Each hit waits and bounces on its own, so a later hit leaves an earlier one running.
         StartCoroutine("OnRollHitTL");
     }
 
