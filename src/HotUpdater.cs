@@ -135,6 +135,7 @@ public class HotUpdater
         private string _lastError;
         private Downloader _downloader;
         private bool _fileLock;
+        private string _writeError;
         public static Updater GetInstance()
         {
             if(_instance == null)
@@ -149,6 +150,7 @@ public class HotUpdater
             this.param = param;
             this._downloadedSize = 0;
             this._totalSize = 0;
+            this._writeError = null;
 
             StartCoroutine(update());
         }
@@ -249,6 +251,11 @@ public class HotUpdater
                 {
                     yield return null;
                 }
+                if (_writeError != null)
+                {
+                    param.onError(_writeError);
+                    yield break;
+                }
                 bool isNewFile = true;
                 for (int n = 0; n < localFilesList.Count; n++)
                 {
@@ -272,6 +279,11 @@ public class HotUpdater
                     {
                         yield return null;
                     }
+                    if (_writeError != null)
+                    {
+                        param.onError(_writeError);
+                        yield break;
+                    }
                     accSize = 0;
                     accCount = 0;
                 }
@@ -282,6 +294,11 @@ public class HotUpdater
             while (_fileLock)
             {
                 yield return null;
+            }
+            if (_writeError != null)
+            {
+                param.onError(_writeError);
+                yield break;
             }
             param.onComplete();
         }
@@ -294,13 +311,20 @@ public class HotUpdater
         private void WriteFile(object param)
         {
             WriteFileParam a = param as WriteFileParam;
-            if (a.bytes != null)
+            try
             {
-                File.WriteAllBytes(a.path, a.bytes);
+                if (a.bytes != null)
+                {
+                    File.WriteAllBytes(a.path, a.bytes);
+                }
+                else if (a.textContent != null)
+                {
+                    File.WriteAllText(a.path, a.textContent);
+                }
             }
-            else if (a.textContent != null)
+            catch (Exception e)
             {
-                File.WriteAllText(a.path, a.textContent);
+                _writeError = e.Message;
             }
             _fileLock = false;
         }

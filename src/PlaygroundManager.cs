@@ -198,9 +198,8 @@ public class PlaygroundManager :MiraElement{
 
                         })
                  .setOnError(e=>{
-                          // On any error the same request is sent again without delay or limit
-                          // until it succeeds.
-                          LoadAllMap(callback);
+                          // An HTTP error shows the error box; the callback does not run.
+                          ServerInterface.Instance.notifyHttpError(e);
                        })
                   .send();
         }

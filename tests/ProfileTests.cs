@@ -139,13 +139,38 @@ public class ProfileTests
     {
         using (App app = OnProfile())
         {
-            Assert.False(File.Exists(Path.Combine(app.Persistent, "ukulele", "shareimage10")));
+            string image = Path.Combine(app.Persistent, "ukulele", "shareimage10");
+            Assert.False(File.Exists(image));
+            // A bundle that can't be written ends the download with an error; the next tap fetches it.
+            Directory.CreateDirectory(image);
+            TextWriter stderr = Console.Error;
+            StringWriter log = new StringWriter();
+            Console.SetError(log);
+            try
+            {
+                app.Do("click ukuleleBtn", "wait 10");
+            }
+            finally
+            {
+                Console.SetError(stderr);
+            }
+            Assert.Contains("[hotupdate] down load error:", log.ToString());
+            Assert.Equal(Instrument.Guitar, GlobalData.CurrInstrument);
+            Directory.Delete(image);
             app.Do("click ukuleleBtn", "wait 10");
-            Assert.True(File.Exists(Path.Combine(app.Persistent, "ukulele", "shareimage10")));
+            Assert.True(File.Exists(image));
             Assert.Equal(Instrument.Ukulele, GlobalData.CurrInstrument);
             Assert.Contains("_instruments/guitarBtn [button]", app.Screen());
 
+            // A map list the server fails to give shows the error, and back can be tried again.
+            System.Text.Json.Nodes.JsonObject ukulele = app.Server.State.Content["instruments"]["Ukulele"].AsObject();
+            System.Text.Json.Nodes.JsonNode maps = ukulele["maps"];
+            ukulele.Remove("maps");
             app.Do("click _BackButton", "wait 5");
+            Assert.Contains("messagebox(Clone)/_MainRect/_Message: 未知错误，请重试", app.Screen());
+            Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.ProfilePanel));
+            ukulele["maps"] = maps;
+            app.Do("click messagebox(Clone)/_MainRect/_Button1", "click _BackButton", "wait 5");
             Assert.True(app.Mira.canvasManager.CheckTopPanel(MiraPanel.TopPanel));
             Assert.Equal("u-map-study", app.Mira.playgroundManager.GetMapData("UkuleleStudyMap").id);
         }
